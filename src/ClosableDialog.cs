@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ClosableDialog : MonoBehaviour
+{
+    public void Close()
+    {
+        // Destroys the whole dialog GameObject, children included.
+        Object.Destroy(gameObject);
+    }
+}

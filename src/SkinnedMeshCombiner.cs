@@ -1,0 +1,109 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class SkinnedMeshCombiner : MonoBehaviour {
+
+	/// <summary>
+	/// Merges all child skinned meshes into one renderer on this object, with one packed texture
+	/// and shifted bone indices; the child objects are destroyed.
+	/// </summary>
+	void Start () {
+
+		SkinnedMeshRenderer[] meshFilters = GetComponentsInChildren<SkinnedMeshRenderer>();
+
+		List<Transform> bones = new List<Transform> ();
+		List<BoneWeight> boneWeights = new List<BoneWeight> ();
+
+		List<CombineInstance> combine = new List<CombineInstance>();
+		List<Texture2D> textures = new List<Texture2D>();
+
+		int combinedLength = 0;
+		foreach (SkinnedMeshRenderer smr in meshFilters) {
+			combinedLength += smr.sharedMesh.subMeshCount;
+		}
+
+		int[] boneOffsets = new int[combinedLength];
+		int boneOffset = 0;
+		for (int i = 0; i < meshFilters.Length; i++) {
+			SkinnedMeshRenderer smr = meshFilters[i];
+			BoneWeight[] meshBoneweight = smr.sharedMesh.boneWeights;
+			
+			foreach (BoneWeight bw in meshBoneweight) {
+				BoneWeight bWeight = bw;
+				
+				// Bone indices are shifted by the bones of earlier meshes, because all bone lists
+				// are concatenated in the same order.
+				bWeight.boneIndex0 += boneOffset;
+				bWeight.boneIndex1 += boneOffset;
+				bWeight.boneIndex2 += boneOffset;
+				bWeight.boneIndex3 += boneOffset;
+				
+				boneWeights.Add(bWeight);
+			}
+			
+			boneOffset += smr.bones.Length;
+
+			foreach (Transform bone in smr.bones)
+				bones.Add(bone);
+			
+			// A texture is only added for meshes that have one, while rectangles are indexed by
+			// mesh, so they line up only when every mesh has a texture.
+			if (smr.material.mainTexture != null)
+				textures.Add(smr.GetComponent<Renderer>().material.mainTexture as Texture2D);
+			
+			CombineInstance ci = new CombineInstance();
+			
+			ci.mesh = smr.sharedMesh;
+			// Holds each mesh's vertex count, used below to tell which packed texture rectangle a
+			// vertex falls in.
+			boneOffsets[i] = ci.mesh.vertexCount;
+			ci.transform = smr.transform.localToWorldMatrix;
+			combine.Add(ci);
+			Destroy (smr.gameObject);
+		}
+		
+		List<Matrix4x4> bindPoses = new List<Matrix4x4>();
+
+		for (int i = 0; i < bones.Count; i++) {
+			// A child's UVs are remapped into its packed rectangle; e.g. rect x 0.5 to 1.0 turns u
+			// 0.2 into 0.6.
+			bindPoses.Add(bones[i].worldToLocalMatrix * transform.worldToLocalMatrix );
+		}
+		
+		SkinnedMeshRenderer r = gameObject.AddComponent<SkinnedMeshRenderer>();
+		r.updateWhenOffscreen = true;
+		r.sharedMesh = new Mesh();
+		r.sharedMesh.CombineMeshes(combine.ToArray(), true, true);
+		
+		Texture2D newTexture = new Texture2D(128, 128);
+		Rect[] rects = newTexture.PackTextures(textures.ToArray(), 0);
+		
+		Vector2[] uvs = r.sharedMesh.uv;
+		Vector2[] newUV = new Vector2[uvs.Length];
+
+		int j = 0;
+
+		int verticesSum = 0;
+
+		for (int i = 0; i < newUV.Length; i++) {
+			newUV[i].x = Mathf.Lerp (rects[j].xMin, rects[j].xMax, uvs[i].x);
+			newUV[i].y = Mathf.Lerp (rects[j].yMin, rects[j].yMax, uvs[i].y);
+
+			if (i >= boneOffsets[j] + verticesSum) {
+				verticesSum += boneOffsets[j];
+				j++;
+			}
+		}
+		
+		Material newMaterial = new Material(Shader.Find("Diffuse"));
+		newMaterial.mainTexture = newTexture;
+		
+		r.sharedMesh.uv = newUV;
+		
+		r.sharedMaterial = newMaterial;
+		r.bones = bones.ToArray();
+		r.sharedMesh.boneWeights = boneWeights.ToArray();
+		r.sharedMesh.bindposes = bindPoses.ToArray();
+		r.sharedMesh.RecalculateBounds();
+	}
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Xml.Serialization;
+using Ionic.Zip;
+using MiniJSON;
+
+/// <summary>
+/// Attacks by launching a splash projectile at the target's position rather than hitting directly.
+/// </summary>
+public class WizardController : WalkingSoldierController
+{
+    public GameObject projectile;
+    public float splashRadius = 2;
+
+    // Use this for initialization
+    protected void Start ()
+    {
+        base.Start();
+        // Fixed reach of 10, independent of the configured attack range.
+        range = 10;
+    }
+
+    /// <summary>
+    /// Overrides the direct hit; the projectile carries the damage and splash, and the cooldown is
+    /// not reset here.
+    /// </summary>
+    protected override bool Attack(ITargetHandler target)
+    {
+        if (attackCooldown > 0)
+        {
+            return false;
+        }
+
+        if (target == null)
+        {
+            return false;
+        }
+        var p = Instantiate(projectile);
+        var script = p.GetComponent<WizardProjectile>();
+        script.damage = damage;
+        script.splashRadius = splashRadius;
+        script.target = target.GetGameObject().transform.position;
+        p.transform.position = transform.position;
+        return true;
+    }
+}

@@ -1,0 +1,84 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIOutOfSync : GameViewBehaviour, IServerBlocksHandler, IGameViewChangedHandler {
+	public enum TapDestination { Nothing, Reconnect, Quit }
+
+	public Text title;
+	public Text description;
+	public Text timeRemaining;
+
+	private TapDestination tapDestination;
+	private float tapTimer;
+
+	private void Update()
+	{
+		if(timeRemaining.IsActive())
+		{
+			if(tapTimer > 0)
+			{
+				tapTimer -= Time.deltaTime;
+				// The countdown shows whole seconds; once it reaches zero the label asks the
+				// player to tap.
+				timeRemaining.text = GameViewBehaviour.FormatTime(Mathf.RoundToInt(tapTimer), false);
+			}
+			else
+			{
+				timeRemaining.text = GameViewBehaviour.GetLocalizedText("errors.tap_to_reconnect");
+			}
+		}
+	}
+
+	public void Continue()
+	{
+		// Taps are ignored while the countdown runs.
+		if(tapTimer > 0)
+			return;
+
+		// TapDestination.Nothing leaves a tap without effect.
+		switch(tapDestination)
+		{
+			case TapDestination.Reconnect:
+				SyncError.RestartGame();
+			break;
+
+			case TapDestination.Quit:
+				Application.Quit();
+			break;
+		}
+	}
+
+	public void OnGameViewChanged (GameViewController.GameView oldView, GameViewController.GameView newView, GameViewController.GameViewChangeSource source)
+	{
+		if(newView == GameViewController.GameView.ServerSyncError)
+		{
+			title.text = GetLocalizedText("errors.out_of_sync.title");
+			description.text = GetLocalizedText("errors.out_of_sync.description");
+			tapDestination = TapDestination.Reconnect;
+			// Sync errors allow reconnecting at once, with no countdown shown.
+			timeRemaining.enabled = false;
+		}
+	}
+
+	public void OnServerBlocks (MessageQueue.ServerBlocksReason reason)
+	{
+		switch(reason)
+		{
+			case MessageQueue.ServerBlocksReason.ClientTooOld:
+				title.text = GetLocalizedText("errors.client_too_old.title");
+				description.text = GetLocalizedText("errors.client_too_old.description");
+				tapDestination = TapDestination.Quit;
+				timeRemaining.enabled = false;
+			break;
+
+			case MessageQueue.ServerBlocksReason.PlayerUnderAttack:
+				title.text = GetLocalizedText("errors.player_under_attack.title");
+				description.text = GetLocalizedText("errors.player_under_attack.description");
+				tapDestination = TapDestination.Reconnect;
+				// While the player is being attacked, reconnecting is blocked for 180 seconds.
+				tapTimer = 180.0f;
+				timeRemaining.enabled = true;
+			break;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace dtos.toServer
+{
+    public class SelectUsernameDTO : BaseToServerDTO
+    {
+        public string username;
+    }
+}
