@@ -509,13 +509,13 @@ public class AerialLauncher : GameViewBehaviour, IAttackHandler, ISelectAmmoHand
 
 			if (this.selected != null) {
 				if (this.selected.type == AmmoType.AMMO_FIRE_BALL) {
-					this.BroadcastToAllGameObjectsWithInterface<IPlaySoundHandler> ((x, y) =>
+					BroadcastToAllGameObjectsWithInterface<IPlaySoundHandler> ((x, y) =>
 																					  x.OnPlayWorldSoundEvent ("fireball.launch",
 																											   base.
 																											   transform.position,
 																											   1.0f));
 				} else if (this.selected.type == AmmoType.AMMO_STONE) {
-					this.BroadcastToAllGameObjectsWithInterface<IPlaySoundHandler> ((x, y) =>
+					BroadcastToAllGameObjectsWithInterface<IPlaySoundHandler> ((x, y) =>
 																					  x.
 																						  OnPlayWorldSoundEvent ("stone.launch",
 																												 base.

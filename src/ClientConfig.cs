@@ -60,6 +60,7 @@ public static class ClientConfig {
 	public class Configs {
 		public long uid;
 		public long cid;
+		public string serverAddress = GameEditorSettings.serverAddress;
 
 	}
 }

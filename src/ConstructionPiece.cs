@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using TILE.TowerDefense.Common;
 
 /// <summary>
 /// A wall, roof or floor spanning two connection points. Each instance is listed in a static

@@ -486,7 +486,7 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 						controller.breakAngle = 360f;
 					}
 				}
-				else if (GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.BUILD || GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.None)
+				else if (GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.BUILD || GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.VALIDATE)
 				{
 					foreach(var hingeModel in model.hingeJoints)
 					{

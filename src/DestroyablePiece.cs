@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using TILE.TowerDefense.Common;
 
 /// <summary>
 /// Base class for damageable pieces. Damage adds up in forceTaken, and the piece breaks once

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TILE.TowerDefense.Common;
 
 /// <summary>
 /// A floor inside a building. It takes no impact damage, and its hits are passed to the parent

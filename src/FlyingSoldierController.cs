@@ -125,7 +125,7 @@ public class FlyingSoldierController : SoldierBaseController, IAttackHandler {
 
             modelAnimator.SetBool("moving", false);
 
-            ITargetHandler attackTarget = GetAttackTarget(blockerOnly: false);
+            ITargetHandler attackTarget = GetAttackTarget(forceWallCheck: false);
             if (attackTarget == null)
             {
                 Move();

@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 /// Base for view scripts; every interface a subclass implements registers it in a static registry
 /// used for broadcasts.
 /// </summary>
-public class GameViewBehaviour : MonoBehaviour
+public partial class GameViewBehaviour : MonoBehaviour
 {
 	/// <summary>
 	/// Keyed by interface type; each object is listed once per interface, kept in step with
@@ -81,7 +81,7 @@ public class GameViewBehaviour : MonoBehaviour
 		interfaces = null;
 	}
 
-    public bool RequestGameView(GameViewController.GameView newGameView, GameViewController.GameViewChangeSource source)
+    public bool RequestGameView(GameViewController.GameView newGameView, GameViewController.GameViewChangeSource source = GameViewController.GameViewChangeSource.UI)
 	{
         // Before a controller exists the request is queued and picked up by
         // GameViewController.Start; false means not applied yet.
@@ -171,7 +171,7 @@ public class GameViewBehaviour : MonoBehaviour
     /// Ids start at 1 and grow per call; pass the returned id to HideDialogWindow to close that
     /// window.
     /// </summary>
-    public static int ShowDialogWindow(string text, List<DialogButton> buttons, bool cancellable, Action<String> callback = null)
+    public static int ShowDialogWindow(string text, List<DialogButton> buttons, bool cancellable = true, Action<String> callback = null)
     {
         dialogWindowRunningIndex++;
 

@@ -28,7 +28,8 @@ public class GameViewController : GameViewBehaviour
     {
         Testing,
         UI,
-        System
+        System,
+        GameViewController
     }
 
     public class GameViewTransition
@@ -184,11 +185,16 @@ public class GameViewController : GameViewBehaviour
                 GameView oldView = currentGameView;
                 currentGameView = newGameView;
                 GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IGameViewChangedHandler>((x, y) => x.OnGameViewChanged(oldView, currentGameView, source));
+                // Each view's script is named "UI" + its view (UIStart, UICheckServer, UIMain...).
+                GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IUIGameViewHandler>((x, y) => { if (x.GetType().Name == "UI" + oldView) x.OnGameViewHidden(); });
 
                 // A second 1 s delay before showing the new UI, unless coming from None or hiding
                 // is off.
                 DelayThenDo(oldView != GameView.None && hideTransitionUIAtEnd == true ? 1f : 0f,
-                    () => GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IViewTransitionHandler>((x, y) => x.OnDisplayNewUI(currentGameView, oldView, hideTransitionUIAtEnd)));
+                    () => {
+                        GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IViewTransitionHandler>((x, y) => x.OnDisplayNewUI(currentGameView, oldView, hideTransitionUIAtEnd));
+                        GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IUIGameViewHandler>((x, y) => { if (x.GetType().Name == "UI" + currentGameView) x.OnGameViewShown(); });
+                    });
                 
             });
 

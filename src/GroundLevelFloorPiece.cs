@@ -1,5 +1,4 @@
 using UnityEngine;
-using TILE.TowerDefense.Common;
 
 /// <summary>
 /// A floor at ground level between two points. It has no damage, deletion or targeting.

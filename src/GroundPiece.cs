@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TILE.TowerDefense.Common;
 
 /// <summary>
 /// Ground can't be damaged, deleted or destroyed, not even by falling below the limit. It never

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TILE.TowerDefense.Common;
 
 /// <summary>
 /// A plain class, not a component, that links a room to two connection points.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TILE.TowerDefense.Common;
 
 /// <summary>
 /// A room that snaps to the nearest floor piece or ground below it and is held there by a hinge.

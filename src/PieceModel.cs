@@ -1,5 +1,4 @@
 using UnityEngine;
-using Voxel;
 
 [System.Serializable]
 public class PieceModel {

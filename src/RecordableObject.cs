@@ -366,7 +366,7 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 		}
 		
 		if(piece!=null){
-			piece.placer.UpdateDamage(piece.forceToEndure,piece.forceToEndure - piece.forceTaken, true);
+			piece.placer.UpdateDamage(piece.forceToEndure,piece.forceToEndure - piece.forceTaken);
 		}
 		
 		Vector3 oldPosition = transform.position;
@@ -463,7 +463,7 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 				spawnPos.y = float.Parse(currentEvent.features.Find(x=>x.Key=="spawnPosY").Value);
 				float amount = float.Parse(currentEvent.features.Find(x=>x.Key=="amount").Value);
 				ResourceManager.ResourceType type =(ResourceManager.ResourceType) System.Enum.Parse(typeof(ResourceManager.ResourceType), currentEvent.features.Find(x=>x.Key=="type").Value);
-				EffectManager.EffectType effectType = type == ResourceManager.ResourceType.GOLD ? EffectManager.EffectType.GoldReward : EffectManager.EffectType.ElixirReward;
+				EffectManager.EffectType effectType = type == ResourceManager.ResourceType.GOLD ? EffectManager.EffectType.GoldLooted : EffectManager.EffectType.ManaLooted;
 
 				BroadcastToAllGameObjectsWithInterface<ISpawnEffectHandler>((x,y)=>{
 					x.SpawnEffect(effectType, spawnPos, amount, 0);

@@ -118,7 +118,7 @@ public class ShootingDefense : BuildingFeature
         // point, and farther than minRange. The nearest one wins.
         float dist = maxRange;
         worldAimTarget = null;
-        foreach (var t in Target.GetTargetsWithAllTags(transform.position, maxRange, Target.Team.Intruders, new List<Target.TargetTag>() { Target.TargetTag.Troop}))
+        foreach (var t in Target.GetTargetsWithAllTags(transform.position, maxRange, Target.Team.Attacker, new List<Target.TargetTag>() { Target.TargetTag.Troop}))
         {
             
             var targetDist = Vector3.Distance(launchTransform.position, t.GetGameObject().transform.position);

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Xml.Serialization;
 using Ionic.Zip;
-using MiniJSON;
 using UnityEngine.EventSystems;
 
 /// <summary>

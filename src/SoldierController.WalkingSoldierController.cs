@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Xml.Serialization;
 using Ionic.Zip;
-using MiniJSON;
 
 /// <summary>
 /// Ground troop that walks towards the nearest defender room, hits pieces on the way and tries to

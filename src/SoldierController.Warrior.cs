@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Xml.Serialization;
 using Ionic.Zip;
-using MiniJSON;
 
 public class WarriorController : WalkingSoldierController
 {

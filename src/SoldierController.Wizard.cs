@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Xml.Serialization;
 using Ionic.Zip;
-using MiniJSON;
 
 /// <summary>
 /// Attacks by launching a splash projectile at the target's position rather than hitting directly.

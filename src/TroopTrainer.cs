@@ -76,7 +76,7 @@ public class TroopTrainer : BuildingFeature
 
 		// Training only advances in the normal view mode; in other modes the queue is filled but
 		// not started.
-		if(GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.NORMAL)
+		if(GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.MAIN)
 		{
 			PrepareNextItem();
 		}
@@ -277,7 +277,7 @@ public class TroopTrainer : BuildingFeature
             }
         }
 
-        if (trainingQueue.Count == 0 || GUIViewController.GetSingleton().currentViewMode != GUIViewController.ViewMode.NORMAL)
+        if (trainingQueue.Count == 0 || GUIViewController.GetSingleton().currentViewMode != GUIViewController.ViewMode.MAIN)
         {
             return;
         }

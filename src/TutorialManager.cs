@@ -26,6 +26,7 @@ public class TutorialManager : GameViewBehaviour,
 		ReturnToMain,               // Game asks you to head back to the main screen
 		CompleteHarpoon,            // Game asks you to go back to castle to complete the harpoon
 		HarpoonCompleted,           // Game shows you the harpoon is ready for battle
+		FirstAttackTutorial,
 		EnemyAttacks,               // Game tell you an enemy has attacked you, revenge attack!
 		WatchAttack,                // Game asks you to watch the first attack cinematic
 		RevengeAttack,              // Game asks you to attack someone - USE REVENGE ATTACK SCREEN HELP GUI
@@ -35,9 +36,11 @@ public class TutorialManager : GameViewBehaviour,
 		DeployTroops,               // Game asks you to deploy your whelp
 		FinishAttack,               // Game tells you to kill the last invader. Only one wall remaining!
 		AttackResult,               // Game tells you the result of your attack
+		FirstVictory,
 		MoreBuilders,               // Game: You'll need more builders.
 		UpgradeBuilder,             // Game: Tap to upgrade one of your builders.
 		GoToBuildAgain,             // Game: Okay, now head to the build screen.
+		TutorialPopUpWood,
 		SelectWood,                 // Game: Wood is necessary for builds.
 		BuildFirstWalls,            // Game: Buy 10 wood walls.
 		BuildNest,                  // Game: Now build your nest.

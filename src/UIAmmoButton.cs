@@ -81,7 +81,7 @@ public class UIAmmoButton : GameViewBehaviour, ISelectAmmoHandler
 		if (!tutorialClickDone)
 		{
 			tutorialClickDone = true;
-			if (TutorialManager.tutorialState == TutorialManager.TutorialState.SelectAmmo && ammoType == AerialLauncher.AmmoType.ElectricKnightRed)
+			if (TutorialManager.tutorialState == TutorialManager.TutorialState.SelectAmmo && ammoType == AerialLauncher.AmmoType.AMMO_STONE)
 			{
 				BroadcastToAllGameObjectsWithInterface<ICompleteTutorialObjectiveHandler>((x, y) => x.OnTutorialObjectiveCompleted());
 			}

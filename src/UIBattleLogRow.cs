@@ -22,8 +22,8 @@ public class UIBattleLogRow : GameViewBehaviour
 		stolenGold.text = line.stolenGold.ToString();
 		stolenMana.text = line.stolenMana.ToString();
 		notification.SetActive(line.isNew);
-		// Every outcome other than Lost shows the victory sign.
-		if (line.outcome == StaticGameUtility.AttackOutcome.Lost)
+		// The outcome is the attacker's: its victory is this castle's loss.
+		if (line.outcome == gameConfig.GameConfigs.Outcome.VICTORY)
 		{
 			signVictory.gameObject.SetActive(false);
 			signLost.gameObject.SetActive(true);

@@ -169,8 +169,8 @@ public class UIBuild : GameViewBehaviour, IBuildRoomHandler, IBuildShowRoomsHand
         {
             // Construction and economy are saved before the view changes, so the validate view
             // starts from saved data.
-            SaveGameStateManager.GetSingleton().SaveConstructionData(inCloud: true);
-            SaveGameStateManager.GetSingleton().SaveEconomyData();
+            SaveGameStateManager.GetSingleton().SaveConstructionData(sketch: true);
+            SaveGameStateManager.GetSingleton().SaveEconomyData(true);
             RequestGameView(GameViewController.GameView.Validate, GameViewController.GameViewChangeSource.UI);
         }
         else

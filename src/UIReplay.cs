@@ -48,8 +48,8 @@ public class UIReplay : GameViewBehaviour, IReplayHandler, IUIGameViewHandler
         var replay = StaticGameUtility.replayData;
         stolenGold.text = replay.stolenGold.ToString();
         stolenMana.text = replay.stolenMana.ToString();
-        // Every outcome other than LOST shows the victory sign.
-        if (replay.outcome == StaticGameUtility.BattleLogLine.Outcome.LOST)
+        // The outcome is the attacker's: its victory is this castle's loss.
+        if (replay.outcome == gameConfig.GameConfigs.Outcome.VICTORY)
         {
             signVictory.gameObject.SetActive(false);
             signLost.gameObject.SetActive(true);

@@ -60,7 +60,7 @@ public class UIRoomButton : GameViewBehaviour, IPointerClickHandler, IDragHandle
     {
         // OnBeginDrag refuses to start a drag unless this is true, so tutorial-disabled buttons
         // cannot be dragged.
-        this.buildable = ConstructionSingleton.GetSingleton().CanIBuild(buildingType) == ConstructionSingleton.ConstructionCheckResult.BUILDABLE && !this.disabledByTutorial;
+        this.buildable = ConstructionSingleton.GetSingleton().CanIBuild(buildingType) == ConstructionSingleton.BuildAttemptResult.Success && !this.disabledByTutorial;
         animator.SetBool("buildable", this.buildable);
 
         var availableInfo = ConstructionSingleton.GetSingleton().GetBuildingCountAndLimit(buildingType);
@@ -132,7 +132,7 @@ public class UIRoomButton : GameViewBehaviour, IPointerClickHandler, IDragHandle
                 var result = ConstructionSingleton.GetSingleton().BuildBuilding(buildingType, buildingWorldPosition, out newBuildingPiece);
                 // When the build is refused, nowDragging stays null, and the room branch below
                 // ends the drag in this same call.
-                if (result == ConstructionSingleton.ConstructionCheckResult.BUILDABLE) {
+                if (result == ConstructionSingleton.BuildAttemptResult.Success) {
                     nowDragging = newBuildingPiece;
                     Debug.Log(nowDragging.name);
                 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using PathologicalGames;
 
 /// <summary>
 /// HUD for one building piece, anchored to it in world space. Depending on the current view, it

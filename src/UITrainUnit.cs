@@ -51,7 +51,7 @@ public class UITrainUnit : GameViewBehaviour, IEnterTutorialStateHandler {
     public void Train() {
         // During a tutorial step only the unit type that step asks for may be trained.
         if ((ammoType == AerialLauncher.AmmoType.WHELP && TutorialManager.tutorialState == TutorialManager.TutorialState.TrainStones)
-            || (ammoType == AerialLauncher.AmmoType.STONE && TutorialManager.tutorialState == TutorialManager.TutorialState.TrainWhelps)) {
+            || (ammoType == AerialLauncher.AmmoType.AMMO_STONE && TutorialManager.tutorialState == TutorialManager.TutorialState.TrainWhelps)) {
             return;
         }
 
@@ -97,7 +97,7 @@ public class UITrainUnit : GameViewBehaviour, IEnterTutorialStateHandler {
 
         if (troopTrainer != null) {
             if ((newState == TutorialManager.TutorialState.TrainWhelps && ammoType == AerialLauncher.AmmoType.WHELP)
-                || (newState == TutorialManager.TutorialState.TrainStones && ammoType == AerialLauncher.AmmoType.STONE)) {
+                || (newState == TutorialManager.TutorialState.TrainStones && ammoType == AerialLauncher.AmmoType.AMMO_STONE)) {
                 TroopHousing troopHousing = troopTrainer.GetComponent<TroopHousing>();
                 // Units already queued or housed count toward the quota, so re-entering the step
                 // does not ask for more. Example: 3 queued and 4 housed whelps leave 10 - 7 = 3 to
@@ -114,7 +114,7 @@ public class UITrainUnit : GameViewBehaviour, IEnterTutorialStateHandler {
 
                 if (ammoType == AerialLauncher.AmmoType.WHELP) {
                     tutorialTrainRemaining = 10 - tutorialTrainedCount;
-                } else if (ammoType == AerialLauncher.AmmoType.STONE) {
+                } else if (ammoType == AerialLauncher.AmmoType.AMMO_STONE) {
                     tutorialTrainRemaining = 5 - tutorialTrainedCount;
                 }
 

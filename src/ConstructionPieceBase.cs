@@ -1,0 +1,5 @@
+public interface ConstructionPieceBase
+{
+	ConnectionPoint GetStartPoint();
+	ConnectionPoint GetEndPoint();
+}

@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+using GameViewData = GameViewBehaviour.GameViewData;
+
+public interface IBuildMaterialChangedHandler : IEventSystemHandler
+{
+	void OnBuildMaterialChanged(GameViewData.BuildMaterial oldBuildMaterial, GameViewData.BuildMaterial newBuildMaterial);
+}

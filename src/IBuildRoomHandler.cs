@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IBuildRoomHandler : IEventSystemHandler
+{
+	void OnRoomBuilt(BuildingPiece room);
+}

@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IBuildShowRoomsHandler : IEventSystemHandler
+{
+	void OnTemporarilyHideRooms();
+	void OnReturnRooms();
+}

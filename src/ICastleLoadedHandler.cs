@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface ICastleLoadedHandler : IEventSystemHandler
+{
+	void OnCastleLoaded();
+}

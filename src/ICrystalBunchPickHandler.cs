@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public interface ICrystalBunchPickHandler : IEventSystemHandler
+{
+	void OnCrystalBunchPickUp(Transform tr);
+}

@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IDefenseSelectHandler : IEventSystemHandler
+{
+	void OnDefenseSelected(ShootingDefense defense);
+	void OnDefenseDeselected();
+}

@@ -1,0 +1,8 @@
+using UnityEngine.EventSystems;
+
+public interface IDisplayBattleLog : IEventSystemHandler
+{
+	void OnBattleLogShow();
+	void OnBattleLogHide();
+	void OnBattleLogLoaded();
+}

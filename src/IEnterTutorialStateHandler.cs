@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IEnterTutorialStateHandler : IEventSystemHandler
+{
+	void OnEnterTutorialState(TutorialManager tutorialManager, TutorialManager.TutorialState newState);
+}

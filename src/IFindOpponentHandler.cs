@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IFindOpponentHandler : IEventSystemHandler
+{
+	void OnOpponentFound();
+	void OnOpponentNotFound();
+}

@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IGameLoginHandler : IEventSystemHandler
+{
+	void OnLoginDone();
+	void OnServerNotAvailable();
+}

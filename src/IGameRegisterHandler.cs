@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IGameRegisterHandler : IEventSystemHandler
+{
+	void OnUsernameSelected(string username);
+}

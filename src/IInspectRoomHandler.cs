@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IInspectRoomHandler : IEventSystemHandler
+{
+	void OnDisplayInspectRoom(BuildingPiece buildingPiece);
+	void OnHideInspectRoom();
+}

@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+using GameViewData = GameViewBehaviour.GameViewData;
+
+public interface IInsufficientResourceHandler : IEventSystemHandler
+{
+	void OnInsufficientResource(GameViewData.Resource resourceType, float currentValue, float requiredValue);
+}

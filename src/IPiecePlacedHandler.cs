@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IPiecePlacedHandler : IEventSystemHandler
+{
+	void OnPiecePlaced(ConstructionPiece piece);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public interface IPreValidatedObject : IEventSystemHandler
+{
+	bool IsValid();
+	GameObject GetGameObject();
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IReplayHandler : IEventSystemHandler
+{
+	void OnReplayEnd();
+}

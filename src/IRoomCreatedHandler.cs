@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IRoomCreatedHandler : IEventSystemHandler
+{
+	void OnRoomCreated(BuildingPiece buildingPiece);
+	void OnRoomDestroyed(BuildingPiece buildingPiece);
+}

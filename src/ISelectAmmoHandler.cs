@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface ISelectAmmoHandler : IEventSystemHandler
+{
+	void OnAmmoSelected(AerialLauncher.AmmoType ammoType);
+	void OnClearAmmoSelection();
+}

@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IServerBlocksHandler : IEventSystemHandler
+{
+	void OnServerBlocks(MessageQueue.ServerBlocksReason reason);
+}

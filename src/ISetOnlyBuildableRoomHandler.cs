@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface ISetOnlyBuildableRoomHandler : IEventSystemHandler
+{
+	void OnSetOnlyBuildableRoom(BuildingPiece.BuildingType buildingType);
+	void OnClearOnlyBuildableRoom();
+}

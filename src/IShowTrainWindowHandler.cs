@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IShowTrainWindowHandler : IEventSystemHandler
+{
+	void OnShowTrainWindow(BuildingPiece buildingPiece);
+	void OnHideTrainWindow();
+}

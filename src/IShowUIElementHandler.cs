@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IShowUIElementHandler : IEventSystemHandler
+{
+	void OnUIElementShown();
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public interface ISpawnHandler : IEventSystemHandler
+{
+	void OnSpawn(GameObject go);
+}

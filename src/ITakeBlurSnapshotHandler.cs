@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface ITakeBlurSnapshotHandler : IEventSystemHandler
+{
+	void OnTakeBlurSnapshot();
+}

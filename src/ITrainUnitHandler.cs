@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface ITrainUnitHandler : IEventSystemHandler
+{
+	void OnUnitQueued(AerialLauncher.AmmoType ammoType);
+}

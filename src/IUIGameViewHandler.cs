@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IUIGameViewHandler : IEventSystemHandler
+{
+	void OnGameViewShown();
+	void OnGameViewHidden();
+}

@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IUnitCreatedHandler : IEventSystemHandler
+{
+	void OnUnitCreated(SoldierBaseController soldier);
+	void OnUnitDestroyed(SoldierBaseController soldier);
+}

@@ -1,0 +1,7 @@
+using UnityEngine.EventSystems;
+
+public interface IValidationHandler : IEventSystemHandler
+{
+	void OnValidationStarted(ConstructionValidator validator);
+	void OnValidationEnded(ConstructionValidator validator, bool successful);
+}

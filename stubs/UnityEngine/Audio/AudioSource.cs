@@ -1,0 +1,32 @@
+// Stand-in for the Unity engine: AudioSource; plays for its clip's length in game time (silently).
+namespace UnityEngine
+{
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public float panStereo;
+		public float spatialBlend;
+		bool m_Playing;
+		float m_StartTime;
+
+		public bool isPlaying {
+			get {
+				if (!m_Playing || loop)
+					return m_Playing;
+				float length = clip != null ? clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f) : 0f;
+				return Time.time - m_StartTime < length;
+			}
+		}
+
+		public void Play()
+		{
+			m_Playing = clip != null;
+			m_StartTime = Time.time;
+		}
+
+		public void Stop() { m_Playing = false; }
+	}
+}

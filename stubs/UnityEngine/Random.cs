@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine: random numbers.
+namespace UnityEngine
+{
+	public static class Random
+	{
+		static System.Random s_Rng = new System.Random();
+
+		public static float Range(float min, float max) { return min + (float)s_Rng.NextDouble() * (max - min); }
+		public static int Range(int min, int max) { return max <= min ? min : s_Rng.Next(min, max); }
+	}
+}

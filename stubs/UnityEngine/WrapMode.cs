@@ -1,0 +1,5 @@
+// Stand-in for the Unity engine: what a curve or animation does past its end.
+namespace UnityEngine
+{
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+}
