@@ -1,5 +1,9 @@
+extern alias server;
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
@@ -26,6 +30,20 @@ public static class GameTest
 	public static void PointAt(int port)
 	{
 		ClientConfig.GetConfigs().serverAddress = "http://127.0.0.1:" + port;
+	}
+
+	/// <summary>Starts a game server stand-in with a fresh state file on a free port of 127.0.0.1 and points the game at it.</summary>
+	public static int StartServer(int minClientVersion = 1)
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		string state = Path.Combine(DataPath, "server-" + port + ".json");
+		server::GameServer gameServer = new server::GameServer(state, minClientVersion);
+		new Thread(() => gameServer.Run(port)) { IsBackground = true }.Start();
+		PointAt(port);
+		return port;
 	}
 
 	/// <summary>Starts the game afresh from the Init scene and runs it for the given game time.</summary>
