@@ -11,6 +11,12 @@ public static partial class Scenes
 		EngineHost.RegisterScene("Init", Init);
 		EngineHost.RegisterScene("UI", UI);
 		EngineHost.RegisterScene("StartScreen", StartScreen);
+		EngineHost.RegisterScene("Main", MainScene);
+		EngineHost.RegisterScene("ServerBlocks", () => ErrorScene(GUIViewController.ViewMode.SERVER_BLOCKS));
+		EngineHost.RegisterScene("SyncError", () => ErrorScene(GUIViewController.ViewMode.SERVER_SYNC_ERROR));
+		EngineHost.RegisterScene("SelectTarget", SelectTarget);
+		EngineHost.RegisterScene("FindOpponent", FindOpponent);
+		EngineHost.RegisterScene("Attack", Attack);
 	}
 
 	public static GameObject Make(string name, Transform parent = null)
@@ -85,10 +91,15 @@ public static partial class Scenes
 		Localized("Message", checkServer.transform, "checkserver.message");
 		Button("Retry", checkServer.transform, checkServer.OnRetryClicked);
 
+		OutOfSync(views);
+		FindOpponentView(views);
+		MainViewUI(root, views);
+		AttackViews(views);
 		Dialog(views);
 		GameObject transition = Make("Transition", views);
 		transition.AddComponent<Animator>();
 		transition.AddComponent<UITransition>();
+		UIExtras(root, canvas);
 	}
 
 	private static void Dialog(Transform parent)

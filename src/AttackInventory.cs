@@ -80,13 +80,16 @@ public class AttackInventory : GameViewBehaviour
             AerialLauncher.AmmoType.ICE_DRAGON,
             AerialLauncher.AmmoType.BOLT_DRAGON,
             AerialLauncher.AmmoType.AMMO_STONE,
-            AerialLauncher.AmmoType.AMMO_FIRE_BALL
+            AerialLauncher.AmmoType.AMMO_FIRE_BALL,
+            AerialLauncher.AmmoType.WARRIOR,
+            AerialLauncher.AmmoType.WIZARD,
+            AerialLauncher.AmmoType.YETI,
+            AerialLauncher.AmmoType.DRAGON
         };
 
         foreach (var ammoType in allAmmo)
         {
-            // The editor lists every type in this list whatever the capacity. Troop types other
-            // than WHELP are never listed here.
+            // The editor lists every type in this list whatever the capacity.
             if (GameEditorSettings.IS_EDITOR || caps.ContainsKey(ammoType) && caps[ammoType] > 0)
             {
                 result.Add(ammoType);

@@ -177,6 +177,16 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 				model.jointToJoints.Add (joint);
 			}
 
+			foreach (BreakableBuildingJointController controller in p.GetComponents<BreakableBuildingJointController>()) {
+				ConnectionPointModel.BuildingJointModel joint = new ConnectionPointModel.BuildingJointModel ();
+				joint.jointAnchorX = controller.controlledJoint.anchor.x;
+				joint.jointAnchorY = controller.controlledJoint.anchor.y;
+				joint.jointConnectedAnchorX = controller.controlledJoint.connectedAnchor.x;
+				joint.jointConnectedAnchorY = controller.controlledJoint.connectedAnchor.y;
+				joint.connectedBodyId = controller.controlledJoint.connectedBody.gameObject.GetComponent<DestroyablePiece> ().id;
+				model.buildingJoints.Add (joint);
+			}
+
 
 			foreach (ConstructionPiece piece in p.pieces) {
 				if(piece != null)
@@ -360,9 +370,9 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 				script.SetRotation(rot.eulerAngles.z);
 				script.SetLength(model.scaleY);
 
-				newPiece.GetComponent<Rigidbody2D>().mass = model.mass;
-
 				script.Init();
+
+				newPiece.GetComponent<Rigidbody2D>().mass = model.mass;
 
 				dmap.Add(script.id, script);
 			}

@@ -15,10 +15,9 @@ public class FloorPiece : DestroyablePiece {
     }
 
     /// <summary>
-    /// This hides the base method rather than overriding it, so only calls typed as FloorPiece are
-    /// forwarded. ApplyDamage still runs the base version.
+    /// Hits on the floor, ApplyDamage's too, go to the room.
     /// </summary>
-    public void HitDamage(float damage, bool isStructural) {
+    public override void HitDamage(float damage, bool isStructural) {
         building.HitDamage(damage, isStructural);
     }
 

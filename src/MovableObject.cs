@@ -4,7 +4,7 @@ using UnityEngine;
 /// Grid object the player selects with a tap and drags with a press held over 0.5 seconds, in build
 /// view only.
 /// </summary>
-public class MovableObject : InputObject, ICompleteTutorialObjectiveHandler {
+public class MovableObject : InputObject, ICompleteTutorialObjectiveHandler, IEnterTutorialStateHandler {
 	public bool movable = true;
 	
 	public bool selected = false;

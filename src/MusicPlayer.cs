@@ -98,6 +98,7 @@ public class MusicPlayer : GameViewBehaviour, IGameViewChangedHandler
                     playState = PlayState.FadeIn;
                 });
         }
+        Debug.Log("Music: " + currentState + " -> " + newState);
         // Set now, so a repeated view change during the fade does not restart it.
         currentState = newState;
     }

@@ -519,8 +519,8 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
             }
             else
             {
-                // go back as 0ffset from maxPersp and minPersp
-                float targetPos = zoomTarget.GetValueOrDefault() / maxOrto * minPersp;
+                // go back as 0ffset from maxPersp and minPersp, within them so the zoom can settle
+                float targetPos = Mathf.Clamp(zoomTarget.GetValueOrDefault() / maxOrto * minPersp, minPersp, maxPersp);
                 
                 Vector3 zPos = new Vector3(transform.position.x, transform.position.y, transform.position.z);
                 zPos.z = Mathf.SmoothDamp(zPos.z, targetPos, ref vel, 0.1f);
@@ -716,6 +716,7 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
 
 		tapAnywhereToCancelPan = tapAnywhereToCancel;
         notifyWhenPanEnds = notifyWhenPanResets;
+        looking = true;
 
 		lookTarget = target;
         lookOffset = offset;
@@ -749,10 +750,12 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
 
 	public void OnResetCameraPan()
 	{
-        if (camera.orthographic)
+        // Nothing to return from unless a look started (a window may close without one).
+        if (camera.orthographic || !looking)
         {
             return;
         }
+        looking = false;
 
         zoomTarget = null;
         lookTarget = null;
@@ -913,6 +916,7 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
     }
 
     private bool confirmReEnableAccelerator = false;
+    private bool looking = false;
     private float zoomStartWorldDistance;
     private float zoomStartViewportDistance;
     private float zoomStartCameraZ;

@@ -77,7 +77,7 @@ public class ResourceStorage : BuildingFeature, IEventSystemHandler, IResourceCh
     {
         // Maps the storage's resource type to the view's resource enum; any other pairing is
         // ignored.
-        return (this.resourceType == ResourceManager.ResourceType.COINS && resourceType == GameViewData.Resource.Coin) ||
+        return (this.resourceType == ResourceManager.ResourceType.GOLD && resourceType == GameViewData.Resource.Gold) ||
         (this.resourceType == ResourceManager.ResourceType.MANA && resourceType == GameViewData.Resource.Mana);
     }
 }

@@ -127,7 +127,8 @@ public class SaveGameStateManager : MonoBehaviour
             SaveGameStateManager.EconomyData economyData = this.LoadData<SaveGameStateManager.EconomyData>(!StaticGameUtility.useSketch ? economyFilename : "sketch_economy_data");
             // Seeds a fresh player from bundled initial data only when both saves are missing and
             // opponents are off; the seed is written to the normal, non-sketch keys.
-            if (constructionData == null && !useOpponents && economyData == null)
+            bool seeded = constructionData == null && !useOpponents && economyData == null;
+            if (seeded)
             {
                 constructionData = SaveGameStateManager.LoadConstructionDataFromResource("InitialConstructionData");
                 economyData = SaveGameStateManager.LoadEconomyDataFromResource("InitialEconomyData");
@@ -161,6 +162,12 @@ public class SaveGameStateManager : MonoBehaviour
             StaticGameUtility.economyData = economyData;
 			StaticGameUtility.castleData = constructionData;
             StaticGameUtility.dataLoaded = true;
+            // The seed is posted too, so the server keeps the new player's castle.
+            if (seeded)
+            {
+                NetworkManager.GetSingleton().DoSaveCastle(ParseData<ConstructionData>(constructionData));
+                NetworkManager.GetSingleton().DoSaveEconomy(ParseData<EconomyData>(economyData));
+            }
         }
     }
 
@@ -259,6 +266,8 @@ public class SaveGameStateManager : MonoBehaviour
 		troopData.troopHousings = AttackInventory.GetSingleton().troopHousings;
 		StoreData<TroopData>(troopFilename, troopData);
 		StaticGameUtility.economyData.troopHousings = AttackInventory.GetSingleton().troopHousings;
+		StaticGameUtility.economyData.resourceMaterialModel.goldAmount = StaticGameUtility.GetResource(ResourceManager.ResourceType.GOLD);
+		StaticGameUtility.economyData.resourceMaterialModel.manaAmount = StaticGameUtility.GetResource(ResourceManager.ResourceType.MANA);
         // StoreData returns the XML it wrote, so the same text is posted to the server.
         NetworkManager.GetSingleton().DoSaveEconomy(StoreData<EconomyData>(economyFilename, StaticGameUtility.economyData));
     }

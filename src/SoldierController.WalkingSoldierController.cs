@@ -79,6 +79,8 @@ public abstract class WalkingSoldierController : SoldierBaseController
         else
         {
             bool withinHitDistance = false;
+            // GetAttackTarget looks along the line to im, the target being walked to.
+            im = currentTarget;
             closestObject = GetAttackTarget();
 
             if (currentTarget != null)
@@ -141,6 +143,7 @@ public abstract class WalkingSoldierController : SoldierBaseController
             Attack(closestObject);
             GetComponentInChildren<SoldierAnimator>().DoAttack();
             didAttackLastTick = true;
+            sinceAttack = 0;
         }
 
         sinceAttack += Time.deltaTime;

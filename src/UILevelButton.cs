@@ -98,7 +98,7 @@ public class UILevelButton : GameViewBehaviour, IPVELevelCompleted {
 			this.stars[i].SetActive(stars > i);
 		}
 
-		var isPlayable = PVEProgressionHelper.IsPlayable(levelIndex);
+		isPlayable = PVEProgressionHelper.IsPlayable(levelIndex);
 
 		for(int i = 0; i < playable.Count; i++)
 		{

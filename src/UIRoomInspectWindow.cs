@@ -123,9 +123,8 @@ public class UIRoomInspectWindow : GameViewBehaviour, IEventSystemHandler, IEnte
         for (var i = counter; i < housingUnits.Count; i++) housingUnits[i].gameObject.SetActive(false);
 
 
-        // troopTrainer is used here before the null check below, so a housing building shown here
-        // needs a TroopTrainer too.
-        housingCapacity.text = "" + troopTrainer.GetUsedCapacity() + "/" + th.capacity;
+        // A housing without a trainer counts only its housed troops.
+        housingCapacity.text = "" + (troopTrainer != null ? troopTrainer.GetUsedCapacity() : th.GetHousedCount()) + "/" + th.capacity;
 
         if (troopTrainer != null)
         {

@@ -16,6 +16,10 @@ public class UISelectTarget : GameViewBehaviour, IOpponetsFetched, IPVELevelSele
     /// </summary>
     private int nextCastleCost = 50;
 
+    private void Start() {
+        NetworkManager.GetSingleton().GetOpponents();
+    }
+
     public void SelectPVETarget(string level) {
         // Without troop housings there is nothing to attack with, so the no-ammo animation plays
         // instead of opening the opponent search.
@@ -96,11 +100,12 @@ public class UISelectTarget : GameViewBehaviour, IOpponetsFetched, IPVELevelSele
     }
 
     /// <summary>
-    /// Drops the front castle and asks for more opponents once two or fewer remain. If the list is
-    /// now empty nothing is shown until OpponentCastlesFetched fills it again.
+    /// Drops the front castle, if any, and asks for more opponents once two or fewer remain. If the
+    /// list is now empty nothing is shown until OpponentCastlesFetched fills it again.
     /// </summary>
     private void AssignNextCastle() {
-        StaticGameUtility.attackCastles.RemoveAt(0);
+        if (StaticGameUtility.attackCastles.Count > 0)
+            StaticGameUtility.attackCastles.RemoveAt(0);
         if (StaticGameUtility.attackCastles.Count <= 2) {
             NetworkManager.GetSingleton().GetOpponents();
         }

@@ -17,7 +17,9 @@ public class UITester : GameViewBehaviour, IGameViewChangedHandler {
         SpoofResource(GameViewData.Resource.CastleXP, 75, 0, 100);
         SpoofResource(GameViewData.Resource.CastleLevel, 1);
         SpoofResource(GameViewData.Resource.Gold, 420, 0, 1000);
+        SpoofResource(GameViewData.Resource.GoldCap, 1000);
         SpoofResource(GameViewData.Resource.Mana, 200, 0, 500);
+        SpoofResource(GameViewData.Resource.ManaCap, 500);
         SpoofResource(GameViewData.Resource.Crystal, 3, 0, 100);
         SpoofResource(GameViewData.Resource.OpponentCastleLevel, 1);
 

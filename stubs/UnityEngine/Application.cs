@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine: application state, scene loading by name, data paths.
 using System;
+using System.Buffers.Binary;
 using System.IO;
+using System.IO.Compression;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -35,7 +38,44 @@ namespace UnityEngine
 
 		public static void Quit() { EngineHost.Quit(); }
 
-		// Nothing is drawn, so there is no picture to save: the request is logged.
-		public static void CaptureScreenshot(string filename, int superSize) { Debug.Log("CaptureScreenshot: " + filename + " (no picture: nothing is drawn)"); }
+		// Nothing is drawn: the picture is a blank PNG of the screen's size times superSize.
+		public static void CaptureScreenshot(string filename, int superSize)
+		{
+			int w = Screen.width * Math.Max(1, superSize), h = Screen.height * Math.Max(1, superSize);
+			var header = new byte[13];
+			BinaryPrimitives.WriteInt32BigEndian(header, w);
+			BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), h);
+			header[8] = 8; header[9] = 2;
+			var pixels = new MemoryStream();
+			using (var z = new ZLibStream(pixels, CompressionLevel.Fastest, true))
+			{
+				var row = new byte[1 + w * 3];
+				for (int y = 0; y < h; y++) z.Write(row, 0, row.Length);
+			}
+			using (var f = File.Create(filename))
+			{
+				f.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+				Chunk(f, "IHDR", header);
+				Chunk(f, "IDAT", pixels.ToArray());
+				Chunk(f, "IEND", new byte[0]);
+			}
+			Debug.Log("CaptureScreenshot: " + filename + " (" + w + "x" + h + ", blank: nothing is drawn)");
+		}
+
+		static void Chunk(Stream f, string type, byte[] data)
+		{
+			var b = new byte[12 + data.Length];
+			BinaryPrimitives.WriteInt32BigEndian(b, data.Length);
+			Encoding.ASCII.GetBytes(type, 0, 4, b, 4);
+			data.CopyTo(b, 8);
+			uint crc = 0xFFFFFFFF;
+			for (int i = 4; i < 8 + data.Length; i++)
+			{
+				crc ^= b[i];
+				for (int k = 0; k < 8; k++) crc = (crc >> 1) ^ (0xEDB88320u & (uint)-(int)(crc & 1));
+			}
+			BinaryPrimitives.WriteUInt32BigEndian(b.AsSpan(8 + data.Length), ~crc);
+			f.Write(b, 0, b.Length);
+		}
 	}
 }

@@ -40,7 +40,7 @@ namespace UnityEngine
 
 		public static void RegisterResource(string path, Object asset) { s_Resources[path] = asset; }
 
-		public static void SetMousePosition(Vector3 screen) { Input.s_MousePosition = screen; }
+		public static void SetMousePosition(Vector3 screen) { Input.s_MousePosition = new Vector3(screen.x, screen.y, 0f); }
 		public static void SetMouseButton(int button, bool pressed) { Input.SetButton(button, pressed); }
 		public static void SetKey(KeyCode key, bool pressed) { Input.SetKey(key, pressed); }
 		public static void SetAxis(string name, float v) { Input.s_Axes[name] = v; }
@@ -88,6 +88,7 @@ namespace UnityEngine
 					var c = s_Scripts[i];
 					if (Runs(c) && c.m_Messages.LateUpdate != null) MessageTable.Send(c, c.m_Messages.LateUpdate);
 				}
+				Camera.RenderAll();
 				Coroutines.Resume(Coroutine.Wait.EndOfFrame);
 				ProcessDestroys();
 				var loads = s_PendingLoads.ToArray();

@@ -42,8 +42,42 @@ public static class GameTest
 		string state = Path.Combine(DataPath, "server-" + port + ".json");
 		server::GameServer gameServer = new server::GameServer(state, minClientVersion);
 		new Thread(() => gameServer.Run(port)) { IsBackground = true }.Start();
+		for (int tries = 0; tries < 100; tries++)
+		{
+			try { using (new TcpClient("127.0.0.1", port)) break; }
+			catch (SocketException) { Thread.Sleep(20); }
+		}
 		PointAt(port);
 		return port;
+	}
+
+	/// <summary>Posts a request to the server stand-in as another client would.</summary>
+	public static T Post<T>(int port, string route, object request)
+	{
+		using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+		{
+			System.Net.Http.StringContent body = new System.Net.Http.StringContent(NetworkManager.objectToJSONString(request), System.Text.Encoding.UTF8, "application/json");
+			string reply = client.PostAsync("http://127.0.0.1:" + port + "/" + route, body).Result.Content.ReadAsStringAsync().Result;
+			return NetworkManager.JsonToObject<T>(reply);
+		}
+	}
+
+	/// <summary>Forgets the player on this machine, as a first start would: no uid, no saves.</summary>
+	public static void NewPlayer()
+	{
+		ClientConfig.uid = 0;
+		ClientConfig.cid = 0;
+		PlayerPrefs.DeleteAll();
+		NewProcess();
+	}
+
+	/// <summary>Clears what a new run of the program would not have in memory.</summary>
+	public static void NewProcess()
+	{
+		StaticGameUtility.dataLoaded = false;
+		StaticGameUtility.castleData = null;
+		StaticGameUtility.economyData = null;
+		StaticGameUtility.username = null;
 	}
 
 	/// <summary>Starts the game afresh from the Init scene and runs it for the given game time.</summary>

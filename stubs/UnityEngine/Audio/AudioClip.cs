@@ -5,7 +5,8 @@ namespace UnityEngine
 	{
 		public float length { get; private set; }
 
-		AudioClip() { }
+		// A blank clip (a missing sound file) lasts one second.
+		AudioClip() { length = 1f; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{

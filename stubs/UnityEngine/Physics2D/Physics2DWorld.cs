@@ -214,6 +214,7 @@ namespace UnityEngine
 						point = new Vector2(Mathf.Clamp(me.rect.center.x, hit.rect.xMin, hit.rect.xMax), Mathf.Clamp(me.rect.center.y, hit.rect.yMin, hit.rect.yMax))
 					});
 					Vector2 v = rb.velocity;
+					float before = v[axis];
 					if (hit.body != null && holders.ContainsKey(hit.body)) {
 						load[hit.body] = (load.ContainsKey(hit.body) ? load[hit.body] : Vector2.zero) + v * rb.mass / dt;
 						v[axis] = 0f;
@@ -226,6 +227,8 @@ namespace UnityEngine
 					} else {
 						v[axis] = 0f;
 					}
+					// Friction (Unity's default 0.4) slows the slide along the blocker by its share of the stopping impulse.
+					v[1 - axis] = Mathf.MoveTowards(v[1 - axis], otherVel[1 - axis], 0.4f * Math.Abs(before - v[axis]));
 					rb.velocity = v;
 				}
 				if (moved != Vector2.zero)
