@@ -116,6 +116,10 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			// Live objects go as in a scene change (OnDisable/OnDestroy), so the game's registries forget them.
+			s_DeferDepth = 0;
+			foreach (var go in s_Objects.ToArray())
+				if (!go.m_Destroyed && !go.m_IsAsset && go.transform.m_Parent == null) DestroyNow(go);
 			foreach (var go in s_Objects)
 			{
 				go.m_Destroyed = true;
