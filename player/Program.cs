@@ -15,10 +15,11 @@ public static class Program
 		string line;
 		while ((line = input.ReadLine()) != null)
 		{
-			if (!commands.Execute(line))
+			if (!commands.Execute(line) || EngineHost.QuitRequested)
 				break;
 		}
-		Application.Quit();
+		if (!EngineHost.QuitRequested)
+			Application.Quit();
 		return 0;
 	}
 }
