@@ -101,18 +101,27 @@ public class Commands
 		ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
 	}
 
+	/// <summary>Like a finger: pressed on the element, moved to the point in steps (a frame each), lifted there.</summary>
 	private static void Drag(GameObject target, Vector3 screen)
 	{
-		PointerEventData data = Event(Input.mousePosition);
+		UICameraController ui = GameObject.FindObjectOfType<UICameraController>();
+		Vector3 from = ui != null ? ui.cam.WorldToScreenPoint(target.transform.position) : Input.mousePosition;
+		EngineHost.SetMousePosition(from);
+		EngineHost.SetMouseButton(0, true);
+		PointerEventData data = Event(from);
 		ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
 		ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.beginDragHandler);
 		EngineHost.Step();
-		EngineHost.SetMousePosition(screen);
-		data.position = screen;
-		ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dragHandler);
-		EngineHost.Step();
+		for (int i = 1; i <= 4; i++)
+		{
+			data.position = Vector3.Lerp(from, screen, i / 4f);
+			EngineHost.SetMousePosition(data.position);
+			ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dragHandler);
+			EngineHost.Step();
+		}
 		ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.endDragHandler);
 		ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
+		EngineHost.SetMouseButton(0, false);
 	}
 
 	/// <summary>The pointer on the world: down (true), up (false) or held where it is (null).</summary>
@@ -182,6 +191,13 @@ public class Commands
 		InputField field = t.GetComponent<InputField>();
 		if (field != null)
 			line.Append(" [").Append(field.text).Append(']');
+		Animator animator = t.GetComponent<Animator>();
+		if (animator != null)
+		{
+			string[] flags = animator.parameters.Where(p => p.type == AnimatorControllerParameterType.Bool && animator.GetBool(p.name)).Select(p => p.name).ToArray();
+			if (flags.Length > 0)
+				line.Append(" {").Append(string.Join(", ", flags)).Append('}');
+		}
 		output.WriteLine(line);
 		foreach (Transform child in t)
 			Show(child, depth + 1);

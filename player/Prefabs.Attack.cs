@@ -194,18 +194,6 @@ public static class AttackPrefabs
 		turret.firingTransform = defense.projectileParticle.transform;
 	}
 
-	/// <summary>An arrow on a body: it hurts the soldier it strikes and is gone.</summary>
-	public static GameObject Arrow()
-	{
-		return Prefabs.Get("Arrow", go =>
-		{
-			go.AddComponent<Rigidbody2D>();
-			Box<BoxCollider2D>(go, 0.8f, 0.1f);
-			go.AddComponent<Arrow>();
-			go.AddComponent<Lifetime>().lifetime = 5;
-		});
-	}
-
 	/// <summary>The flames a Burnable piece carries while it burns.</summary>
 	public static GameObject BurningEffect()
 	{

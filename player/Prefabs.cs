@@ -107,6 +107,8 @@ public static class Prefabs
 			piece.damagedSoundKey = stone ? "stone.damaged" : "wood.damaged";
 			piece.crashSoundKey = stone ? "stone.crash" : "wood.crash";
 			placer.piece = piece;
+			if (!stone)
+				go.AddComponent<Burnable>().burningEffectPrefab = AttackPrefabs.BurningEffect();
 		});
 	}
 
@@ -150,7 +152,8 @@ public static class Prefabs
 			pivot.transform.localPosition = new Vector3(0f, 1.5f, 0f);
 			pivot.AddComponent<WorldPivot>();
 
-			go.AddComponent<Rigidbody2D>();
+			// A new room stays where it is dragged; restored rooms take the castle's physics when it is toggled.
+			go.AddComponent<Rigidbody2D>().isKinematic = true;
 			BoxCollider2D box = go.AddComponent<BoxCollider2D>();
 			box.size = new Vector2(1.8f, 2.8f);
 			box.offset = new Vector2(0f, 1.5f);
@@ -210,7 +213,7 @@ public static class Prefabs
 				break;
 			case BuildingPiece.BuildingType.NEST:
 				go.AddComponent<TroopHousing>();
-				go.AddComponent<TroopTrainer>();
+				go.AddComponent<TroopTrainer>().linkCapacityWithHousing = true;
 				break;
 			case BuildingPiece.BuildingType.ALCHEMIST:
 			case BuildingPiece.BuildingType.MAGE_ROOM:
@@ -222,6 +225,7 @@ public static class Prefabs
 				ShootingDefense defense = go.AddComponent<ShootingDefense>();
 				defense.launchTransform = pivot;
 				defense.modelAnimator = model.AddComponent<Animator>();
+				AttackPrefabs.Arm(defense, type);
 				break;
 		}
 	}

@@ -23,14 +23,6 @@ public static partial class Scenes
 		Make<TogglePhysics>("TogglePhysics");
 		Ground();
 		Construction();
-		// The room templates do not arm their defenses yet (Prefabs.Features): armed here once.
-		foreach (BuildingPiece.BuildingType type in new[] { BuildingPiece.BuildingType.ARCHERS_TOWER, BuildingPiece.BuildingType.FIRE_DEF,
-			BuildingPiece.BuildingType.LIGHTNING_DEF, BuildingPiece.BuildingType.ICE_DEF, BuildingPiece.BuildingType.HARPOON_DEF })
-		{
-			ShootingDefense defense = Prefabs.Room(type).GetComponent<ShootingDefense>();
-			if (defense.projectileParticle == null)
-				AttackPrefabs.Arm(defense, type);
-		}
 
 		GameObject manager = Make("AttackManager");
 		manager.AddComponent<AttackManager>().battleLastsSeconds = 180;

@@ -14,6 +14,7 @@ public static partial class Scenes
 		Make<TogglePhysics>("TogglePhysics");
 		Make<UpgradeManager>("UpgradeManager");
 		Make<ResourceManager>("ResourceManager");
+		EconomyScene();
 		Ground();
 		Construction();
 	}
@@ -85,7 +86,9 @@ public static partial class Scenes
 		playerName.label = playerName.gameObject.AddComponent<Text>();
 
 		InspectRoom(views);
+		TrainWindow(views);
 		CrystalPrompt(views);
+		EconomyUI(t, views);
 	}
 
 	private static void ResourceLabel(string name, Transform parent, GameViewBehaviour.GameViewData.Resource resource)
@@ -93,6 +96,7 @@ public static partial class Scenes
 		UIResourceLabel label = Make<UIResourceLabel>(name, parent);
 		label.resource = resource;
 		label.label = label.gameObject.AddComponent<Text>();
+		label.gameObject.AddComponent<Animator>();
 		label.maxDeltaPerSecond = 5000;
 	}
 
@@ -101,6 +105,7 @@ public static partial class Scenes
 		UIResourceBar bar = Make<UIResourceBar>(name, parent);
 		bar.resource = resource;
 		bar.image = bar.gameObject.AddComponent<Image>();
+		bar.gameObject.AddComponent<Animator>();
 		bar.cappedSprite = Make<Image>("Full", bar.transform);
 	}
 

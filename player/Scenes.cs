@@ -17,6 +17,8 @@ public static partial class Scenes
 		EngineHost.RegisterScene("SelectTarget", SelectTarget);
 		EngineHost.RegisterScene("FindOpponent", FindOpponent);
 		EngineHost.RegisterScene("Attack", Attack);
+		EngineHost.RegisterScene("Build", BuildScene);
+		EngineHost.RegisterScene("Validate", ValidateScene);
 	}
 
 	public static GameObject Make(string name, Transform parent = null)
@@ -100,6 +102,7 @@ public static partial class Scenes
 		transition.AddComponent<Animator>();
 		transition.AddComponent<UITransition>();
 		UIExtras(root, canvas);
+		BuildViewUI(root, views);
 	}
 
 	private static void Dialog(Transform parent)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The Validate view's check: once the castle is loaded, physics runs for validationTime seconds;
-/// any piece, point or joint that breaks in that time fails the castle.
+/// any piece, point or joint that breaks in that time fails the castle. At the end every piece shows its stress.
 /// </summary>
 public class ConstructionValidator : GameViewBehaviour, ICastleLoadedHandler
 {
@@ -51,6 +51,11 @@ public class ConstructionValidator : GameViewBehaviour, ICastleLoadedHandler
 	private void EndValidation(bool successful)
 	{
 		running = null;
+		// The weak points: each remaining piece shows the highest stress its joints took.
+		foreach (ConstructionPiece piece in ConstructionPiece.GetAllPieces())
+		{
+			piece.ShowStressLevel(piece.GetStressLevel());
+		}
 		BroadcastToAllGameObjectsWithInterface<IValidationHandler>((x, y) => x.OnValidationEnded(this, successful));
 	}
 

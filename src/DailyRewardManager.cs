@@ -103,6 +103,7 @@ public class DailyRewardManager : GameViewBehaviour
 		}
 
 		lastRewardedLogin = timeNow;
+		SaveGameStateManager.GetSingleton().OnEconomyChanged();
 	}
 
 	private void SaveLoginInfo()

@@ -117,7 +117,10 @@ public class GUIViewController : MonoBehaviour
 		if (currentViewMode != ViewMode.VALIDATE)
 		{
 			StaticGameUtility.castleData = ConstructionSingleton.GetSingleton().SerializeConstruction ();
-			StaticGameUtility.economyData = ConstructionSingleton.GetSingleton().SerializeEconomy ();
+			SaveGameStateManager.EconomyData economy = ConstructionSingleton.GetSingleton().SerializeEconomy ();
+			// The scene holds no wall material or balances: they are kept from the saved economy.
+			economy.resourceMaterialModel = StaticGameUtility.economyData.resourceMaterialModel;
+			StaticGameUtility.economyData = economy;
 			StaticGameUtility.CopyCastleToSketch();
 			StaticGameUtility.useSketch = true;
 		}

@@ -122,6 +122,12 @@ public class TroopTrainer : BuildingFeature
             if(trainingQueue.ElementAt(i) == type)
             {
                 trainingQueue.RemoveAt(i);
+                // The troop in training is gone: the next one starts afresh.
+                if (i == -1)
+                {
+                    trainingTimeForCurrent = 0;
+                    trainingStarted = Helper.GetDebuggedTimestamp();
+                }
                 SaveGameStateManager.GetSingleton().OnEconomyChanged();
                 UpdateTotalTimeRemaining();
         		return;
@@ -319,8 +325,8 @@ public class TroopTrainer : BuildingFeature
             PrepareNextItem();
         }
 
-        // finish something
-        if (trainingStarted + trainingTimeForCurrent < now)
+        // finish something; a troop whose housing filled up meanwhile waits for room
+        if (trainingStarted + trainingTimeForCurrent < now && TroopHousing.HasRoom(trainingQueue[0]))
         {
             // Complete it
             AerialLauncher.AmmoType toHouse = trainingQueue[0];

@@ -23,7 +23,7 @@ public class UIBuildMaterialToggle : GameViewBehaviour
     {
         ConstructionInventory inventory = ConstructionInventory.GetSingleton();
 
-        if (inventory != null &&
+        if (inventory != null && GUIViewController.GetSingleton() != null &&
             GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.BUILD)
         {
             button.interactable = inventory.HasDiscoveredMaterial(pieceType);

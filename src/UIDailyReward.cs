@@ -85,7 +85,10 @@ public class UIDailyReward : GameViewBehaviour, IViewTransitionHandler, IDailyRe
 	{
 		if (getReward != null)
 		{
-			DelayThenDo(2.0f, () => getReward());
+			// Taken once, so later view changes do not show the same reward again.
+			System.Action reward = getReward;
+			getReward = null;
+			DelayThenDo(2.0f, () => reward());
 		}
 	}
 }

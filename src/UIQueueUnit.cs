@@ -43,6 +43,8 @@ public class UIQueueUnit : GameViewBehaviour {
 
 	public void DeQueue()
 	{
-		dequeueCallback(ammoType);
+		// Housed troops and the inspect window's queue are shown without a callback.
+		if (dequeueCallback != null)
+			dequeueCallback(ammoType);
 	}
 }

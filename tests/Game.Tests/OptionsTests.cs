@@ -10,11 +10,18 @@ public class OptionsTests
 		return UnityEngine.Object.FindObjectOfType<T>();
 	}
 
+	/// <summary>A first start with no server to reach: the UI scene stays on its own.</summary>
+	private static void BootOffline(float seconds)
+	{
+		GameTest.PointAt(GameTest.ClosedPort);
+		GameTest.NewPlayer();
+		GameTest.Boot(seconds);
+	}
+
 	[Fact]
 	public void OptionsAreSavedAndRestoredAtTheNextStart()
 	{
-		GameTest.NewPlayer();
-		GameTest.Boot(1);
+		BootOffline(1);
 		UIOptions options = Find<UIOptions>();
 		Assert.Equal(5, options.audioVolumeSlider.value);
 		Assert.Equal(2, options.uiScaleSlider.value);
@@ -38,8 +45,7 @@ public class OptionsTests
 	[Fact]
 	public void LabelsShowTextsWithVariablesSubstitutedAndFollowTheLanguage()
 	{
-		GameTest.NewPlayer();
-		GameTest.Boot(1);
+		BootOffline(1);
 		LanguageController.textVariables["%TUTORIAL_COUNTER"] = "4";
 		Assert.Equal("Train 10 whelps. (4/10)", GameViewBehaviour.GetLocalizedText("tutorial.22_train_whelps"));
 		Assert.Equal("no.such.key", GameViewBehaviour.GetLocalizedText("no.such.key"));
@@ -57,8 +63,7 @@ public class OptionsTests
 	[Fact]
 	public void MusicSwitchesBetweenBuildAndCombatByViewAndFades()
 	{
-		GameTest.NewPlayer();
-		GameTest.Boot(4);
+		BootOffline(4);
 		MusicPlayer music = Find<MusicPlayer>();
 		AudioSource source = music.GetComponent<AudioSource>();
 		Assert.StartsWith("build_theme", source.clip.name);
@@ -82,8 +87,7 @@ public class OptionsTests
 	[Fact]
 	public void SoundEventsPlayTheirClipsOnAPoolOfAtMostFortySources()
 	{
-		GameTest.NewPlayer();
-		GameTest.Boot(1);
+		BootOffline(1);
 		AudioManager audio = Find<AudioManager>();
 		for (int i = 0; i < 3; i++)
 			GameViewBehaviour.PlayWorldSoundEvent("stone.hit", Vector3.zero);

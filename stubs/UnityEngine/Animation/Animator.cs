@@ -19,6 +19,18 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { m_Bools[name] = value; }
 
+		// The parameters set so far (there is no controller asset to list them).
+		public AnimatorControllerParameter[] parameters
+		{
+			get
+			{
+				var list = new List<AnimatorControllerParameter>();
+				foreach (string n in m_Bools.Keys) list.Add(new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Bool });
+				foreach (string n in m_Floats.Keys) list.Add(new AnimatorControllerParameter { name = n, type = AnimatorControllerParameterType.Float });
+				return list.ToArray();
+			}
+		}
+
 		public bool GetBool(string name)
 		{
 			bool v;

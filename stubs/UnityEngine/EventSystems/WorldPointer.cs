@@ -61,7 +61,11 @@ namespace UnityEngine.EventSystems
 					s_Data.delta = pos - s_Data.position;
 					s_Data.position = pos;
 					if (!s_Data.dragging && (pos - s_Data.pressPosition).sqrMagnitude >= s_Data.eventSystem.pixelDragThreshold * s_Data.eventSystem.pixelDragThreshold) {
+						// A typed move jumps in one frame; a finger crosses the threshold near where it pressed.
+						s_Data.position = s_Data.pressPosition;
 						ExecuteEvents.Execute(s_Data.pointerDrag, s_Data, ExecuteEvents.beginDragHandler);
+						s_Data.delta = pos - s_Data.pressPosition;
+						s_Data.position = pos;
 						s_Data.dragging = true;
 						// Like Unity: a press that another object drags gets its up now and no click.
 						if (s_Data.pointerPress != s_Data.pointerDrag) {

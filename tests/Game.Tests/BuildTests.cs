@@ -1,0 +1,170 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using dtos.toClient;
+using dtos.toServer;
+
+public class BuildTests
+{
+	private readonly Commands commands = new Commands(TextWriter.Null);
+
+	/// <summary>A player past the tutorial with the seeded castle (40 wood, 800 mana), started on this machine and taken to Build.</summary>
+	private static long InBuild(int port)
+	{
+		long uid = GameTest.Post<RegisterResultDTO>(port, "Register", new RegisterDTO { clientVersion = 1 }).uid;
+		long session = GameTest.Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
+		long cid = GameTest.Post<CastleLoadResultDTO>(port, "CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session }).castleId;
+		GameTest.Post<BaseToClientDTO>(port, "CastleSave", new CastleSaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
+			data = Resources.Load<TextAsset>("InitialConstructionData").text, level = 1, tutorialProgress = "Done" });
+		GameTest.Post<BaseToClientDTO>(port, "EconomySave", new EconomySaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
+			gold = 1000, mana = 800, crystal = 25, economyData = Resources.Load<TextAsset>("InitialEconomyData").text });
+		ClientConfig.uid = uid;
+		PlayerPrefs.DeleteAll();
+		GameTest.NewProcess();
+		GameTest.Boot(5);
+		Object.FindObjectOfType<GameViewController>().RequestView(GameViewController.GameView.Build, GameViewController.GameViewChangeSource.UI);
+		EngineHost.Run(3);
+		Assert.Equal("Build", Application.loadedLevelName);
+		return uid;
+	}
+
+	private static int FreeWood()
+	{
+		return ConstructionInventory.GetSingleton().GetFreeMaterialCount(ConstructionPiece.PieceType.WOOD);
+	}
+
+	private static int Pieces()
+	{
+		return ConstructionSingleton.GetSingleton().GetComponentsInChildren<ConstructionPiece>().Length;
+	}
+
+	private void Wall(float x1, float y1, float x2, float y2)
+	{
+		commands.Execute("press " + x1 + " " + y1);
+		commands.Execute("move " + x2 + " " + y2);
+		commands.Execute("release");
+		// Longer than a double tap, so the next press on the same point draws again.
+		EngineHost.Run(0.4f);
+	}
+
+	/// <summary>A finger on a room button: pressed on it, moved in steps to the world point, lifted there.</summary>
+	private static void DragRoom(string path, float x, float y)
+	{
+		GameObject button = Commands.Find(path);
+		Vector3 from = Object.FindObjectOfType<UICameraController>().cam.WorldToScreenPoint(button.transform.position);
+		Vector3 to = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
+		PointerEventData data = new PointerEventData(EventSystem.current) { position = from };
+		EngineHost.SetMousePosition(from);
+		EngineHost.SetMouseButton(0, true);
+		ExecuteEvents.Execute(button, data, ExecuteEvents.beginDragHandler);
+		EngineHost.Step();
+		for (int i = 1; i <= 4; i++)
+		{
+			data.position = Vector3.Lerp(from, to, i / 4f);
+			EngineHost.SetMousePosition(data.position);
+			ExecuteEvents.Execute(button, data, ExecuteEvents.dragHandler);
+			EngineHost.Step();
+		}
+		ExecuteEvents.Execute(button, data, ExecuteEvents.endDragHandler);
+		EngineHost.SetMouseButton(0, false);
+		EngineHost.Run(0.2f);
+	}
+
+	[Fact]
+	public void AWallDrawnFromAPointIsChargedByLengthUpgradedWhenRedrawnAndRefundedWhenDeleted()
+	{
+		InBuild(GameTest.StartServer());
+		Assert.Equal(40, FreeWood());
+		int pieces = Pieces();
+
+		Wall(8, 4, 8, 8);
+		Assert.Equal(pieces + 1, Pieces());
+		Assert.Equal(36, FreeWood());
+
+		Wall(8, 4, 8, 8);
+		Assert.Equal(pieces + 1, Pieces());
+		Assert.Equal(32, FreeWood());
+		Assert.Equal(2, System.Array.Find(Object.FindObjectsOfType<ConstructionPiece>(), p => p.transform.position == new Vector3(8, 6, 0)).pieceLevel);
+
+		commands.Execute("tap 8 6");
+		commands.Execute("tap 8 6");
+		EngineHost.Run(0.2f);
+		Assert.Equal(pieces, Pieces());
+		Assert.Equal(40, FreeWood());
+	}
+
+	[Fact]
+	public void AWallTooShortCrossingAnotherOrThroughARoomIsRefusedWithNothingSpent()
+	{
+		InBuild(GameTest.StartServer());
+		int pieces = Pieces(), points = Object.FindObjectsOfType<ConnectionPoint>().Length;
+
+		Wall(8, 4, 8.8f, 4.8f);
+		Wall(-8, 0, -4, 6);
+		Wall(-8, 0, 0, 4);
+		EngineHost.Run(0.2f);
+		Assert.Equal(pieces, Pieces());
+		Assert.Equal(points, Object.FindObjectsOfType<ConnectionPoint>().Length);
+		Assert.Equal(40, FreeWood());
+	}
+
+	[Fact]
+	public void ARoomDraggedIntoTheCastleIsPaidOnceAndAfterValidationTheConfirmedCastleIsWhatTheServerReturns()
+	{
+		int port = GameTest.StartServer();
+		long uid = InBuild(port);
+		commands.Execute("set Build/Rooms on");
+		DragRoom("RoomList/Resource/GoldStorage", -3.2f, -3.2f);
+		BuildingPiece storage = System.Array.Find(Object.FindObjectsOfType<BuildingPiece>(), b => b.type == BuildingPiece.BuildingType.GOLD_STORAGE);
+		Assert.Equal(new Vector3(-3, -4, 0), storage.transform.position);
+		Assert.Equal(600, ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.MANA));
+
+		// Held, then moved past the middle wall: no second charge.
+		commands.Execute("press -3 -2.5");
+		EngineHost.Run(0.7f);
+		commands.Execute("move 0.5 -2.5");
+		commands.Execute("release");
+		EngineHost.Run(0.2f);
+		Assert.Equal(new Vector3(1, -4, 0), storage.transform.position);
+		Assert.Equal(600, ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.MANA));
+		Wall(8, 4, 8, 8);
+
+		commands.Execute("click Build/Validate");
+		EngineHost.Run(9);
+		Assert.Equal("Validate", Application.loadedLevelName);
+		commands.Execute("click Validate/Confirm");
+		EngineHost.Run(5);
+		Assert.Equal(GameViewController.GameView.Main, GameViewBehaviour.currentGameView);
+
+		long session = GameTest.Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
+		CastleLoadResultDTO saved = GameTest.Post<CastleLoadResultDTO>(port, "CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session });
+		Assert.Equal(SaveGameStateManager.ParseData(StaticGameUtility.castleData), saved.data);
+		SaveGameStateManager.ConstructionData castle = SaveGameStateManager.ParseStringToConstructionData(saved.data);
+		Assert.Contains(castle.buildings, b => b.buildingType == BuildingPiece.BuildingType.GOLD_STORAGE && b.posX == 1 && b.posY == -4);
+		Assert.Equal(11, castle.pieces.Count);
+		Assert.Equal(600, saved.mana);
+		Assert.Contains("<woodCount>36</woodCount>", saved.economyData);
+	}
+
+	[Fact]
+	public void ARoomWhoseFloorIsDeletedFailsPrevalidationAndLeavingBuildKeepsTheWood()
+	{
+		InBuild(GameTest.StartServer());
+		commands.Execute("tap -2 0");
+		commands.Execute("tap -2 0");
+		EngineHost.Run(0.2f);
+		Assert.Equal(48, FreeWood());
+		commands.Execute("click Build/Validate");
+		EngineHost.Run(1);
+		Assert.Equal("Build", Application.loadedLevelName);
+		Assert.Equal("Some rooms are not properly placed. Fix them before validating.", Commands.Find("Dialog/Text").GetComponent<UnityEngine.UI.Text>().text);
+		commands.Execute("click Dialog/Button1");
+
+		commands.Execute("click Build/Back");
+		commands.Execute("click Dialog/Button1");
+		EngineHost.Run(4);
+		Assert.Equal("Main", Application.loadedLevelName);
+		Assert.Equal(40, FreeWood());
+	}
+}
