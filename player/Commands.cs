@@ -27,7 +27,7 @@ public class Commands
 		{
 			switch (words[0])
 			{
-				case "wait": EngineHost.Run(Number(words[1])); return true;
+				case "wait": Wait(Number(words[1])); return true;
 				case "click": Click(Find(words[1])); break;
 				case "drag": Drag(Find(words[1]), World(words[2], words[3])); break;
 				case "press": Pointer(World(words[1], words[2]), true); break;
@@ -53,6 +53,23 @@ public class Commands
 		}
 		EngineHost.Step();
 		return true;
+	}
+
+	/// <summary>Runs S seconds of game time (EngineHost.Run), frame by frame no faster than the clock, as Unity would: the game's timers read the clock.</summary>
+	private static void Wait(float seconds)
+	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		float scaled = 0f, unscaled = 0f;
+		do
+		{
+			EngineHost.Step();
+			scaled += Time.deltaTime;
+			unscaled += Time.unscaledDeltaTime;
+			double ahead = unscaled - clock.Elapsed.TotalSeconds;
+			if (ahead > 0)
+				System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+		}
+		while (Time.timeScale != 0f ? scaled < seconds - 1e-4f : unscaled < seconds - 1e-4f);
 	}
 
 	private static float Number(string text)

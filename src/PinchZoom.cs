@@ -258,11 +258,11 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
         transform.position = Vector3.SmoothDamp(transform.position, posOnLookStart, ref lookVel, panDamp / 2);
 
         // Share of the path already covered, from 0 at the last look position to 1 at the start
-        // position. It drives the rotation lerp so rotation finishes with position; the divisor is
-        // zero only if both points coincide with the camera.
-        float posDistPercentage = Vector3.Distance(transform.position, lastLookPos) /
-                                  (Vector3.Distance(transform.position, lastLookPos) +
-                                   Vector3.Distance(transform.position, posOnLookStart));
+        // position. It drives the rotation lerp so rotation finishes with position; when both points
+        // coincide with the camera (a look closed before it moved) the path is done.
+        float posDistTotal = Vector3.Distance(transform.position, lastLookPos) +
+                             Vector3.Distance(transform.position, posOnLookStart);
+        float posDistPercentage = posDistTotal > 0 ? Vector3.Distance(transform.position, lastLookPos) / posDistTotal : 1f;
 
         transform.rotation = Quaternion.Lerp(lastLookRot, rotOnLookStart, posDistPercentage);
 

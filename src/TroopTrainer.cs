@@ -123,7 +123,7 @@ public class TroopTrainer : BuildingFeature
             {
                 trainingQueue.RemoveAt(i);
                 // The troop in training is gone: the next one starts afresh.
-                if (i == -1)
+                if (i == 0)
                 {
                     trainingTimeForCurrent = 0;
                     trainingStarted = Helper.GetDebuggedTimestamp();

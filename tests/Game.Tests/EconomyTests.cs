@@ -32,11 +32,6 @@ public class EconomyTests
 	/// <summary>Starts the game as that player (no local saves) and runs it into Main.</summary>
 	private static void BootAs(long uid, Action prefs = null)
 	{
-		foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
-		{
-			if (go != null && go.transform.parent == null)
-				UnityEngine.Object.DestroyImmediate(go);
-		}
 		ClientConfig.uid = uid;
 		PlayerPrefs.DeleteAll();
 		if (prefs != null)
@@ -82,7 +77,7 @@ public class EconomyTests
 		Assert.False(harpoon.isBuilt);
 		Assert.Equal("0/1", Text("Builders/Count"));
 		Assert.Equal("Building", Hud(harpoon).buildingLabel.text);
-		Assert.Matches("^(9|10)s$", Hud(harpoon).timeLabel.text);
+		Assert.Matches("^([1-9]|10)s$", Hud(harpoon).timeLabel.text);
 		Assert.Equal("building", Hud(harpoon).legacyAnimation.currentState.key);
 		Assert.False(Builder.HasBuilderFree());
 

@@ -2,26 +2,30 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using dtos.toClient;
+using dtos.toServer;
 
 public class TroopTests
 {
 	private static readonly AerialLauncher.AmmoType Whelp = AerialLauncher.AmmoType.WHELP, Stone = AerialLauncher.AmmoType.AMMO_STONE;
 	private Commands commands = new Commands(TextWriter.Null);
 
-	/// <summary>A new player past the tutorial in Main, the training window of the nest open.</summary>
+	/// <summary>A player with the seeded castle, past the tutorial (saved so on the server), in Main with the nest's training window open.</summary>
 	private TroopTrainer OpenNest()
 	{
-		// Objects left by an earlier test leave the broadcast and housing lists on their OnDestroy, which EngineHost.Reset does not send.
-		foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
-		{
-			if (go != null && go.transform.parent == null)
-				Object.DestroyImmediate(go);
-		}
 		Helper.debugJumpedTime = 0;
-		GameTest.StartServer();
+		int port = GameTest.StartServer();
+		long uid = GameTest.Post<RegisterResultDTO>(port, "Register", new RegisterDTO { clientVersion = 1 }).uid;
+		long session = GameTest.Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
+		long cid = GameTest.Post<CastleLoadResultDTO>(port, "CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session }).castleId;
+		GameTest.Post<BaseToClientDTO>(port, "CastleSave", new CastleSaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
+			data = Resources.Load<TextAsset>("InitialConstructionData").text, level = 1, tutorialProgress = "Done" });
+		GameTest.Post<BaseToClientDTO>(port, "EconomySave", new EconomySaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
+			gold = 1000, mana = 800, crystal = 25, economyData = Resources.Load<TextAsset>("InitialEconomyData").text });
 		GameTest.NewPlayer();
+		ClientConfig.uid = uid;
 		GameTest.Boot(5);
-		TutorialManager.tutorialState = TutorialManager.TutorialState.Done;
+		Assert.Equal(TutorialManager.TutorialState.Done, TutorialManager.tutorialState);
 		commands.Execute("tap -5 1.5");
 		// The camera pans to the room before the window is used (closed in the same frame, PinchZoom's return divides 0 by 0).
 		EngineHost.Run(1);
@@ -94,7 +98,7 @@ public class TroopTests
 		Assert.Single(nest.trainingQueue);
 		Assert.Equal(100, Mana());
 
-		// With no room left in any housing the queue waits, whatever the time.
+		// Filled meanwhile (as by another trainer), no housing has room: the queue waits, whatever the time.
 		housing.housedTroops.Add(Whelp);
 		Later(60);
 		Assert.Equal(new List<AerialLauncher.AmmoType> { Stone }, nest.trainingQueue);
@@ -114,7 +118,7 @@ public class TroopTests
 		Later(4);
 		commands.Execute("click TrainWindow/Queued1/Dequeue");
 		Assert.Empty(nest.trainingQueue);
-		Assert.False(Commands.Find("TrainWindow/Unit1").transform.parent.Find("Queued1").gameObject.activeSelf);
+		Assert.False(Object.FindObjectOfType<UITrainWindow>().queue[0].gameObject.activeSelf);
 		// No refund, as the game does it.
 		Assert.Equal(785, Mana());
 
