@@ -40,7 +40,7 @@ public static class Prefabs
 		CastlePrefabTemplates t = Scenes.Make<CastlePrefabTemplates>("Templates", parent);
 		t.woodPieceTemplate = Piece(ConstructionPiece.PieceType.WOOD);
 		t.stonePieceTemplate = Piece(ConstructionPiece.PieceType.STONE);
-		t.groundLevelFloorPiecePrefab = Get("GroundFloor", go => go.AddComponent<GroundLevelFloorPiece>().placer = Placer(go.transform));
+		t.groundLevelFloorPiecePrefab = Get("GroundFloor", go => { go.AddComponent<GroundLevelFloorPiece>().placer = Placer(go.transform); go.AddComponent<RecordableObject>(); });
 		t.connectionPointTemplate = Get("ConnectionPoint", ConnectionPoint);
 		t.throneRoomTemplate = Room(BuildingPiece.BuildingType.THRONE_ROOM);
 		t.sleepingQuartersTemplate = Room(BuildingPiece.BuildingType.SLEEPING_QUARTERS);
@@ -107,6 +107,7 @@ public static class Prefabs
 			piece.damagedSoundKey = stone ? "stone.damaged" : "wood.damaged";
 			piece.crashSoundKey = stone ? "stone.crash" : "wood.crash";
 			placer.piece = piece;
+			go.AddComponent<RecordableObject>();
 			if (!stone)
 				go.AddComponent<Burnable>().burningEffectPrefab = AttackPrefabs.BurningEffect();
 		});
@@ -124,6 +125,8 @@ public static class Prefabs
 		go.AddComponent<CircleCollider2D>().radius = 0.4f;
 		// Drawn over the walls, so a tap on a point reaches the point.
 		go.AddComponent<MeshRenderer>().sortingOrder = 10;
+		Scenes.AddNPCWaypoint(go);
+		go.AddComponent<RecordableObject>();
 	}
 
 	public static string RoomName(BuildingPiece.BuildingType type)
@@ -180,6 +183,7 @@ public static class Prefabs
 			gfx.levelGraphics = levels;
 			gfx.underConstructionGraphics = underConstruction;
 			Features(go, type, pivot.transform, model);
+			go.AddComponent<RecordableObject>();
 		});
 	}
 

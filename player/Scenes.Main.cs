@@ -28,6 +28,7 @@ public static partial class Scenes
 		camera.transform.position = new Vector3(0f, 2f, -40f);
 		PinchZoom zoom = camera.gameObject.AddComponent<PinchZoom>();
 		zoom.camera = camera;
+		CastleExtras(zoom);
 		return zoom;
 	}
 

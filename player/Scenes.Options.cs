@@ -10,18 +10,13 @@ public static partial class Scenes
 	{
 		CanvasScaler scaler = canvas.GetComponent<CanvasScaler>();
 		scaler.referenceResolution = new Vector2(Screen.width, Screen.height);
-		// One UI camera: the Main view's part of this scene may have made it already.
-		Transform found = root.Find("UICamera");
-		GameObject uiCam = found != null ? found.gameObject : Make("UICamera", root);
-		UICameraController uiCamera = uiCam.GetComponent<UICameraController>();
-		if (uiCamera == null)
-		{
-			uiCam.AddComponent<Camera>().orthographic = true;
-			uiCamera = uiCam.AddComponent<UICameraController>();
-			uiCamera.snapshotTarget = new RenderTexture(Screen.width / 2, Screen.height / 2, 24);
-		}
+		Camera uiCam = Make<Camera>("UICamera", root);
+		uiCam.orthographic = true;
+		uiCam.orthographicSize = Screen.height / 2f;
+		UICameraController uiCamera = uiCam.gameObject.AddComponent<UICameraController>();
 		uiCamera.canvasScaler = scaler;
-		uiCam.AddComponent<FPS>();
+		uiCamera.snapshotTarget = new RenderTexture(Screen.width / 2, Screen.height / 2, 24);
+		uiCam.gameObject.AddComponent<FPS>();
 
 		Options(canvas.transform);
 		DebugPanel(canvas.transform);

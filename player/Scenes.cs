@@ -19,6 +19,7 @@ public static partial class Scenes
 		EngineHost.RegisterScene("Attack", Attack);
 		EngineHost.RegisterScene("Build", BuildScene);
 		EngineHost.RegisterScene("Validate", ValidateScene);
+		EngineHost.RegisterScene("Replay", Replay);
 	}
 
 	public static GameObject Make(string name, Transform parent = null)
@@ -97,6 +98,7 @@ public static partial class Scenes
 		FindOpponentView(views);
 		MainViewUI(root, views);
 		AttackViews(views);
+		ReplayViews(views);
 		Dialog(views);
 		GameObject transition = Make("Transition", views);
 		transition.AddComponent<Animator>();

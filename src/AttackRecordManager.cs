@@ -43,7 +43,7 @@ public class AttackRecordManager : GameViewBehaviour, ISpawnHandler, IAttackHand
 	private int positionIterations, velocityIterations;
 
     /// <summary>
-    /// Replay clock multiplier. Also drives Time.timeScale through SetSpeed.
+    /// Replay clock multiplier, set through SetSpeed; game time itself keeps its scale.
     /// </summary>
     private static float speedUp = 1f;
 
@@ -60,7 +60,6 @@ public class AttackRecordManager : GameViewBehaviour, ISpawnHandler, IAttackHand
 	public static void SetSpeed(float newSpeed)
 	{
 		speedUp = newSpeed;
-		Time.timeScale = speedUp;
 	}
 
 	protected override void Awake()
@@ -93,7 +92,7 @@ public class AttackRecordManager : GameViewBehaviour, ISpawnHandler, IAttackHand
 				HandleReplay();
 			}
 
-			// Record time advances by scaled delta times multiplied by speedUp again. It starts
+			// Record time advances by scaled delta times multiplied by speedUp. It starts
 			// only once initialized is set and stops advancing while initialized is false.
 			timeSpent += Time.deltaTime * speedUp;
 		}

@@ -97,6 +97,7 @@ public class TutorialManager : GameViewBehaviour,
 		TutorialState.FinishAttack,
 		TutorialState.AttackResult,
 		TutorialState.UpgradeBuilder,
+		TutorialState.TutorialPopUpWood,
 		TutorialState.SelectWood,
 		TutorialState.BuildFirstWalls,
 		TutorialState.BuildNest,
@@ -388,6 +389,13 @@ public class TutorialManager : GameViewBehaviour,
 				StartLine();
 			}
 		}
+		else if (tutorialState != TutorialState.Done)
+		{
+			// A state with no lines (FirstAttackTutorial, FirstVictory, TutorialPopUpWood) only marks a point in the
+			// order that other scripts compare with: it passes on at once.
+			NextState();
+			return;
+		}
 
 		if (tutorialState == TutorialState.GoToTrain ||
 			tutorialState == TutorialState.CompleteTraining)
@@ -460,10 +468,9 @@ public class TutorialManager : GameViewBehaviour,
 		}
 
 		// Keeps the character on screen when the next line has the same character and corner. On
-		// the last line of a phase it peeks at the first line of the next phase. GetTutorialPhase
-		// returning null, or a next phase with no lines, would throw here.
+		// the last line of a phase it peeks at the first line of the next phase, past a state with no lines.
 		bool keepAfterComplete = lineQueue.Count > 1 ? ShouldCharacterStay(lineQueue[0], lineQueue[1])
-			: ((int)tutorialState + 1 < (int)TutorialState.Done ? ShouldCharacterStay(lineQueue[0], GetTutorialPhase(tutorialState + 1).lines[0]) : false);
+			: ((int)tutorialState + 1 < (int)TutorialState.Done ? ShouldCharacterStay(lineQueue[0], (GetTutorialPhase(tutorialState + 1) ?? GetTutorialPhase(tutorialState + 2)).lines[0]) : false);
 
 		BroadcastToAllGameObjectsWithInterface<IDisplayTutorialDialogHandler>((x, y) => x.OnDisplayTutorialDialog(lineQueue[0].character, lineQueue[0].textKey, lineQueue[0].blockInteraction, !lineQueue[0].tapToAdvance, lineQueue[0].keepBlockingAfterLine, lineQueue[0].displayOnTopLeft, lineQueue[0].displayOnBottomRight, keepAfterComplete));
 

@@ -98,11 +98,11 @@ public class TutorialRoomPlacement : GameViewBehaviour, ICompleteTutorialObjecti
 	{
 		if (!stateToAct.Contains(TutorialManager.TutorialState.BuildNest)) return;
 
-		// Each drawn wall hides its own arrow and shows the next. Once wallIndex reaches
-		// arrows.Count, no further arrow is shown.
+		// Each drawn wall hides its own arrow and shows the next; walls past the last arrow change nothing.
 		wallIndex++;
 		if (arrows.Count > wallIndex)
 			arrows[wallIndex].SetActive(true);
-		arrows[wallIndex - 1].SetActive(false);
+		if (arrows.Count >= wallIndex)
+			arrows[wallIndex - 1].SetActive(false);
 	}
 }

@@ -32,9 +32,13 @@ public class UIReplay : GameViewBehaviour, IReplayHandler, IUIGameViewHandler
         RequestGameView(GameViewController.GameView.Main, GameViewController.GameViewChangeSource.UI);
     }
 
+    /// <summary>
+    /// The end of the record closes the replay.
+    /// </summary>
     public void OnReplayEnd()
     {
         animator.SetTrigger("replay_ended");
+        OnCloseReplay();
     }
 
     public void OnGameViewShown()

@@ -10,10 +10,13 @@ public class OptionsTests
 		return UnityEngine.Object.FindObjectOfType<T>();
 	}
 
-	/// <summary>A first start with no server to reach: the UI scene stays on its own.</summary>
-	private static void BootOffline(float seconds)
+	/// <summary>A first start; with no server to reach the UI scene stays on its own.</summary>
+	private static void FirstStart(float seconds, bool online = false)
 	{
-		GameTest.PointAt(GameTest.ClosedPort);
+		if (online)
+			GameTest.StartServer();
+		else
+			GameTest.PointAt(GameTest.ClosedPort);
 		GameTest.NewPlayer();
 		GameTest.Boot(seconds);
 	}
@@ -21,7 +24,7 @@ public class OptionsTests
 	[Fact]
 	public void OptionsAreSavedAndRestoredAtTheNextStart()
 	{
-		BootOffline(1);
+		FirstStart(1);
 		UIOptions options = Find<UIOptions>();
 		Assert.Equal(5, options.audioVolumeSlider.value);
 		Assert.Equal(2, options.uiScaleSlider.value);
@@ -45,7 +48,7 @@ public class OptionsTests
 	[Fact]
 	public void LabelsShowTextsWithVariablesSubstitutedAndFollowTheLanguage()
 	{
-		BootOffline(1);
+		FirstStart(1);
 		LanguageController.textVariables["%TUTORIAL_COUNTER"] = "4";
 		Assert.Equal("Train 10 whelps. (4/10)", GameViewBehaviour.GetLocalizedText("tutorial.22_train_whelps"));
 		Assert.Equal("no.such.key", GameViewBehaviour.GetLocalizedText("no.such.key"));
@@ -63,7 +66,7 @@ public class OptionsTests
 	[Fact]
 	public void MusicSwitchesBetweenBuildAndCombatByViewAndFades()
 	{
-		BootOffline(4);
+		FirstStart(4);
 		MusicPlayer music = Find<MusicPlayer>();
 		AudioSource source = music.GetComponent<AudioSource>();
 		Assert.StartsWith("build_theme", source.clip.name);
@@ -87,7 +90,7 @@ public class OptionsTests
 	[Fact]
 	public void SoundEventsPlayTheirClipsOnAPoolOfAtMostFortySources()
 	{
-		BootOffline(1);
+		FirstStart(1);
 		AudioManager audio = Find<AudioManager>();
 		for (int i = 0; i < 3; i++)
 			GameViewBehaviour.PlayWorldSoundEvent("stone.hit", Vector3.zero);
@@ -107,9 +110,7 @@ public class OptionsTests
 	[Fact]
 	public void TheCameraPansByDragZoomsWithinBoundsAndLooksAtARoomAndBack()
 	{
-		GameTest.StartServer();
-		GameTest.NewPlayer();
-		GameTest.Boot(5);
+		FirstStart(5, true);
 		PinchZoom zoom = PinchZoom.GetSingleton();
 		Transform rig = zoom.transform;
 		Vector3 start = rig.position;
