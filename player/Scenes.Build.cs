@@ -31,6 +31,7 @@ public static partial class Scenes
 		range.stoneRoot = Make("Stone", range.transform);
 		range.smallWoodRoot = Make("SmallWood", range.transform);
 		range.target = Make("Target", range.transform);
+		TutorialBuild();
 	}
 
 	/// <summary>The sketch standing on its own while ConstructionValidator checks it.</summary>

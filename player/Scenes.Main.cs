@@ -49,6 +49,8 @@ public static partial class Scenes
 	public static ConstructionSingleton Construction()
 	{
 		ConstructionSingleton construction = Make<ConstructionSingleton>("Construction");
+		// Where the tutorial's welcome puts it back after hiding it.
+		construction.transform.position = new Vector3(0f, 0.5f, 0f);
 		construction.templates = Prefabs.CastleTemplates(construction.transform);
 		return construction;
 	}

@@ -105,6 +105,7 @@ public static partial class Scenes
 		transition.AddComponent<UITransition>();
 		UIExtras(root, canvas);
 		BuildViewUI(root, views);
+		TutorialUI(root, views);
 	}
 
 	private static void Dialog(Transform parent)

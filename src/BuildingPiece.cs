@@ -155,9 +155,9 @@ public class BuildingPiece : DestroyablePiece, ITargetHandler, IEnterTutorialSta
 		}
 
 		if (isBuilt) {
-            // && binds tighter than ||, so this reads as (CompleteHarpoon and harpoon) or
-            // (CompleteNest and nest). It fires on every frame the condition holds.
-            if (TutorialManager.tutorialState == TutorialManager.TutorialState.CompleteHarpoon && type == BuildingType.HARPOON_DEF || TutorialManager.tutorialState == TutorialManager.TutorialState.CompleteNest && type == BuildingType.NEST) {
+            // (CompleteHarpoon and harpoon) or (CompleteNest and nest), of a room the player built (a seeded one has no
+            // start time). It fires on every frame the condition holds.
+            if (buildingStartedTimestamp > 0 && (TutorialManager.tutorialState == TutorialManager.TutorialState.CompleteHarpoon && type == BuildingType.HARPOON_DEF || TutorialManager.tutorialState == TutorialManager.TutorialState.CompleteNest && type == BuildingType.NEST)) {
                 GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<ICompleteTutorialObjectiveHandler>((x, y) => x.OnCompletePhase());
             }
         }

@@ -18,6 +18,8 @@ public class ResourceGenerator : BuildingFeature
 	[HideInInspector]
 	public double gatheredTimestamp;
 
+	private bool tutorialTapped;
+
 	private List<Action<ResourceManager.ResourceType, int>> collectListeners = new List<Action<ResourceManager.ResourceType, int>>();
 
 	public override void Init()
@@ -69,6 +71,12 @@ public class ResourceGenerator : BuildingFeature
 	/// </summary>
 	public override bool OnClick()
 	{
+		// The tutorial's gold step asks for one tap on the gold generator, gold gathered or not.
+		if (TutorialManager.tutorialState == TutorialManager.TutorialState.GoldGeneratorIntroduction && resourceType == ResourceManager.ResourceType.GOLD && !tutorialTapped)
+		{
+			tutorialTapped = true;
+			BroadcastToAllGameObjectsWithInterface<ICompleteTutorialObjectiveHandler>((x, y) => x.OnTutorialObjectiveCompleted());
+		}
 		ResourceManager resourceManager = ResourceManager.GetSingleton();
 		if (resourceManager == null || !CanCollect())
 		{

@@ -271,7 +271,7 @@ public class UIBuild : GameViewBehaviour, IBuildRoomHandler, IBuildShowRoomsHand
         }
         else if (newState == TutorialManager.TutorialState.BuildFirstWalls)
         {
-            ConnectionPoint.OnTutorialSetAllowedConnection(new Vector2(-18, 2), new Vector2(-26, 4));
+            ConnectionPoint.OnTutorialSetAllowedConnection(new Vector2(-8, 0), new Vector2(-16, 2));
         }
         else if (newState == TutorialManager.TutorialState.FirstValidate)
         {
@@ -341,13 +341,13 @@ public class UIBuild : GameViewBehaviour, IBuildRoomHandler, IBuildShowRoomsHand
     public void OnTutorialWallDrawn()
     {
         // Each drawn wall moves the tutorial's allowed segment along: the first opens removal
-        // between (-18,2) and (-26,4), the second and third open the next connections, and later
+        // between (-8,0) and (-16,2), the second and third open the next connections, and later
         // walls just complete objectives.
         wallCount++;
         if (wallCount == 1)
         {
-            ConstructionPiece.allowRemoveStart = new Vector2(-18, 2);
-            ConstructionPiece.allowRemoveEnd = new Vector2(-26, 4);
+            ConstructionPiece.allowRemoveStart = new Vector2(-8, 0);
+            ConstructionPiece.allowRemoveEnd = new Vector2(-16, 2);
             ConnectionPoint.OnTutorialSetAllowedConnection(new Vector2(-999, 0), new Vector2(-999, 4));
 
             BroadcastToAllGameObjectsWithInterface<ICompleteTutorialObjectiveHandler>((x, y) => x.OnTutorialObjectiveCompleted());
@@ -357,13 +357,13 @@ public class UIBuild : GameViewBehaviour, IBuildRoomHandler, IBuildShowRoomsHand
             // Removal is closed again by moving both ends to -999.
             ConstructionPiece.allowRemoveStart = new Vector2(-999, 0);
             ConstructionPiece.allowRemoveEnd = new Vector2(-999, 0);
-            ConnectionPoint.OnTutorialSetAllowedConnection(new Vector2(-18, 2), new Vector2(-26, 2));
+            ConnectionPoint.OnTutorialSetAllowedConnection(new Vector2(-8, 0), new Vector2(-16, 0));
             BroadcastToAllGameObjectsWithInterface<ICompleteTutorialObjectiveHandler>((x, y) => x.OnTutorialObjectiveCompleted());
         }
         else if (wallCount == 3)
         {
             // The third wall completes no objective; it only opens the last segment.
-            ConnectionPoint.OnTutorialSetAllowedConnection(new Vector2(-26, 2), new Vector2(-26, -4));
+            ConnectionPoint.OnTutorialSetAllowedConnection(new Vector2(-16, 0), new Vector2(-16, -4));
         }
         else
         {

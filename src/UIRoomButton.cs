@@ -202,11 +202,11 @@ public class UIRoomButton : GameViewBehaviour, IPointerClickHandler, IDragHandle
         // Each build step of the tutorial has its own target position. Any other state clears it,
         // which also stops the hint.
         if (newState == TutorialManager.TutorialState.BuildFirstRoom) {
-            this.tutorialRequiredBuildingPosition = new Vector2(-4, 2);
+            this.tutorialRequiredBuildingPosition = new Vector2(-2, 0);
         } else if (newState == TutorialManager.TutorialState.BuildNest) {
-            this.tutorialRequiredBuildingPosition = new Vector2(-22, 5);
+            this.tutorialRequiredBuildingPosition = new Vector2(-12, 0);
         } else if (newState == TutorialManager.TutorialState.BuildManaGenerator) {
-            this.tutorialRequiredBuildingPosition = new Vector2(-1, -9);
+            this.tutorialRequiredBuildingPosition = new Vector2(-3, -4);
         } else {
             this.tutorialRequiredBuildingPosition = null;
         }

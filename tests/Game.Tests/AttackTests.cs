@@ -26,17 +26,12 @@ public class AttackTests
 	/// <summary>A player on the server past the tutorial, with the castle and gold given and these troops housed in "quarters".</summary>
 	private static long Player(SaveGameStateManager.ConstructionData castle, int gold, out long cid, params AerialLauncher.AmmoType[] troops)
 	{
-		long uid = Post<RegisterResultDTO>("Register", new RegisterDTO { clientVersion = 1 }).uid;
-		long session = Post<LoginResultDTO>("Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
-		cid = Post<CastleLoadResultDTO>("CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session }).castleId;
 		castle.buildings.Add(new BuildingModel { id = "quarters", buildingType = BuildingPiece.BuildingType.SLEEPING_QUARTERS, isBuilt = true, posX = 20, posY = 1 });
 		SaveGameStateManager.EconomyData economy = new SaveGameStateManager.EconomyData();
 		foreach (AerialLauncher.AmmoType troop in troops)
 			economy.troopHousings.Add(new TroopHousingModel { buildingId = "quarters", type = troop });
-		Post<BaseToClientDTO>("CastleSave", new CastleSaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			data = SaveGameStateManager.ParseData(castle), level = 1, tutorialProgress = "Done" });
-		Post<BaseToClientDTO>("EconomySave", new EconomySaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			gold = gold, mana = gold, economyData = SaveGameStateManager.ParseData(economy) });
+		long uid = GameTest.PlayerPastTheTutorial(port, gold, gold, 0, castle, economy);
+		cid = Load(uid).castleId;
 		return uid;
 	}
 

@@ -12,13 +12,7 @@ public class BuildTests
 	/// <summary>A player past the tutorial with the seeded castle (40 wood, 800 mana), started on this machine and taken to Build.</summary>
 	private static long InBuild(int port)
 	{
-		long uid = GameTest.Post<RegisterResultDTO>(port, "Register", new RegisterDTO { clientVersion = 1 }).uid;
-		long session = GameTest.Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
-		long cid = GameTest.Post<CastleLoadResultDTO>(port, "CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session }).castleId;
-		GameTest.Post<BaseToClientDTO>(port, "CastleSave", new CastleSaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			data = Resources.Load<TextAsset>("InitialConstructionData").text, level = 1, tutorialProgress = "Done" });
-		GameTest.Post<BaseToClientDTO>(port, "EconomySave", new EconomySaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			gold = 1000, mana = 800, crystal = 25, economyData = Resources.Load<TextAsset>("InitialEconomyData").text });
+		long uid = GameTest.PlayerPastTheTutorial(port);
 		ClientConfig.uid = uid;
 		PlayerPrefs.DeleteAll();
 		GameTest.NewProcess();
@@ -46,29 +40,6 @@ public class BuildTests
 		commands.Execute("release");
 		// Longer than a double tap, so the next press on the same point draws again.
 		EngineHost.Run(0.4f);
-	}
-
-	/// <summary>A finger on a room button: pressed on it, moved in steps to the world point, lifted there.</summary>
-	private static void DragRoom(string path, float x, float y)
-	{
-		GameObject button = Commands.Find(path);
-		Vector3 from = Object.FindObjectOfType<UICameraController>().cam.WorldToScreenPoint(button.transform.position);
-		Vector3 to = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
-		PointerEventData data = new PointerEventData(EventSystem.current) { position = from };
-		EngineHost.SetMousePosition(from);
-		EngineHost.SetMouseButton(0, true);
-		ExecuteEvents.Execute(button, data, ExecuteEvents.beginDragHandler);
-		EngineHost.Step();
-		for (int i = 1; i <= 4; i++)
-		{
-			data.position = Vector3.Lerp(from, to, i / 4f);
-			EngineHost.SetMousePosition(data.position);
-			ExecuteEvents.Execute(button, data, ExecuteEvents.dragHandler);
-			EngineHost.Step();
-		}
-		ExecuteEvents.Execute(button, data, ExecuteEvents.endDragHandler);
-		EngineHost.SetMouseButton(0, false);
-		EngineHost.Run(0.2f);
 	}
 
 	[Fact]
@@ -115,7 +86,8 @@ public class BuildTests
 		int port = GameTest.StartServer();
 		long uid = InBuild(port);
 		commands.Execute("set Build/Rooms on");
-		DragRoom("RoomList/Resource/GoldStorage", -3.2f, -3.2f);
+		commands.Execute("drag RoomList/Resource/GoldStorage -3.2 -3.2");
+		EngineHost.Run(0.2f);
 		BuildingPiece storage = System.Array.Find(Object.FindObjectsOfType<BuildingPiece>(), b => b.type == BuildingPiece.BuildingType.GOLD_STORAGE);
 		Assert.Equal(new Vector3(-3, -4, 0), storage.transform.position);
 		Assert.Equal(600, ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.MANA));

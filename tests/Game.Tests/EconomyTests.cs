@@ -13,19 +13,13 @@ public class EconomyTests
 	private static long Player(Action<SaveGameStateManager.ConstructionData> change = null, int gold = 1000, int crystal = 25, Action<SaveGameStateManager.EconomyData> economyChange = null)
 	{
 		port = GameTest.StartServer();
-		long uid = GameTest.Post<RegisterResultDTO>(port, "Register", new RegisterDTO { clientVersion = 1 }).uid;
-		long session = GameTest.Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
-		long cid = GameTest.Post<CastleLoadResultDTO>(port, "CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session }).castleId;
 		SaveGameStateManager.ConstructionData castle = SaveGameStateManager.ParseStringToConstructionData(Resources.Load<TextAsset>("InitialConstructionData").text);
 		if (change != null)
 			change(castle);
-		GameTest.Post<BaseToClientDTO>(port, "CastleSave", new CastleSaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			data = SaveGameStateManager.ParseData(castle), level = 1, tutorialProgress = "Done" });
 		SaveGameStateManager.EconomyData economy = SaveGameStateManager.ParseXMLData<SaveGameStateManager.EconomyData>(Resources.Load<TextAsset>("InitialEconomyData").text);
 		if (economyChange != null)
 			economyChange(economy);
-		GameTest.Post<BaseToClientDTO>(port, "EconomySave", new EconomySaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			gold = gold, mana = 800, crystal = crystal, economyData = SaveGameStateManager.ParseData(economy) });
+		long uid = GameTest.PlayerPastTheTutorial(port, gold, 800, crystal, castle, economy);
 		return uid;
 	}
 

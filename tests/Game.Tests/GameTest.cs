@@ -7,6 +7,8 @@ using System.Threading;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
+using dtos.toClient;
+using dtos.toServer;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -60,6 +62,24 @@ public static class GameTest
 			string reply = client.PostAsync("http://127.0.0.1:" + port + "/" + route, body).Result.Content.ReadAsStringAsync().Result;
 			return NetworkManager.JsonToObject<T>(reply);
 		}
+	}
+
+	/// <summary>
+	/// A player made on the server past the tutorial (progress Done) with this castle and economy (the seed's when not given) at this castle
+	/// level, holding these resources; returns the uid.
+	/// </summary>
+	public static long PlayerPastTheTutorial(int port, int gold = 1000, int mana = 800, int crystal = 25, SaveGameStateManager.ConstructionData castle = null,
+		SaveGameStateManager.EconomyData economy = null, int level = 1)
+	{
+		long uid = Post<RegisterResultDTO>(port, "Register", new RegisterDTO { clientVersion = 1 }).uid;
+		long session = Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
+		long cid = Post<CastleLoadResultDTO>(port, "CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session }).castleId;
+		Post<BaseToClientDTO>(port, "CastleSave", new CastleSaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
+			data = castle == null ? Resources.Load<TextAsset>("InitialConstructionData").text : SaveGameStateManager.ParseData(castle), level = level, tutorialProgress = "Done" });
+		Post<BaseToClientDTO>(port, "EconomySave", new EconomySaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
+			gold = gold, mana = mana, crystal = crystal,
+			economyData = economy == null ? Resources.Load<TextAsset>("InitialEconomyData").text : SaveGameStateManager.ParseData(economy) });
+		return uid;
 	}
 
 	/// <summary>Forgets the player on this machine, as a first start would: no uid, no saves.</summary>

@@ -35,11 +35,18 @@ public class MainViewTests
 		return System.Array.Find(Object.FindObjectsOfType<BuildingPiece>(), x => x.type == type);
 	}
 
+	/// <summary>A player with the seeded castle, past the tutorial on the server, to start on this machine without local saves.</summary>
+	private static void PastTheTutorial()
+	{
+		long uid = GameTest.PlayerPastTheTutorial(GameTest.StartServer());
+		GameTest.NewPlayer();
+		ClientConfig.uid = uid;
+	}
+
 	[Fact]
 	public void ANewPlayersSeededCastleSerializesBackTheSameAndComesBackFromTheServer()
 	{
-		GameTest.StartServer();
-		GameTest.NewPlayer();
+		PastTheTutorial();
 		GameTest.Boot(5);
 		Assert.Equal(GameViewController.GameView.Main, GameViewBehaviour.currentGameView);
 		Assert.Equal(Seed(), Castle());
@@ -62,10 +69,8 @@ public class MainViewTests
 	[Fact]
 	public void TappingARoomShowsItsNameLevelAndStatsAndCloseHidesIt()
 	{
-		GameTest.StartServer();
-		GameTest.NewPlayer();
+		PastTheTutorial();
 		GameTest.Boot(5);
-		TutorialManager.tutorialState = TutorialManager.TutorialState.Done;
 		Commands commands = new Commands(TextWriter.Null);
 		commands.Execute("tap 3 -2.5");
 		UIRoomInspectWindow window = Object.FindObjectOfType<UIRoomInspectWindow>();
@@ -85,8 +90,7 @@ public class MainViewTests
 	[Fact]
 	public void ConsumingTooMuchRefusesUnlessCrystalsPayAndCapsFollowTheStorages()
 	{
-		GameTest.StartServer();
-		GameTest.NewPlayer();
+		PastTheTutorial();
 		GameTest.Boot(5);
 		ResourceManager resources = ResourceManager.GetSingleton();
 		ResourceManager.ResourceType gold = ResourceManager.ResourceType.GOLD;

@@ -12,21 +12,18 @@ public class TargetTests
 	/// <summary>A player made on the server past the tutorial: a level-2 castle with sleeping quarters housing the given troops.</summary>
 	private static long Player(int port, int gold, int troops, StaticGameUtility.CompletedPVELevel completed = null)
 	{
-		long uid = GameTest.Post<RegisterResultDTO>(port, "Register", new RegisterDTO { clientVersion = 1 }).uid;
-		long session = GameTest.Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
-		long cid = GameTest.Post<CastleLoadResultDTO>(port, "CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session }).castleId;
 		SaveGameStateManager.ConstructionData castle = new SaveGameStateManager.ConstructionData();
 		castle.buildings.Add(new BuildingModel { id = "quarters", buildingType = BuildingPiece.BuildingType.SLEEPING_QUARTERS, isBuilt = true, posY = 1 });
 		SaveGameStateManager.EconomyData economy = new SaveGameStateManager.EconomyData();
 		for (int i = 0; i < troops; i++)
 			economy.troopHousings.Add(new TroopHousingModel { buildingId = "quarters", type = AerialLauncher.AmmoType.AMMO_STONE });
-		GameTest.Post<BaseToClientDTO>(port, "CastleSave", new CastleSaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			data = SaveGameStateManager.ParseData(castle), level = 2, tutorialProgress = "Done" });
-		GameTest.Post<BaseToClientDTO>(port, "EconomySave", new EconomySaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			gold = gold, mana = gold, economyData = SaveGameStateManager.ParseData(economy) });
+		long uid = GameTest.PlayerPastTheTutorial(port, gold, gold, 0, castle, economy, 2);
 		if (completed != null)
+		{
+			long session = GameTest.Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
 			GameTest.Post<BaseToClientDTO>(port, "PVELevelCompleted", new PVELevelCompletedDTO { clientVersion = 1, uid = uid, sessionId = session,
 				levelInfo = new CastleLoadResultDTO.PVELevelInfo { levelId = completed.levelId, stars = completed.stars, lootedGold = completed.lootedGold, lootedMana = completed.lootedMana } });
+		}
 		return uid;
 	}
 

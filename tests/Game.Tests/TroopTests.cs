@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
-using dtos.toClient;
-using dtos.toServer;
 
 public class TroopTests
 {
@@ -15,13 +13,7 @@ public class TroopTests
 	{
 		Helper.debugJumpedTime = 0;
 		int port = GameTest.StartServer();
-		long uid = GameTest.Post<RegisterResultDTO>(port, "Register", new RegisterDTO { clientVersion = 1 }).uid;
-		long session = GameTest.Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
-		long cid = GameTest.Post<CastleLoadResultDTO>(port, "CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session }).castleId;
-		GameTest.Post<BaseToClientDTO>(port, "CastleSave", new CastleSaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			data = Resources.Load<TextAsset>("InitialConstructionData").text, level = 1, tutorialProgress = "Done" });
-		GameTest.Post<BaseToClientDTO>(port, "EconomySave", new EconomySaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			gold = 1000, mana = 800, crystal = 25, economyData = Resources.Load<TextAsset>("InitialEconomyData").text });
+		long uid = GameTest.PlayerPastTheTutorial(port);
 		GameTest.NewPlayer();
 		ClientConfig.uid = uid;
 		GameTest.Boot(5);
