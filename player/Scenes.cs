@@ -82,6 +82,7 @@ public static partial class Scenes
 		Transform root = tester.transform;
 		Make<GameViewController>("GameViewController", root);
 		Make<LanguageController>("LanguageController", root);
+		Make<InitializeHelper>("InitializeHelper", root);
 		Make<EventSystem>("EventSystem", root);
 		GameObject canvas = Make("Canvas", root);
 		canvas.AddComponent<Canvas>();

@@ -13,6 +13,11 @@ public class ConstructionInventory : MonoBehaviour
 	private Dictionary<ConstructionPiece.PieceType, int> freeMaterial;
 
 	/// <summary>
+	/// What walls drawn longer than the stock did not pay for; they hold, and give back, only what was paid.
+	/// </summary>
+	private Dictionary<ConstructionPiece, int> unpaid = new Dictionary<ConstructionPiece, int>();
+
+	/// <summary>
 	/// Created on demand in the current scene, so each scene reads the economy data it starts with.
 	/// </summary>
 	public static ConstructionInventory GetSingleton()
@@ -46,7 +51,10 @@ public class ConstructionInventory : MonoBehaviour
 	/// </summary>
 	public void Build(ConstructionPiece piece)
 	{
-		SetFree(piece.type, Mathf.Max(0, GetFreeMaterialCount(piece.type) - MaterialFor(piece, piece.materialMultiplier)));
+		int cost = MaterialFor(piece, piece.materialMultiplier);
+		int free = GetFreeMaterialCount(piece.type);
+		unpaid[piece] = Mathf.Max(0, cost - free);
+		SetFree(piece.type, Mathf.Max(0, free - cost));
 	}
 
 	public bool CanUpgrade(ConstructionPiece piece)
@@ -68,8 +76,9 @@ public class ConstructionInventory : MonoBehaviour
 	{
 		if (addToMaterial)
 		{
-			SetFree(piece.type, GetFreeMaterialCount(piece.type) + MaterialFor(piece, piece.materialMultiplier));
+			SetFree(piece.type, GetFreeMaterialCount(piece.type) + Held(piece));
 		}
+		unpaid.Remove(piece);
 	}
 
 	public int GetFreeMaterialCount(ConstructionPiece.PieceType type)
@@ -98,7 +107,7 @@ public class ConstructionInventory : MonoBehaviour
 		{
 			if (piece.type == type && piece.startPoint != null && piece.endPoint != null && piece.GetComponent<Rigidbody2D>() != null)
 			{
-				count += MaterialFor(piece, piece.materialMultiplier);
+				count += Held(piece);
 			}
 		}
 		return count;
@@ -112,6 +121,12 @@ public class ConstructionInventory : MonoBehaviour
 	private int UpgradeCost(ConstructionPiece piece)
 	{
 		return MaterialFor(piece, piece.upgradeMaterialMultiplier - piece.materialMultiplier);
+	}
+
+	private int Held(ConstructionPiece piece)
+	{
+		int missing;
+		return MaterialFor(piece, piece.materialMultiplier) - (unpaid.TryGetValue(piece, out missing) ? missing : 0);
 	}
 
 	private static int MaterialFor(ConstructionPiece piece, int multiplier)

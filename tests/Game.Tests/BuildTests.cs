@@ -10,13 +10,14 @@ public class BuildTests
 	private readonly Commands commands = new Commands(TextWriter.Null);
 
 	/// <summary>A player past the tutorial with the seeded castle (40 wood, 800 mana), started on this machine and taken to Build.</summary>
-	private static long InBuild(int port)
+	private static long InBuild(int port, int wood = 40)
 	{
 		long uid = GameTest.PlayerPastTheTutorial(port);
 		ClientConfig.uid = uid;
 		PlayerPrefs.DeleteAll();
 		GameTest.NewProcess();
 		GameTest.Boot(5);
+		StaticGameUtility.economyData.resourceMaterialModel.woodCount = wood;
 		Object.FindObjectOfType<GameViewController>().RequestView(GameViewController.GameView.Build, GameViewController.GameViewChangeSource.UI);
 		EngineHost.Run(3);
 		Assert.Equal("Build", Application.loadedLevelName);
@@ -63,6 +64,25 @@ public class BuildTests
 		EngineHost.Run(0.2f);
 		Assert.Equal(pieces, Pieces());
 		Assert.Equal(40, FreeWood());
+	}
+
+	[Fact]
+	public void AWallLongerThanTheStockTakesWhatIsLeftAndADeleteGivesBackOnlyThat()
+	{
+		InBuild(GameTest.StartServer(), wood: 6);
+		ConstructionInventory inventory = ConstructionInventory.GetSingleton();
+		Wall(8, 4, 8, 8);
+		int total = FreeWood() + inventory.GetCount(ConstructionPiece.PieceType.WOOD);
+
+		Wall(8, 8, 8, 12);
+		Assert.Equal(0, FreeWood());
+		Assert.Equal(total, inventory.GetCapacity(ConstructionPiece.PieceType.WOOD));
+
+		commands.Execute("tap 8 10");
+		commands.Execute("tap 8 10");
+		EngineHost.Run(0.2f);
+		Assert.Equal(2, FreeWood());
+		Assert.Equal(total, inventory.GetCapacity(ConstructionPiece.PieceType.WOOD));
 	}
 
 	[Fact]

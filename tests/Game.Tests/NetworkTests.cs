@@ -19,6 +19,8 @@ public class NetworkTests
 		Assert.False(string.IsNullOrEmpty(StaticGameUtility.username));
 		Assert.NotNull(StaticGameUtility.castleData);
 		Assert.Equal(GameViewController.GameView.Main, GameViewBehaviour.currentGameView);
+		Assert.True(Facebook.Unity.FB.IsInitialized);
+		Assert.True(UnityEngine.Advertisements.Advertisement.isInitialized);
 	}
 
 	[Fact]
