@@ -71,11 +71,11 @@ public class EconomyTests
 		Assert.False(harpoon.isBuilt);
 		Assert.Equal("0/1", Text("Builders/Count"));
 		Assert.Equal("Building", Hud(harpoon).buildingLabel.text);
-		Assert.Matches("^([1-9]|10)s$", Hud(harpoon).timeLabel.text);
+		Assert.Matches("^(3m|2m( [1-5]?[0-9]s)?)$", Hud(harpoon).timeLabel.text);
 		Assert.Equal("building", Hud(harpoon).legacyAnimation.currentState.key);
 		Assert.False(Builder.HasBuilderFree());
 
-		Helper.debugJumpedTime = 11;
+		Helper.debugJumpedTime = 181;
 		EngineHost.Run(2);
 		Assert.True(harpoon.isBuilt);
 		Assert.Equal("1/1", Text("Builders/Count"));
@@ -167,10 +167,10 @@ public class EconomyTests
 		Commands commands = new Commands(System.IO.TextWriter.Null);
 		commands.Execute("tap 5 1.5");
 		EngineHost.Run(1);
-		Assert.Equal("1", Text("InspectRoom/SpeedUpBuilding/Cost"));
+		Assert.Equal("3", Text("InspectRoom/SpeedUpBuilding/Cost"));
 		commands.Execute("click InspectRoom/SpeedUpBuilding/SpeedUp");
 		Assert.False(harpoon.isBuilt);
-		ResourceManager.GetSingleton().AddToResource(ResourceManager.ResourceType.CRYSTAL, 1, false);
+		ResourceManager.GetSingleton().AddToResource(ResourceManager.ResourceType.CRYSTAL, 3, false);
 		commands.Execute("click InspectRoom/SpeedUpBuilding/SpeedUp");
 		Assert.True(harpoon.isBuilt);
 		Assert.Equal(0, ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.CRYSTAL));

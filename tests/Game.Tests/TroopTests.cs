@@ -49,7 +49,7 @@ public class TroopTests
 		Assert.Equal(800 - 15 - 10 - 15, Mana());
 		// A unit joins the others of its type.
 		Assert.Equal(new List<AerialLauncher.AmmoType> { Whelp, Whelp, Stone }, nest.trainingQueue);
-		Assert.Equal("3/10", Commands.Find("TrainWindow/Capacity").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("3/15", Commands.Find("TrainWindow/Capacity").GetComponent<UnityEngine.UI.Text>().text);
 
 		Later(4);
 		Assert.Empty(housing.housedTroops);
@@ -59,7 +59,7 @@ public class TroopTests
 		Assert.Equal(new List<AerialLauncher.AmmoType> { Whelp, Whelp, Stone }, housing.housedTroops);
 		Assert.Empty(nest.trainingQueue);
 		commands.Execute("tap -5 1.5");
-		Assert.Equal("3/10", Commands.Find("InspectRoom/Housing/Capacity").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("3/15", Commands.Find("InspectRoom/Housing/Capacity").GetComponent<UnityEngine.UI.Text>().text);
 
 		EngineHost.Run(3);
 		PlayerPrefs.DeleteAll();
@@ -83,7 +83,7 @@ public class TroopTests
 		commands.Execute("click TrainWindow/Unit2/Train");
 		Assert.Equal(new List<AerialLauncher.AmmoType> { Stone }, nest.trainingQueue);
 		// The nest's training shares its housing's room: queued and housed together fill it.
-		for (int i = 0; i < 9; i++)
+		for (int i = 0; i < 14; i++)
 			housing.housedTroops.Add(Whelp);
 		ResourceManager.GetSingleton().AddToResource(ResourceManager.ResourceType.MANA, 100, false);
 		commands.Execute("click TrainWindow/Unit1/Train");
@@ -98,7 +98,7 @@ public class TroopTests
 		housing.housedTroops.RemoveRange(0, 5);
 		Later(1);
 		Assert.Empty(nest.trainingQueue);
-		Assert.Equal(Stone, housing.housedTroops[5]);
+		Assert.Equal(Stone, housing.housedTroops[10]);
 	}
 
 	[Fact]
@@ -125,7 +125,7 @@ public class TroopTests
 		commands.Execute("click TrainWindow/Unit2/Train");
 		commands.Execute("tap -5 1.5");
 		EngineHost.Step();
-		Assert.Equal("3/10", Commands.Find("InspectRoom/Housing/Capacity").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal("3/15", Commands.Find("InspectRoom/Housing/Capacity").GetComponent<UnityEngine.UI.Text>().text);
 		commands.Execute("click InspectRoom/SpeedUpTraining/SpeedUp");
 		Assert.Equal(new List<AerialLauncher.AmmoType> { Whelp, Stone, Stone }, housing.housedTroops);
 		Assert.Equal(24, ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.CRYSTAL));
