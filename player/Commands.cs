@@ -1,4 +1,4 @@
-// The start's typed commands (DESIGN.md): wait, click, drag, press, move, release, tap, type, set, key, show, quit.
+// The start's typed commands (DESIGN.md): wait, click, drag, press, move, release, tap, type, set, key, scroll, tilt, show, quit.
 using System;
 using System.Globalization;
 using System.IO;
@@ -41,6 +41,8 @@ public class Commands
 				case "type": Type(Find(words[1]), string.Join(" ", words.Skip(2))); break;
 				case "set": Set(Find(words[1]), words[2]); break;
 				case "key": Key(words[1]); return true;
+				case "scroll": EngineHost.SetAxis("Mouse ScrollWheel", Number(words[1])); break;
+				case "tilt": EngineHost.SetAcceleration(new Vector3(Number(words[1]), Number(words[2]), Number(words[3]))); break;
 				case "show": Show(words.Length > 1 ? Find(words[1]) : null); return true;
 				case "quit": return false;
 				default: output.WriteLine("unknown command: " + words[0]); return true;
@@ -181,7 +183,10 @@ public class Commands
 
 	private void Show(GameObject root)
 	{
-		output.WriteLine("view: " + GameViewBehaviour.currentGameView + "  scene: " + Application.loadedLevelName);
+		Camera camera = Camera.main;
+		output.WriteLine("view: " + GameViewBehaviour.currentGameView + "  scene: " + Application.loadedLevelName + (camera == null ? "" : "  camera: position "
+			+ camera.transform.position + " rotation " + camera.transform.eulerAngles
+			+ (camera.orthographic ? " size " + camera.orthographicSize.ToString("0.##", CultureInfo.InvariantCulture) : " fov " + camera.fieldOfView.ToString("0.##", CultureInfo.InvariantCulture))));
 		var roots = root != null ? new[] { root.transform } : GameObject.FindObjectsOfType<Transform>()
 			.Where(t => t.parent == null && t.gameObject.activeInHierarchy).ToArray();
 		foreach (Transform t in roots)

@@ -150,8 +150,8 @@ public static class AttackPrefabs
 			flier.particleMode = mode;
 			flier.damageRadius = 3;
 			flier.visionRange = 100;
-			flier.attackSoundKey = type.ToString().ToLower() + ".attack";
-			flier.hitSoundKey = type.ToString().ToLower() + ".hit";
+			flier.attackSoundKey = "dragon.attack";
+			flier.hitSoundKey = "dragon.hit";
 			flier.attackableRect = new Rect(-size / 2, -size / 2, size, size);
 			go.AddComponent<RecordableObject>();
 		});

@@ -45,6 +45,7 @@ namespace UnityEngine
 		public static void SetKey(KeyCode key, bool pressed) { Input.SetKey(key, pressed); }
 		public static void SetAxis(string name, float v) { Input.s_Axes[name] = v; }
 		public static void SetTouches(Touch[] t) { Input.s_Touches = t ?? new Touch[0]; }
+		public static void SetAcceleration(Vector3 a) { Input.s_Acceleration = a; Input.s_HasAccelerometer = true; }
 
 		public static void Step()
 		{

@@ -10,6 +10,9 @@ namespace UnityEngine
 		static HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>();
 		internal static Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		internal static Touch[] s_Touches = new Touch[0];
+		// A device that reports its acceleration once the host sets one.
+		internal static Vector3 s_Acceleration;
+		internal static bool s_HasAccelerometer;
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
 		public static bool GetMouseButton(int button) { return s_Held[button]; }
@@ -24,7 +27,7 @@ namespace UnityEngine
 		public static int touchCount { get { return s_Touches.Length; } }
 		public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
+		public static Vector3 acceleration { get { return s_Acceleration; } }
 
 		internal static void SetButton(int button, bool pressed)
 		{
@@ -57,6 +60,8 @@ namespace UnityEngine
 			s_Axes.Clear();
 			s_Touches = new Touch[0];
 			s_MousePosition = Vector3.zero;
+			s_Acceleration = Vector3.zero;
+			s_HasAccelerometer = false;
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public static class SystemInfo
 	{
-		public static bool supportsAccelerometer { get { return false; } }
+		public static bool supportsAccelerometer { get { return Input.s_HasAccelerometer; } }
 		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
 		public static string deviceModel { get { return Environment.OSVersion.Platform + " PC"; } }
 

@@ -160,6 +160,17 @@ public class AttackTests
 	}
 
 	[Fact]
+	public void AWhelpDroppedNearTheCastleBreathesOnARoomWithTheDragonsSounds()
+	{
+		PveAttack(AerialLauncher.AmmoType.WHELP);
+		Run("click Attack/Troop1", "wait 1", "tap -8 2", "wait 6");
+		Assert.Contains(Object.FindObjectsOfType<BuildingPiece>(), p => p.forceTaken > 0);
+		AudioSource[] sounds = Object.FindObjectOfType<AudioManager>().GetComponents<AudioSource>();
+		Assert.Contains(sounds, s => s.clip.name == "dragon_attack");
+		Assert.Contains(sounds, s => s.clip.name == "dragon_hit");
+	}
+
+	[Fact]
 	public void DestroyingEveryRoomWinsWithThreeStarsAndTheLootReachesTheServerAndMain()
 	{
 		AttackManager attack = PveAttack(AerialLauncher.AmmoType.AMMO_STONE);

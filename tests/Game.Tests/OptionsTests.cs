@@ -152,6 +152,18 @@ public class OptionsTests
 		Assert.True(Quaternion.Angle(Quaternion.identity, rig.rotation) < 1);
 	}
 
+	[Fact]
+	public void TheDeviceTiltTurnsTheCameraAsFarAsTheTiltOptionAllows()
+	{
+		FirstStart(5, true);
+		EngineHost.SetAcceleration(new Vector3(0.5f, 0, -0.5f));
+		EngineHost.Run(2);
+		Assert.True(Quaternion.Angle(Quaternion.identity, Camera.main.transform.rotation) > 5);
+		Find<UIOptions>().tiltSlider.value = 0;
+		EngineHost.Run(2);
+		Assert.True(Quaternion.Angle(Quaternion.identity, Camera.main.transform.rotation) < 0.5f);
+	}
+
 	/// <summary>The pointer for one frame: down at a world point (true), moved there (null) or up where it is (false).</summary>
 	private static void Pointer(Vector3 world, bool? pressed)
 	{

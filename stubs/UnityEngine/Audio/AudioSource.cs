@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AudioSource; plays for its clip's length in game time (silently).
+// Stand-in for the Unity engine: AudioSource; plays for its clip's length in game time (silently), saying so in the log.
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -25,6 +25,8 @@ namespace UnityEngine
 		{
 			m_Playing = clip != null;
 			m_StartTime = Time.time;
+			if (m_Playing)
+				Debug.Log("Sound: " + clip.name + " " + volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
 		}
 
 		public void Stop() { m_Playing = false; }
