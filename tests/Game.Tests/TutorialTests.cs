@@ -71,6 +71,30 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void TheNestHousesTheTenWhelpsAndFiveStonesThatTheTrainingStepsAskFor()
+	{
+		Start(Player(GameTest.StartServer(), "GoToTrain"));
+		ResourceManager.GetSingleton().AddToResource(ResourceManager.ResourceType.MANA, 800, false);
+		commands.Execute("tap -5 1.5");
+		EngineHost.Run(1);
+		commands.Execute("click InspectRoom/Train");
+		EngineHost.Run(1);
+		Assert.Equal(TutorialManager.TutorialState.TrainWhelps, TutorialManager.tutorialState);
+		for (int i = 0; i < 10; i++)
+			commands.Execute("click TrainWindow/Unit1/Train");
+		EngineHost.Run(1);
+		Assert.Equal(TutorialManager.TutorialState.TrainStones, TutorialManager.tutorialState);
+		int mana = ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.MANA);
+		for (int i = 0; i < 5; i++)
+			commands.Execute("click TrainWindow/Unit2/Train");
+		TroopTrainer nest = Object.FindObjectOfType<TroopTrainer>();
+		Assert.Equal(5, nest.trainingQueue.FindAll(x => x == AerialLauncher.AmmoType.AMMO_STONE).Count + nest.GetComponent<TroopHousing>().housedTroops.FindAll(x => x == AerialLauncher.AmmoType.AMMO_STONE).Count);
+		Assert.Equal(mana - 5 * 10, ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.MANA));
+		EngineHost.Run(1);
+		Assert.Equal(TutorialManager.TutorialState.CompleteTraining, TutorialManager.tutorialState);
+	}
+
+	[Fact]
 	public void ProgressSavedInTheMiddleOfTheFirstAttackResumesAtTheEnemysArrival()
 	{
 		Start(Player(GameTest.StartServer(), "SelectAmmo"));
