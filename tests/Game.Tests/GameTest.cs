@@ -12,10 +12,11 @@ using dtos.toServer;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Shared setup: a temporary persistent data folder whose clientConfig.xml points the game at this machine.</summary>
+/// <summary>Shared setup: a new temporary persistent data folder whose clientConfig.xml points the game at this machine.</summary>
 public static class GameTest
 {
-	public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+	// A new folder each run: an earlier run's server state on a port taken again would come back.
+	public static readonly string DataPath = Directory.CreateTempSubdirectory("game-tests-").FullName;
 
 	/// <summary>A port on 127.0.0.1 where nothing answers.</summary>
 	public const int ClosedPort = 9;
@@ -23,7 +24,6 @@ public static class GameTest
 	[ModuleInitializer]
 	internal static void Init()
 	{
-		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
 		PointAt(ClosedPort);
 		Scenes.RegisterAll();
@@ -95,6 +95,7 @@ public static class GameTest
 	public static void NewProcess()
 	{
 		StaticGameUtility.dataLoaded = false;
+		StaticGameUtility.useSketch = false;
 		StaticGameUtility.castleData = null;
 		StaticGameUtility.economyData = null;
 		StaticGameUtility.username = null;
