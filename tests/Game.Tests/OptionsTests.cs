@@ -72,6 +72,7 @@ public class OptionsTests
 		Assert.StartsWith("build_theme", source.clip.name);
 		Assert.True(source.isPlaying);
 		float full = source.volume;
+		Assert.Equal(MusicPlayer.globalMusicVolume, full, 3);
 
 		music.OnGameViewChanged(GameViewController.GameView.Main, GameViewController.GameView.FindOpponent, GameViewController.GameViewChangeSource.UI);
 		EngineHost.Run(1);
@@ -79,6 +80,7 @@ public class OptionsTests
 		music.OnGameViewChanged(GameViewController.GameView.FindOpponent, GameViewController.GameView.Attack, GameViewController.GameViewChangeSource.UI);
 		EngineHost.Run(2.5f);
 		Assert.Equal("combat_theme", source.clip.name);
+		Assert.True(source.isPlaying);
 		EngineHost.Run(3);
 		Assert.Equal(full, source.volume, 3);
 

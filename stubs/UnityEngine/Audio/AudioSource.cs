@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
+		AudioClip m_Clip;
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
@@ -11,6 +11,12 @@ namespace UnityEngine
 		public float spatialBlend;
 		bool m_Playing;
 		float m_StartTime;
+
+		// Unity stops the playing clip when another is assigned; the new one waits for Play().
+		public AudioClip clip {
+			get { return m_Clip; }
+			set { if (value != m_Clip) m_Playing = false; m_Clip = value; }
+		}
 
 		public bool isPlaying {
 			get {
