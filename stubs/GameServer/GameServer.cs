@@ -68,10 +68,21 @@ public class GameServer
 
 	public void Run(int port)
 	{
+		Serve(Listen(port));
+	}
+
+	// Started before anything connects: a connection during HttpListener.Start() makes it throw.
+	public HttpListener Listen(int port)
+	{
 		var listener = new HttpListener();
 		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		listener.Start();
 		Console.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/ state " + statePath + " minimum client version " + minClientVersion);
+		return listener;
+	}
+
+	public void Serve(HttpListener listener)
+	{
 		while (true)
 			Answer(listener.GetContext());
 	}

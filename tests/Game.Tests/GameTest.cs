@@ -43,12 +43,8 @@ public static class GameTest
 		probe.Stop();
 		string state = Path.Combine(DataPath, "server-" + port + ".json");
 		server::GameServer gameServer = new server::GameServer(state, minClientVersion);
-		new Thread(() => gameServer.Run(port)) { IsBackground = true }.Start();
-		for (int tries = 0; tries < 100; tries++)
-		{
-			try { using (new TcpClient("127.0.0.1", port)) break; }
-			catch (SocketException) { Thread.Sleep(20); }
-		}
+		HttpListener listener = gameServer.Listen(port);
+		new Thread(() => gameServer.Serve(listener)) { IsBackground = true }.Start();
 		PointAt(port);
 		return port;
 	}
