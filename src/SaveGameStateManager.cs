@@ -172,7 +172,7 @@ public class SaveGameStateManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Forces immediate saves with no delay, even when no change was flagged.
+    /// Posts the flagged changes at once, with no delay; with no change flagged nothing is saved.
     /// </summary>
     public void FlushChanges()
     {
@@ -407,8 +407,8 @@ public class SaveGameStateManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Numbers exported levels from 1; each construction file is paired with the next file in the
-    /// directory listing, taken as its economy file.
+    /// Numbers exported levels from 1, one for each construction file; key n names the files that
+    /// Export wrote for level n.
     /// </summary>
     public void updateDictionary()
     {
@@ -421,9 +421,9 @@ public class SaveGameStateManager : MonoBehaviour
         {
             if (temp.GetValue(i).ToString().Contains("-construction_data.xml"))
             {
-                // Depends on directory order putting the economy file right after its construction
-                // file.
-                myDict.Add(key, new string[] { temp.GetValue(i).ToString(), temp.GetValue(i + 1).ToString() });
+                // Named as StoreData names them, not taken from the directory order.
+                string level = Application.persistentDataPath + "/" + "pve_level_" + key + "-";
+                myDict.Add(key, new string[] { level + constructionFilename + ".xml", level + economyFilename + ".xml" });
                 key++;
             }
         }

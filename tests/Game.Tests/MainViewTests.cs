@@ -67,6 +67,22 @@ public class MainViewTests
 	}
 
 	[Fact]
+	public void TenExportedLevelsImportByTheirNumbers()
+	{
+		PastTheTutorial();
+		GameTest.Boot(5);
+		// Level n is exported holding 1000 + n gold.
+		for (int n = 1; n <= 10; n++)
+		{
+			ResourceManager.GetSingleton().AddToResource(ResourceManager.ResourceType.GOLD, 1, false);
+			SaveGameStateManager.GetSingleton().Export();
+		}
+		SaveGameStateManager.importLvlNumber = 2;
+		SaveGameStateManager.GetSingleton().Import();
+		Assert.Equal(1002, StaticGameUtility.economyData.resourceMaterialModel.goldAmount);
+	}
+
+	[Fact]
 	public void TappingARoomShowsItsNameLevelAndStatsAndCloseHidesIt()
 	{
 		PastTheTutorial();
