@@ -27,17 +27,19 @@ public static class ClientConfig {
 		string filePath = Application.persistentDataPath;
 		Debug.Log("Loading clientConfig from " + filePath);
 		if (File.Exists(filePath + fileName)) {
-			FileStream file = File.OpenRead(filePath + fileName);
-			XmlSerializer reader = new XmlSerializer(typeof(Configs));
+			// Closed even when the XML does not deserialize.
+			using (FileStream file = File.OpenRead(filePath + fileName)) {
+				XmlSerializer reader = new XmlSerializer(typeof(Configs));
 
-			Configs settings = new Configs();
-			// An empty file gives default values instead of a deserialize error.
-			if (file.Length != 0) {
-				settings = (reader.Deserialize(file)) as Configs;
+				Configs settings = new Configs();
+				// An empty file gives default values instead of a deserialize error.
+				if (file.Length != 0) {
+					settings = (reader.Deserialize(file)) as Configs;
+				}
+				file.Dispose();
+				Debug.Log("clientConfig loaded");
+				return settings;
 			}
-			file.Dispose();
-			Debug.Log("clientConfig loaded");
-			return settings;
 		} else {
 			return null;
 		}

@@ -142,9 +142,7 @@ public static class Helper
 
 	public static double LongMillisecondsToDoubleSeconds(long longTimestamp)
 	{
-		// The division is integer division, so fractions of a second are dropped before the result
-		// becomes a double: 1999 ms gives 1.0.
-		return longTimestamp / (long)1000;
+		return longTimestamp / 1000.0;
 	}
 
 	public static string WhenHappened(double timestamp)

@@ -319,7 +319,10 @@ public class HudController : GameViewBehaviour, IUnitCreatedHandler, ICrystalBun
 		// After 0.8 seconds the crystal HUD goes back to the free list but is not deactivated
 		// here; until then it stays in the used list and cannot be handed out again.
 		DelayThenDo(0.8f, () => {
-			freeCrystalHuds.Add(hud);
+			// A scene load in between has already returned it.
+			if (usedCrystalHuds.Contains(hud)) {
+				freeCrystalHuds.Add(hud);
+			}
 			usedCrystalHuds.Remove(hud);
 		});
 	}

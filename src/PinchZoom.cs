@@ -851,6 +851,11 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
             }
         }
 
+        // With no pieces at all the x range starts at 0 too, so the centre stays a number.
+        if (minX > maxX)
+        {
+            minX = maxX = 0;
+        }
 
 
         Camera cam = camera;

@@ -8,7 +8,11 @@ public class ScreenshotGrabber : MonoBehaviour
 {
 	void Awake () 
 	{
-		DontDestroyOnLoad(this.gameObject);
+		// Outside play mode the engine refuses it.
+		if(Application.isPlaying)
+		{
+			DontDestroyOnLoad(this.gameObject);
+		}
 	}
 	
 	// Use this for initialization

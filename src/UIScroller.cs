@@ -22,4 +22,9 @@ public class UIScroller : MonoBehaviour {
 
         scrollMaterial.SetVector("_Offset", offset);
     }
+
+    private void OnDestroy() {
+        // The copy is this component's own; DestroyImmediate works in edit mode too.
+        DestroyImmediate(scrollMaterial);
+    }
 }

@@ -15,6 +15,7 @@ namespace UnityEngine
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
 		public static int loadedLevel { get { return s_LoadedLevel; } }
 		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 
 		public static void LoadLevel(string name) { EngineHost.RequestLoad(name, false); }
