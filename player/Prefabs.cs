@@ -70,6 +70,13 @@ public static class Prefabs
 		GameObject model = Part("Model", parent);
 		PieceModelPlacer.PieceDamageConfig part = new PieceModelPlacer.PieceDamageConfig();
 		part.mintCondition = Part("Mint", model.transform);
+		// Two segments of the intact model, each with a mesh of its own that PieceModelPlacer stretches.
+		for (int i = 1; i <= 2; i++)
+		{
+			MeshFilter segment = Scenes.Make<MeshFilter>("Segment" + i, part.mintCondition.transform);
+			segment.transform.localPosition = new Vector3(0f, i - 1.5f, 0f);
+			segment.sharedMesh = new Mesh { vertices = new[] { new Vector3(0f, 0f, -0.5f * i), new Vector3(0f, 0f, 0.5f * i) } };
+		}
 		part.damaged = Part("Damaged", model.transform);
 		part.roof = Part("Roof", model.transform);
 		part.floor = Part("Floor", model.transform);

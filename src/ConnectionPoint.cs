@@ -545,10 +545,8 @@ public class ConnectionPoint : InputObject
 
 		foreach (BuildingPiece pp in GameObject.FindObjectsOfType<BuildingPiece>())
 		{
-			Vector3 minimum = new Vector3(float.PositiveInfinity,
-				float.PositiveInfinity);
-			Vector3 maximum = new Vector3(float.NegativeInfinity,
-				float.NegativeInfinity);
+			Vector3 minimum = pp.sizeCollider.bounds.min;
+			Vector3 maximum = pp.sizeCollider.bounds.max;
 			
 			Vector3 aa1 = transform.position;
 			Vector3 aa2 = newConnectPoint.transform.position;
@@ -610,13 +608,14 @@ public class ConnectionPoint : InputObject
 		hingeControl2.motorTorque = constructionPiece.hingeMotorTorque;
 		
 		// Clearing the state stops Update from moving the placed piece any further.
+		ConstructionPiece placedPiece = constructionPiece;
 		createdPiece = null;
 		constructionPiece = null;
 		select = false;
 
 		GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IWallRangeHandler>((x,y) => x.OnHideWallRange());
 
-		GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IPiecePlacedHandler>((x,y) => x.OnPiecePlaced(constructionPiece));
+		GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IPiecePlacedHandler>((x,y) => x.OnPiecePlaced(placedPiece));
 
 		// Tutorial listeners are told only while a tutorial restriction is active.
 		if (tutorialAllowedConnectionFrom.HasValue)

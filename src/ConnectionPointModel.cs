@@ -26,6 +26,7 @@ public class ConnectionPointModel
 	/// <summary>
 	/// Joint kinds share one shape but stay separate so each list restores its own joint type.
 	/// </summary>
+	[Serializable]
 	public class BuildingJointModel
 	{
 		public string connectedBodyId;
@@ -35,6 +36,7 @@ public class ConnectionPointModel
 		public float jointAnchorX;
 	}
 	
+	[Serializable]
 	public class JointToJointModel
 	{
 		public string connectedBodyId;
@@ -44,6 +46,7 @@ public class ConnectionPointModel
 		public float jointAnchorX;
 	}
 	
+	[Serializable]
 	public class HingeJointModel
 	{
 		public string connectedBodyId;

@@ -485,7 +485,7 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 						ConstructionPiece cpiece = dmap[hingeModel.connectedBodyId] as ConstructionPiece;
 						HingeJoint2D newJoint = point.gameObject.AddComponent<HingeJoint2D>();
 						newJoint.connectedBody = cpiece.GetComponent<Rigidbody2D>();
-						newJoint.anchor = new Vector3(model.hingeJoints[0].jointAnchorX, model.hingeJoints[0].jointAnchorY);
+						newJoint.anchor = new Vector3(hingeModel.jointAnchorX, hingeModel.jointAnchorY);
 						// The connected anchor sits at the piece end that touches this point: a
 						// length of 4 gives y = 2 at the start point and y = -2 at the end point.
 						newJoint.connectedAnchor = new Vector3(0, point == cpiece.startPoint ? cpiece.pieceLength * 0.5f : cpiece.pieceLength * -0.5f);

@@ -91,7 +91,7 @@ public class MovableObject : InputObject, ICompleteTutorialObjectiveHandler, IEn
 		base.DoOnMouseUp ();
 		if(GUIViewController.GetSingleton().currentViewMode != GUIViewController.ViewMode.BUILD) return;
 		holding = false;
-		selected = false;
+		DeselectObject();
 	}
 	
 	void MoveObject() {
@@ -161,10 +161,8 @@ public class MovableObject : InputObject, ICompleteTutorialObjectiveHandler, IEn
 	#region ICompleteTutorialObjectiveHandler implementation
 	public void OnEnterTutorialState (TutorialManager tutorialManager, TutorialManager.TutorialState newState)
 	{
-		// During any unfinished tutorial state the object is locked in place.
-		if (newState != TutorialManager.TutorialState.Done) {
-			movable = false;
-		}
+		// During any unfinished tutorial state the object is locked in place; Done frees it again.
+		movable = newState == TutorialManager.TutorialState.Done;
 	}
 
 	public void OnTutorialObjectiveCompleted ()

@@ -57,14 +57,15 @@ public class PieceModelPlacer : MonoBehaviour {
         }
 
         /// <summary>
-        /// Shows the damaged model below half health, e.g. 40 of 100 gives 0.4. Unlike the other
-        /// methods this assumes both models are assigned.
+        /// Shows the damaged model below half health, e.g. 40 of 100 gives 0.4. Without a damaged
+        /// model the intact one stays shown; the intact model must be assigned.
         /// </summary>
         public void UpdateStatus(float maxHealth, float currentHealth)
         {
-            bool isDamaged = (currentHealth / maxHealth) < 0.5f;
+            bool isDamaged = (currentHealth / maxHealth) < 0.5f && damaged != null;
             mintCondition.SetActive(!isDamaged);
-            damaged.SetActive(isDamaged);
+            if (damaged != null)
+                damaged.SetActive(isDamaged);
         }
 
         /// <summary>
@@ -72,7 +73,7 @@ public class PieceModelPlacer : MonoBehaviour {
         /// </summary>
         public GameObject GetActive(bool isRoof)
         {
-            if (damaged.activeSelf)
+            if (damaged != null && damaged.activeSelf)
                 return damaged;
 
             return mintCondition;
@@ -96,10 +97,16 @@ public class PieceModelPlacer : MonoBehaviour {
         }
 
         /// <summary>
-        /// Cache keyed by part, piece type, level and length in hundredths, so pieces of equal
-        /// length share one scaled mesh.
+        /// Cache keyed by part, piece type, level, and length in hundredths with the child's unscaled
+        /// mesh, so each child of pieces of equal length shares one scaled mesh.
         /// </summary>
-        static Dictionary<PiecePart, Dictionary<ConstructionPiece.PieceType, Dictionary<int, Dictionary<int, Mesh>>>> pieceScaledMeshes = new Dictionary<PiecePart, Dictionary<ConstructionPiece.PieceType, Dictionary<int, Dictionary<int, Mesh>>>>();
+        static Dictionary<PiecePart, Dictionary<ConstructionPiece.PieceType, Dictionary<int, Dictionary<KeyValuePair<int, Mesh>, Mesh>>>> pieceScaledMeshes = new Dictionary<PiecePart, Dictionary<ConstructionPiece.PieceType, Dictionary<int, Dictionary<KeyValuePair<int, Mesh>, Mesh>>>>();
+
+        /// <summary>
+        /// Each scaled mesh with the unscaled mesh and the factor it was made from, so a child scaled
+        /// again starts from its unscaled mesh and position.
+        /// </summary>
+        static Dictionary<Mesh, KeyValuePair<Mesh, float>> scaledMeshSources = new Dictionary<Mesh, KeyValuePair<Mesh, float>>();
 
 
         /// <summary>
@@ -119,28 +126,37 @@ public class PieceModelPlacer : MonoBehaviour {
                 if (mesh == null)
                     return;
 
+                Mesh unscaledMesh = mesh.sharedMesh;
+                float scaledBefore = 1.0f;
+                if (unscaledMesh != null && scaledMeshSources.ContainsKey(unscaledMesh))
+                {
+                    scaledBefore = scaledMeshSources[unscaledMesh].Value;
+                    unscaledMesh = scaledMeshSources[unscaledMesh].Key;
+                }
+
                 // Length truncated to hundredths, e.g. 5.257 gives 525; lengths that truncate
-                // alike reuse the first mesh built.
-                int meshVariation = (int)(length * 100);
+                // alike reuse the first mesh built from the same unscaled mesh.
+                KeyValuePair<int, Mesh> meshVariation = new KeyValuePair<int, Mesh>((int)(length * 100), unscaledMesh);
                 if (!pieceScaledMeshes.ContainsKey(partType))
                 {
-                    pieceScaledMeshes[partType] = new Dictionary<ConstructionPiece.PieceType, Dictionary<int, Dictionary<int, Mesh>>>();
+                    pieceScaledMeshes[partType] = new Dictionary<ConstructionPiece.PieceType, Dictionary<int, Dictionary<KeyValuePair<int, Mesh>, Mesh>>>();
                 }
 
                 if (!pieceScaledMeshes[partType].ContainsKey(type))
                 {
-                    pieceScaledMeshes[partType][type] = new Dictionary<int, Dictionary<int, Mesh>>();
+                    pieceScaledMeshes[partType][type] = new Dictionary<int, Dictionary<KeyValuePair<int, Mesh>, Mesh>>();
                 }
 
                 if (!pieceScaledMeshes[partType][type].ContainsKey(level))
                 {
-                    pieceScaledMeshes[partType][type][level] = new Dictionary<int, Mesh>();
+                    pieceScaledMeshes[partType][type][level] = new Dictionary<KeyValuePair<int, Mesh>, Mesh>();
                 }
 
                 if (!pieceScaledMeshes[partType][type][level].ContainsKey(meshVariation))
                 {
-                    // Reading MeshFilter.mesh gives this filter its own instance, so scaling does
-                    // not alter the imported asset.
+                    // Reading MeshFilter.mesh gives this filter its own instance of the unscaled
+                    // mesh, so scaling does not alter the imported asset.
+                    mesh.sharedMesh = unscaledMesh;
                     Mesh t_Mesh = mesh.mesh;
                     List<Vector3> t_Vertices = new List<Vector3>();
                     foreach (Vector3 v_Vertices in t_Mesh.vertices)
@@ -153,13 +169,14 @@ public class PieceModelPlacer : MonoBehaviour {
                     }
                     t_Mesh.vertices = t_Vertices.ToArray();
                     pieceScaledMeshes[partType][type][level][meshVariation] = t_Mesh;
+                    scaledMeshSources[t_Mesh] = new KeyValuePair<Mesh, float>(unscaledMesh, length / pieceLength);
                 }
                 // Assigned as sharedMesh so every piece with the same key points to the one cached
                 // mesh.
                 mesh.sharedMesh = pieceScaledMeshes[partType][type][level][meshVariation];
 
                 Vector3 t_NewPosition = mesh.gameObject.transform.localPosition;
-                t_NewPosition.y = t_NewPosition.y * length / pieceLength;
+                t_NewPosition.y = t_NewPosition.y / scaledBefore * length / pieceLength;
                 mesh.gameObject.transform.localPosition = t_NewPosition;
             }
 

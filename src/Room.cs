@@ -63,7 +63,10 @@ public class Room : GameViewBehaviour
 
     public void Init()
     {
-        PositionByCenter();
+        if (!PositionByCenter())
+        {
+            return;
+        }
         int mask = 1 << LayerMask.NameToLayer("Rooms");
         int mask2 = 1 << LayerMask.NameToLayer("Pieces");
         float num = float.NegativeInfinity;

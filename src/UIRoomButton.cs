@@ -194,6 +194,7 @@ public class UIRoomButton : GameViewBehaviour, IPointerClickHandler, IDragHandle
         // already popped back.
         if (draggingButton) {
             transform.position = myRealPosition; // popback
+            draggingButton = false;
         }
     }
 

@@ -159,4 +159,62 @@ public class BuildTests
 		Assert.Equal("Main", Application.loadedLevelName);
 		Assert.Equal(40, FreeWood());
 	}
+
+	[Fact]
+	public void ADefenceHeldToMoveShowsItsRangeUntilItIsLetGo()
+	{
+		InBuild(GameTest.StartServer());
+		commands.Execute("press 5 1.5");
+		EngineHost.Run(0.7f);
+		UIDefenseHud range = Object.FindObjectOfType<UIDefenseHud>();
+		Assert.True(range.gameObject.activeSelf);
+		commands.Execute("release");
+		EngineHost.Run(0.2f);
+		Assert.False(range.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void EachSegmentOfADrawnWallIsStretchedOnceFromItsOwnMeshToTheFinalLength()
+	{
+		InBuild(GameTest.StartServer());
+		commands.Execute("press 8 4");
+		commands.Execute("move 10 8");
+		commands.Execute("move 12 8");
+		commands.Execute("release");
+		EngineHost.Run(0.4f);
+		ConstructionPiece wall = System.Array.Find(Object.FindObjectsOfType<ConstructionPiece>(), p => p.transform.position == new Vector3(10, 6, 0));
+		// 5.66 long, so the 6 model stretched by 5.66 / 6.
+		float stretch = wall.pieceLength / 6f;
+		MeshFilter[] model = Prefabs.Piece(ConstructionPiece.PieceType.WOOD).GetComponentsInChildren<MeshFilter>(true);
+		MeshFilter[] segments = wall.GetComponentsInChildren<MeshFilter>(true);
+		Assert.Equal(2, segments.Length);
+		for (int i = 0; i < segments.Length; i++)
+		{
+			Assert.Equal(model[i].transform.localPosition.y * stretch, segments[i].transform.localPosition.y, 4);
+			Assert.Equal(model[i].sharedMesh.vertices[1].z * stretch, segments[i].sharedMesh.vertices[1].z, 4);
+		}
+	}
+
+	[Fact]
+	public void ARoomButtonLetGoNearItsPlaceIsNotDraggedLaterWhenItsRoomCannotBeBuilt()
+	{
+		InBuild(GameTest.StartServer());
+		commands.Execute("set Build/Rooms on");
+		int rooms = Object.FindObjectsOfType<BuildingPiece>().Length;
+		// Let go 50 UI units from its place: no room.
+		Vector3 place = Object.FindObjectOfType<UICameraController>().cam.WorldToScreenPoint(Commands.Find("RoomList/Resource/ManaStorage").transform.position);
+		Ray ray = Camera.main.ScreenPointToRay(place + new Vector3(50f, 0f));
+		Vector3 near = ray.GetPoint(-ray.origin.z / ray.direction.z);
+		commands.Execute("drag RoomList/Resource/ManaStorage " + near.x + " " + near.y);
+
+		// The gold storage takes the only builder.
+		commands.Execute("drag RoomList/Resource/GoldStorage -3.2 -3.2");
+		EngineHost.Run(0.2f);
+		commands.Execute("set Build/Rooms off");
+		commands.Execute("set Build/Rooms on");
+		Assert.Equal(ConstructionSingleton.BuildAttemptResult.NoBuilders, ConstructionSingleton.GetSingleton().CanIBuild(BuildingPiece.BuildingType.MANA_STORAGE));
+		commands.Execute("drag RoomList/Resource/ManaStorage 3 -3.2");
+		Assert.True(Object.FindObjectOfType<UIBuild>().GetComponent<Animator>().GetBool("show_rooms"));
+		Assert.Equal(rooms + 1, Object.FindObjectsOfType<BuildingPiece>().Length);
+	}
 }
