@@ -253,17 +253,11 @@ public class TroopTrainer : BuildingFeature
         }
 
         // Subtracts time already spent on the head troop: 30 s queued with 12 s elapsed leaves 18.
-        trainingTimeForEntireQueue -= Mathf.RoundToInt((float)Helper.GetDebuggedTimestamp() - (float)trainingStarted);
+        trainingTimeForEntireQueue -= Mathf.RoundToInt((float)(Helper.GetDebuggedTimestamp() - trainingStarted));
     }
 
     void Update()
     {
-        // Training is paused before the tutorial starts and during its two training steps.
-        if(TutorialManager.tutorialState == default(TutorialManager.TutorialState) || TutorialManager.tutorialState == TutorialManager.TutorialState.TrainWhelps || TutorialManager.tutorialState == TutorialManager.TutorialState.TrainStones)
-        {
-            return;
-        }
-
         if (linkCapacityWithHousing)
         {
             if(linkedTroopHousing == null)
@@ -281,6 +275,12 @@ public class TroopTrainer : BuildingFeature
                 // housing take effect here.
                 capacity = linkedTroopHousing.capacity;
             }
+        }
+
+        // Training is paused before the tutorial starts and during its two training steps.
+        if(TutorialManager.tutorialState == default(TutorialManager.TutorialState) || TutorialManager.tutorialState == TutorialManager.TutorialState.TrainWhelps || TutorialManager.tutorialState == TutorialManager.TutorialState.TrainStones)
+        {
+            return;
         }
 
         if (trainingQueue.Count == 0 || GUIViewController.GetSingleton().currentViewMode != GUIViewController.ViewMode.MAIN)
@@ -400,17 +400,19 @@ public class TroopTrainer : BuildingFeature
     {
         LoggingHelper.Logger.Log("train_troop_instantly_completed");
 
-        // Each troop is housed regardless of room; a troop with nowhere to go is dropped, yet the
-        // queue is cleared anyway.
-        foreach (AerialLauncher.AmmoType type in trainingQueue)
+        // Each troop with room is housed; a troop with nowhere to go stays queued and trains
+        // again once there is room.
+        foreach (AerialLauncher.AmmoType type in trainingQueue.ToList())
         {
+            if (!TroopHousing.HasRoom(type))
+                continue;
             TroopHousing.House(type);
+            trainingQueue.Remove(type);
             LoggingHelper.Logger.Log("train_troop_completed", new Dictionary<string, object>()
             {
                 {"type", type}
             });
         }
-        trainingQueue.Clear();
 
         trainingTimeForCurrent = 0;
         trainingTimeForEntireQueue = 0;

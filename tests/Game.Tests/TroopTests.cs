@@ -55,6 +55,8 @@ public class TroopTests
 		Assert.Empty(housing.housedTroops);
 		Later(2);
 		Assert.Equal(new List<AerialLauncher.AmmoType> { Whelp }, housing.housedTroops);
+		// The whelp and the stone left take 10 s, the whelp already a second in.
+		Assert.InRange(nest.trainingTimeForEntireQueue, 7.5f, 9.5f);
 		Later(10);
 		Assert.Equal(new List<AerialLauncher.AmmoType> { Whelp, Whelp, Stone }, housing.housedTroops);
 		Assert.Empty(nest.trainingQueue);
@@ -129,5 +131,22 @@ public class TroopTests
 		commands.Execute("click InspectRoom/SpeedUpTraining/SpeedUp");
 		Assert.Equal(new List<AerialLauncher.AmmoType> { Whelp, Stone, Stone }, housing.housedTroops);
 		Assert.Equal(24, ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.CRYSTAL));
+	}
+
+	[Fact]
+	public void CrystalsFinishTheUnitsThatHaveRoomAndTheOthersStayQueued()
+	{
+		TroopTrainer nest = OpenNest();
+		TroopHousing housing = nest.GetComponent<TroopHousing>();
+		commands.Execute("click TrainWindow/Unit1/Train");
+		commands.Execute("click TrainWindow/Unit1/Train");
+		// Filled meanwhile (as by another trainer) but for one place.
+		for (int i = 0; i < 14; i++)
+			housing.housedTroops.Add(Whelp);
+		commands.Execute("tap -5 1.5");
+		EngineHost.Step();
+		commands.Execute("click InspectRoom/SpeedUpTraining/SpeedUp");
+		Assert.Equal(15, housing.housedTroops.Count);
+		Assert.Equal(new List<AerialLauncher.AmmoType> { Whelp }, nest.trainingQueue);
 	}
 }
