@@ -172,7 +172,7 @@ public static partial class Scenes
 		NPC(NPCCharacter.NPCType.Generic, 9);
 	}
 
-	/// <summary>A walking character: idle, walk and jump clips, a model of parts merged into one, a marker above it.</summary>
+	/// <summary>A walking character: idle, walk and jump clips, a model of parts merged into one (a textured body, an untextured head above it), a marker above it.</summary>
 	private static void NPC(NPCCharacter.NPCType type, float x)
 	{
 		GameObject go = Make("NPC " + type);
@@ -185,9 +185,10 @@ public static partial class Scenes
 		foreach (string part in new[] { "Body", "Head" })
 		{
 			SkinnedMeshRenderer smr = Make<SkinnedMeshRenderer>(part, model);
-			smr.sharedMesh = new Mesh();
+			smr.transform.localPosition = new Vector3(0, part == "Head" ? 1 : 0, 0);
+			smr.sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up, Vector3.one }, uv = new[] { Vector2.zero, Vector2.right, Vector2.up, Vector2.one } };
 			smr.bones = new[] { bone };
-			smr.sharedMaterial = new Material(Shader.Find("Diffuse")) { mainTexture = new Texture2D(32, 32) };
+			smr.sharedMaterial = new Material(Shader.Find("Diffuse")) { mainTexture = part == "Head" ? null : new Texture2D(32, 32) };
 		}
 		model.gameObject.AddComponent<SkinnedMeshCombiner>();
 		Make<AlwaysAbove>("Marker", go.transform).localPosition = new Vector3(0, 2, 0);

@@ -46,10 +46,11 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 			foreach (Transform bone in smr.bones)
 				bones.Add(bone);
 			
-			// A texture is only added for meshes that have one, while rectangles are indexed by
-			// mesh, so they line up only when every mesh has a texture.
+			// Rectangles are indexed by mesh, so a mesh without a texture gets a blank one.
 			if (smr.material.mainTexture != null)
 				textures.Add(smr.GetComponent<Renderer>().material.mainTexture as Texture2D);
+			else
+				textures.Add(new Texture2D(1, 1));
 			
 			CombineInstance ci = new CombineInstance();
 			
@@ -57,7 +58,7 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 			// Holds each mesh's vertex count, used below to tell which packed texture rectangle a
 			// vertex falls in.
 			boneOffsets[i] = ci.mesh.vertexCount;
-			ci.transform = smr.transform.localToWorldMatrix;
+			ci.transform = transform.worldToLocalMatrix * smr.transform.localToWorldMatrix;
 			combine.Add(ci);
 			Destroy (smr.gameObject);
 		}
@@ -65,9 +66,8 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 		List<Matrix4x4> bindPoses = new List<Matrix4x4>();
 
 		for (int i = 0; i < bones.Count; i++) {
-			// A child's UVs are remapped into its packed rectangle; e.g. rect x 0.5 to 1.0 turns u
-			// 0.2 into 0.6.
-			bindPoses.Add(bones[i].worldToLocalMatrix * transform.worldToLocalMatrix );
+			// Maps this object's space, where the combined vertices lie, into the bone's space.
+			bindPoses.Add(bones[i].worldToLocalMatrix * transform.localToWorldMatrix );
 		}
 		
 		SkinnedMeshRenderer r = gameObject.AddComponent<SkinnedMeshRenderer>();
@@ -85,14 +85,16 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 
 		int verticesSum = 0;
 
+		// A child's UVs are remapped into its packed rectangle; e.g. rect x 0.5 to 1.0 turns u
+		// 0.2 into 0.6.
 		for (int i = 0; i < newUV.Length; i++) {
-			newUV[i].x = Mathf.Lerp (rects[j].xMin, rects[j].xMax, uvs[i].x);
-			newUV[i].y = Mathf.Lerp (rects[j].yMin, rects[j].yMax, uvs[i].y);
-
 			if (i >= boneOffsets[j] + verticesSum) {
 				verticesSum += boneOffsets[j];
 				j++;
 			}
+
+			newUV[i].x = Mathf.Lerp (rects[j].xMin, rects[j].xMax, uvs[i].x);
+			newUV[i].y = Mathf.Lerp (rects[j].yMin, rects[j].yMax, uvs[i].y);
 		}
 		
 		Material newMaterial = new Material(Shader.Find("Diffuse"));

@@ -248,4 +248,18 @@ public class AttackTests
 		// Warriors deal 8 a second (level 1): a few strikes in four seconds, not one per physics step.
 		Assert.InRange(room.forceTaken, 8f, 32f);
 	}
+
+	[Fact]
+	public void ACastleCharactersPartsAreMergedIntoOneMeshWithTheirOwnTexturesWhereTheyStood()
+	{
+		PveAttack(AerialLauncher.AmmoType.AMMO_STONE);
+		GameObject model = Commands.Find("NPC Builder/Model");
+		SkinnedMeshRenderer merged = model.GetComponent<SkinnedMeshRenderer>();
+		Mesh mesh = merged.sharedMesh;
+		// The packed texture holds the body's 32 pixels, then a blank one for the untextured head: the head's first corner maps there.
+		Assert.Equal(32f / 33, mesh.uv[4].x, 3);
+		// Skinned by its bone, that corner is where the head stood, one above the model's pivot.
+		Vector3 skinned = (merged.bones[0].localToWorldMatrix * mesh.bindposes[0]).MultiplyPoint(mesh.vertices[4]);
+		Assert.True(Vector3.Distance(model.transform.TransformPoint(Vector3.up), skinned) < 0.001f);
+	}
 }
