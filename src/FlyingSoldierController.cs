@@ -3,8 +3,8 @@ using UnityEngine.EventSystems;
 using System.Collections.Generic;
 
 /// <summary>
-/// Flier that keeps minDistanceToOtherFliers from the others, holds at least y=10 and attacks
-/// through a delayed projectile.
+/// Flier that keeps minDistanceToOtherFliers from the others and attacks through a delayed
+/// projectile.
 /// </summary>
 public class FlyingSoldierController : SoldierBaseController, IAttackHandler {
 
@@ -86,7 +86,8 @@ public class FlyingSoldierController : SoldierBaseController, IAttackHandler {
             return;
         }
 
-        // Clamped every step so no flier is sent below height 10, whatever Move or Stop chose.
+        // Move and Stop below choose moveTarget afresh, so this floor of 10 only holds in a step
+        // where Move finds its target gone; fliers come down to rooms at any height.
         moveTarget.y = Mathf.Max(moveTarget.y, 10.0f);
 
         if (im == null || !im.IsTargetable())

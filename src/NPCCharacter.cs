@@ -73,6 +73,9 @@ public class NPCCharacter : MonoBehaviour
 
 		if (canGetTo.Count == 0)
 		{
+			// It stays where it is, so the spawn it holds is claimed again.
+			if (currentSpawn != null)
+				currentSpawn.occupied = true;
 			nextTravelAt = Time.time + Random.Range(5f, 15f);
 			return;
 		}

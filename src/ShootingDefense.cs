@@ -240,9 +240,9 @@ public class ShootingDefense : BuildingFeature
             {
                 var otherBody = c.attachedRigidbody;
                 var diff = otherBody.transform.position - transform.position;
-                // distFactor runs from 0 at the centre to 1 at explosionRange. For example, a body
-                // 5 units away gets factor 0.5.
-                var distFactor = Vector2.Distance(otherBody.transform.position, transform.position) / explosionRange;
+                // distFactor runs from 1 at the centre to 0 at explosionRange. For example, a body
+                // 2 units away gets factor 0.8.
+                var distFactor = 1 - Vector2.Distance(otherBody.transform.position, transform.position) / explosionRange;
                 otherBody.AddForceAtPosition(diff.normalized * explosiveForce * distFactor, transform.position);
             }
 

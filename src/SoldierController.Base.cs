@@ -317,9 +317,9 @@ public abstract class SoldierBaseController : GameViewBehaviour, ITargetHandler
     public Rect GetAttackableRect()
     {
         return new Rect {
-            center = (Vector2)transform.position + attackableRect.center,
             width = attackableRect.width,
-            height = attackableRect.height
+            height = attackableRect.height,
+            center = (Vector2)transform.position + attackableRect.center
         };
     }
 }

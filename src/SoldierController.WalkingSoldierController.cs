@@ -93,10 +93,10 @@ public abstract class WalkingSoldierController : SoldierBaseController
                 // something in front of it.
                 if (closestObject != null && closestObject.GetGameObject() == currentTarget.GetGameObject())
                 {
-                    // In reach if the centre is within range, or the point along the direction
-                    // scaled by range lies inside the target's attackable rect.
+                    // In reach if the centre is within range, or the point range away along the
+                    // direction lies inside the target's attackable rect.
                     if (Vector3.Distance(pos, target) < range ||
-                        currentTarget.GetAttackableRect().Contains(pos + (target - pos) * range))
+                        currentTarget.GetAttackableRect().Contains(pos + (target - pos).normalized * range))
                     {
                         withinHitDistance = true;
                         var objectToDamage = currentTarget.GetGameObject().GetComponent<DestroyablePiece>();
@@ -349,6 +349,7 @@ public abstract class WalkingSoldierController : SoldierBaseController
         }
 
         bool handled = false;
+        bool headHit = false;
         foreach (var point in collision.contacts)
         {
             if (point.otherCollider == footCollider.GetComponent<Collider2D>())
@@ -365,13 +366,14 @@ public abstract class WalkingSoldierController : SoldierBaseController
             if (point.otherCollider == headCollider.GetComponent<Collider2D>())
             {
                 headContact = true;
+                headHit = true;
                 Debug.DrawRay(point.point, point.normal, Color.red);
             }
 
         }
         // Anything pressing on the head deals 30% of relative speed every step it stays, with no
         // minimum.
-        if (headContact)
+        if (headHit)
         {
             forceTaken += collision.relativeVelocity.magnitude * 0.3f;
         }

@@ -20,8 +20,8 @@ public class WizardController : WalkingSoldierController
     }
 
     /// <summary>
-    /// Overrides the direct hit; the projectile carries the damage and splash, and the cooldown is
-    /// not reset here.
+    /// Overrides the direct hit; the projectile carries the damage and splash, and the cooldown
+    /// restarts as after a direct hit.
     /// </summary>
     protected override bool Attack(ITargetHandler target)
     {
@@ -40,6 +40,7 @@ public class WizardController : WalkingSoldierController
         script.splashRadius = splashRadius;
         script.target = target.GetGameObject().transform.position;
         p.transform.position = transform.position;
+        attackCooldown = attackTime;
         return true;
     }
 }

@@ -30,7 +30,7 @@ public class TurretAnimator : GameViewBehaviour
             var euler = rot.eulerAngles;
             // Turn speed ranges from 144 to 360 degrees per second, scaled by the angle gap over
             // 180.
-            zRot = Mathf.MoveTowardsAngle(zRot, euler.y, Time.deltaTime * 360.0f* (0.4f + Mathf.InverseLerp(0.0f, 180.0f, Mathf.Abs(euler.x - zRot)) *
+            zRot = Mathf.MoveTowardsAngle(zRot, euler.y, Time.deltaTime * 360.0f* (0.4f + Mathf.InverseLerp(0.0f, 180.0f, Mathf.Abs(euler.y - zRot)) *
                 0.6f));
             zPivot.transform.eulerAngles = new Vector3(0, zRot, 0);
 
