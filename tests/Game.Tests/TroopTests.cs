@@ -136,8 +136,7 @@ public class TroopTests
 	[Fact]
 	public void CrystalsFinishTheUnitsThatHaveRoomAndTheOthersStayQueued()
 	{
-		TroopTrainer nest = OpenNest();
-		TroopHousing housing = nest.GetComponent<TroopHousing>();
+		TroopHousing housing = OpenNest().GetComponent<TroopHousing>();
 		commands.Execute("click TrainWindow/Unit1/Train");
 		commands.Execute("click TrainWindow/Unit1/Train");
 		// Filled meanwhile (as by another trainer) but for one place.
@@ -147,6 +146,6 @@ public class TroopTests
 		EngineHost.Step();
 		commands.Execute("click InspectRoom/SpeedUpTraining/SpeedUp");
 		Assert.Equal(15, housing.housedTroops.Count);
-		Assert.Equal(new List<AerialLauncher.AmmoType> { Whelp }, nest.trainingQueue);
+		Assert.Equal(new List<AerialLauncher.AmmoType> { Whelp }, housing.GetComponent<TroopTrainer>().trainingQueue);
 	}
 }
