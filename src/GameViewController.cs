@@ -58,6 +58,12 @@ public class GameViewController : GameViewBehaviour
     /// </summary>
     private List<GameViewTransition> transitions = new List<GameViewTransition>();
 
+    /// <summary>
+    /// Set from an accepted request until its view becomes current; checks against the old view
+    /// would be stale meanwhile, so other requests are refused.
+    /// </summary>
+    private bool viewChangePending;
+
     void Awake()
     {
         base.Awake();
@@ -161,6 +167,11 @@ public class GameViewController : GameViewBehaviour
     /// </summary>
     public bool RequestView(GameView newGameView, GameViewChangeSource source)
     {
+        if (viewChangePending)
+        {
+            Debug.LogWarning("Attempted transition to " + newGameView + " while a view change is pending");
+            return false;
+        }
         if (newGameView == currentGameView)
         {
             Debug.LogWarning("Trying to re-enter current game view: " + newGameView);
@@ -175,6 +186,7 @@ public class GameViewController : GameViewBehaviour
         bool showTransitionUIAtBegin = ShowTransitionUIAtBegin(currentGameView, newGameView);
         bool hideTransitionUIAtEnd = HideTransitionUIAtEnd(currentGameView, newGameView);
 
+        viewChangePending = true;
         GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IViewTransitionHandler>((x, y) => x.OnHideViewUI(currentGameView, newGameView, showTransitionUIAtBegin));
 
         // One second lets the transition UI cover the old view; leaving None or without transition
@@ -184,6 +196,7 @@ public class GameViewController : GameViewBehaviour
             {
                 GameView oldView = currentGameView;
                 currentGameView = newGameView;
+                viewChangePending = false;
                 GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IGameViewChangedHandler>((x, y) => x.OnGameViewChanged(oldView, currentGameView, source));
                 // Each view's script is named "UI" + its view (UIStart, UICheckServer, UIMain...).
                 GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IUIGameViewHandler>((x, y) => { if (x.GetType().Name == "UI" + oldView) x.OnGameViewHidden(); });

@@ -138,9 +138,8 @@ public static class StaticGameUtility {
 	public static void AddResource (ResourceManager.ResourceType resourceType, int amount) {
 		Dictionary<ResourceManager.ResourceType, int> dic;
 		dic = useSketch ? sketchResources : resources;
-		// The indexer read throws KeyNotFoundException when the resource has no entry yet in the
-		// active dictionary.
-		dic[resourceType] += amount;
+		// A resource with no entry yet in the active dictionary starts from 0, as GetResource reads it.
+		dic[resourceType] = GetResource(resourceType) + amount;
 	}
 
 	/// <summary>

@@ -531,7 +531,9 @@ public class TutorialManager : GameViewBehaviour,
 		{
 			DelayThenDo(0.25f, () =>
 			{
-				StartLine();
+				// A phase completed meanwhile has emptied the queue.
+				if (lineQueue.Count > 0)
+					StartLine();
 			});
 		}
 		else
@@ -546,7 +548,9 @@ public class TutorialManager : GameViewBehaviour,
 		// Allow a little leeway from interruptions
 		DelayThenDo(1.0f, () =>
 		{
-			completedQueue--;
+			// OnCompletePhase may have cleared the counter already.
+			if (completedQueue > 0)
+				completedQueue--;
 		});
 	}
 

@@ -38,6 +38,7 @@ public class UIDialogWindow : GameViewBehaviour, IDialogWindowHandler
 		
 		// Buttons beyond the number supplied are hidden, and buttons beyond the number of slots
 		// are ignored.
+		defaultAnswer = null;
 		for(int i = 0; i < dialogButtons.Count; i++)
 		{
 			if(buttons.Count > i)
@@ -45,8 +46,8 @@ public class UIDialogWindow : GameViewBehaviour, IDialogWindowHandler
 				dialogButtons[i].gameObject.SetActive(true);
 				dialogButtons[i].SetButton(buttons[i]);
 				
-				// If several buttons are marked default, the last one wins; defaultAnswer is not
-				// reset, so a dialog with no default keeps the previous dialog's one.
+				// If several buttons are marked default, the last one wins; with none marked the
+				// blur does nothing.
 				if(buttons[i].defaultAnswer)
 				{
 					defaultAnswer = buttons[i].onButtonPressed;

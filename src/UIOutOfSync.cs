@@ -56,6 +56,7 @@ public class UIOutOfSync : GameViewBehaviour, IServerBlocksHandler, IGameViewCha
 			description.text = GetLocalizedText("errors.out_of_sync.description");
 			tapDestination = TapDestination.Reconnect;
 			// Sync errors allow reconnecting at once, with no countdown shown.
+			tapTimer = 0;
 			timeRemaining.enabled = false;
 		}
 	}
@@ -68,6 +69,7 @@ public class UIOutOfSync : GameViewBehaviour, IServerBlocksHandler, IGameViewCha
 				title.text = GetLocalizedText("errors.client_too_old.title");
 				description.text = GetLocalizedText("errors.client_too_old.description");
 				tapDestination = TapDestination.Quit;
+				tapTimer = 0;
 				timeRemaining.enabled = false;
 			break;
 

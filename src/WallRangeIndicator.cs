@@ -35,9 +35,9 @@ public class WallRangeIndicator : GameViewBehaviour, ITutorialWallDrawnHandler, 
             Vector2 endPos = ConnectionPoint.tutorialAllowedConnectionTo.Value;
 
             Vector3 eulerangles = smallWoodRoot.transform.eulerAngles;
-            // Vector2.Angle is unsigned, 0 to 180: a connection pointing right and one pointing
-            // left both give 90.
-            eulerangles.z = Vector2.Angle(Vector2.up, endPos - starPos);
+            // Vector2.Angle is unsigned, 0 to 180: a connection pointing right turns clockwise,
+            // so its angle is negated.
+            eulerangles.z = Vector2.Angle(Vector2.up, endPos - starPos) * (endPos.x > starPos.x ? -1 : 1);
             smallWoodRoot.transform.eulerAngles = eulerangles;
 
             smallWoodRoot.SetActive(true);

@@ -33,6 +33,19 @@ public class GameViewControllerTests
 	}
 
 	[Fact]
+	public void ARequestWhileAChangeIsPendingIsRefusedUntilTheViewHasSwitched()
+	{
+		GameViewController controller = Controller(GameView.Main);
+		Assert.True(controller.RequestView(GameView.Build, GameViewController.GameViewChangeSource.UI));
+		EngineHost.Run(0.5f);
+		Assert.False(controller.RequestView(GameView.Build, GameViewController.GameViewChangeSource.UI));
+		Assert.False(controller.RequestView(GameView.SelectTarget, GameViewController.GameViewChangeSource.UI));
+		EngineHost.Run(1);
+		Assert.Equal(GameView.Build, GameViewBehaviour.currentGameView);
+		Assert.True(controller.RequestView(GameView.Validate, GameViewController.GameViewChangeSource.UI));
+	}
+
+	[Fact]
 	public void ErrorViewsAreReachableFromAnyView()
 	{
 		GameViewController controller = Controller(GameView.Validate);

@@ -56,7 +56,7 @@ public class NetworkTests
 	}
 
 	[Fact]
-	public void ALoginWhileTheCastleIsUnderAttackIsBlocked()
+	public void ALoginWhileTheCastleIsUnderAttackIsBlockedAndASyncErrorThenLetsThePlayerReconnectAtOnce()
 	{
 		int port = GameTest.StartServer();
 		GameTest.NewPlayer();
@@ -74,6 +74,14 @@ public class NetworkTests
 		GameTest.Boot(5);
 		Assert.Equal(GameViewController.GameView.ServerBlocks, GameViewBehaviour.currentGameView);
 		Assert.Equal(GameViewBehaviour.GetLocalizedText("errors.player_under_attack.title"), Object.FindObjectOfType<UIOutOfSync>().title.text);
+
+		// The blocked login left no session, so a save is refused: the countdown gives way to the sync error's reconnect.
+		NetworkManager.GetSingleton().DoSaveCastle(SaveGameStateManager.ParseData(new SaveGameStateManager.ConstructionData()));
+		EngineHost.Run(1);
+		Assert.Equal(GameViewController.GameView.ServerSyncError, GameViewBehaviour.currentGameView);
+		new Commands(System.IO.TextWriter.Null).Execute("click OutOfSync/Continue");
+		EngineHost.Run(5);
+		Assert.Equal(GameViewController.GameView.ServerBlocks, GameViewBehaviour.currentGameView);
 	}
 
 	[Fact]

@@ -9,13 +9,15 @@ public class TutorialTests
 	private Commands commands = new Commands(TextWriter.Null);
 
 	/// <summary>A player on the server with the seeded castle at this point of the tutorial; returns the session's login.</summary>
-	private static LoginDTO Player(int port, string tutorialProgress, string username = null)
+	private static LoginDTO Player(int port, string tutorialProgress, string username = null, bool harpoonBuilt = true)
 	{
+		SaveGameStateManager.ConstructionData castle = SaveGameStateManager.ParseStringToConstructionData(Resources.Load<TextAsset>("InitialConstructionData").text);
+		castle.buildings.Find(x => x.id == "harpoon").isBuilt = harpoonBuilt;
 		long uid = GameTest.Post<RegisterResultDTO>(port, "Register", new RegisterDTO { clientVersion = 1 }).uid;
 		long session = GameTest.Post<LoginResultDTO>(port, "Login", new LoginDTO { clientVersion = 1, uid = uid }).sessionId;
 		long cid = GameTest.Post<CastleLoadResultDTO>(port, "CastleLoad", new CastleLoadDTO { clientVersion = 1, uid = uid, sessionId = session }).castleId;
 		GameTest.Post<BaseToClientDTO>(port, "CastleSave", new CastleSaveDTO { clientVersion = 1, uid = uid, sessionId = session, castleId = cid,
-			data = Resources.Load<TextAsset>("InitialConstructionData").text, level = 1, tutorialProgress = tutorialProgress });
+			data = SaveGameStateManager.ParseData(castle), level = 1, tutorialProgress = tutorialProgress });
 		if (username != null)
 			GameTest.Post<SelectUsernameResultDTO>(port, "SelectUsername", new SelectUsernameDTO { clientVersion = 1, uid = uid, sessionId = session, username = username });
 		return new LoginDTO { clientVersion = 1, uid = uid };
@@ -68,6 +70,22 @@ public class TutorialTests
 		Start(Player(GameTest.StartServer(), "CompleteHarpoon"));
 		EngineHost.Run(2);
 		Assert.Equal(TutorialManager.TutorialState.CompleteHarpoon, TutorialManager.tutorialState);
+	}
+
+	[Fact]
+	public void AHarpoonFinishedJustAfterATapEndsItsStepWithoutAnError()
+	{
+		Start(Player(GameTest.StartServer(), "CompleteHarpoon", harpoonBuilt: false));
+		StringWriter log = new StringWriter();
+		TextWriter stderr = System.Console.Error;
+		System.Console.SetError(log);
+		commands.Execute("click TutorialDialog/Continue");
+		Helper.debugJumpedTime = 181;
+		EngineHost.Run(2);
+		Helper.debugJumpedTime = 0;
+		System.Console.SetError(stderr);
+		Assert.Equal(TutorialManager.TutorialState.HarpoonCompleted, TutorialManager.tutorialState);
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
 	[Fact]
