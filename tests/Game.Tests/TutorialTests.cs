@@ -80,9 +80,8 @@ public class TutorialTests
 		TextWriter stderr = System.Console.Error;
 		System.Console.SetError(log);
 		commands.Execute("click TutorialDialog/Continue");
-		Helper.debugJumpedTime = 181;
+		Helper.debugJumpedTime += 181;
 		EngineHost.Run(2);
-		Helper.debugJumpedTime = 0;
 		System.Console.SetError(stderr);
 		Assert.Equal(TutorialManager.TutorialState.HarpoonCompleted, TutorialManager.tutorialState);
 		Assert.DoesNotContain("Exception", log.ToString());
