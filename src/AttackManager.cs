@@ -295,13 +295,13 @@ public class AttackManager : GameViewBehaviour, IRoomDamagedHandler, ICastleLoad
 		// Only force up to forceToEndure pays out loot. Example: endure 100, taken 120, hit of 30
 		// counts as 10.
 		if (piece.forceTaken > piece.forceToEndure) 
-			damage -= (piece.forceTaken - piece.forceToEndure);
+			damage = Mathf.Max(0, damage - (piece.forceTaken - piece.forceToEndure));
 
 		if (goldInRoom.ContainsKey(piece.gameObject))
 		{
 			float curAmount = goldInRoom[piece.gameObject];
 			// Loot is proportional to the damage fraction: avg 1000 and 10/100 damage gives 100
-			// gold. The remaining amount is never clamped, so it can go negative.
+			// gold.
 			float goldGot = this.avgGold * (damage / piece.forceToEndure);
 			goldInRoom[piece.gameObject] = curAmount - goldGot;
 			this.raidedGold += goldGot;

@@ -14,19 +14,14 @@ using System;
 public class AttackRecordParser
 {
 	/// <summary>
-	/// Only one job at a time: a new StartParsing replaces this before the previous thread may have
-	/// read it.
-	/// </summary>
-	private static AttackRecordManager.RecordData lAttackData;
-	/// <summary>
 	/// Compressed bytes are appended here; readers should lock it like Parse does.
 	/// </summary>
 	public static List<byte> result = new List<byte>();
 
 	/// <summary>
-	/// Serializes to JSON, compresses, and appends under the lock, then clears the input.
+	/// Serializes to JSON, compresses, and appends under the lock. Each thread is handed its own record.
 	/// </summary>
-	private static void Parse()
+	private static void Parse(AttackRecordManager.RecordData lAttackData)
 	{
 		lock (lAttackData)
 		{
@@ -35,14 +30,12 @@ public class AttackRecordParser
 
 			lock (result)
 				result.AddRange(bytes);
-			lAttackData = null;
 		}
 	}
 
 	public static void StartParsing(AttackRecordManager.RecordData attackData)
 	{
-		lAttackData = attackData;
-		Thread t = new Thread(Parse);
+		Thread t = new Thread(() => Parse(attackData));
 		t.Start();
 	}
 }

@@ -13,6 +13,7 @@ public abstract class DestroyablePiece : InputObject, ITargetHandler {
     public float forceTaken;
     protected bool tutorialCantGoBelow25PercentHealth = false;
     protected bool tutorialCantTakeStructuralDamage = false;
+    private bool broken;
 
     public string id;
 
@@ -166,8 +167,10 @@ public abstract class DestroyablePiece : InputObject, ITargetHandler {
     }
 
     private void SolveDamage() {
-        // Reaching the endurance exactly is enough to break the piece.
-        if (forceTaken >= forceToEndure) {
+        // Reaching the endurance exactly is enough to break the piece. It breaks once, though the
+        // destroy only takes effect at the end of the frame.
+        if (forceTaken >= forceToEndure && !broken) {
+            broken = true;
             OnPieceDestroyed();
             DestroyPiece();
         }

@@ -8,7 +8,7 @@ public class EffectInstance : GameViewBehaviour
     public float effectLength = 5.0f;
 
     /// <summary>
-    /// Marks the instance busy, then frees it for pool reuse after a fixed 5 s.
+    /// Marks the instance busy, then frees it for pool reuse after effectLength seconds.
     /// </summary>
     public virtual void Spawn(Vector3 worldPosition, float size)
     {
@@ -16,8 +16,7 @@ public class EffectInstance : GameViewBehaviour
         transform.position = worldPosition;
         transform.localScale = Vector3.one * size;
         animator.SetTrigger("spawn");
-        // The release is timed at 5 s whatever effectLength holds.
-        DelayThenDo(5.0f, () => inUse = false);
+        DelayThenDo(effectLength, () => inUse = false);
     }
 
     public virtual void StartParticleSystem(string particleSystemName)

@@ -21,6 +21,7 @@ public class RandomSFXPlayer : MonoBehaviour {
 	/// </summary>
 	public void PlayDestructableObject() {
 		GameObject newObj = new GameObject();
+		newObj.transform.position = transform.position;
 		AudioSource myNewSource = newObj.AddComponent<AudioSource>();
 		RandomSFXPlayer newPlayer = newObj.AddComponent<RandomSFXPlayer>();
 

@@ -32,6 +32,8 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 
 	private ShootingDefense defense;
 
+	private bool finished;
+
 	public void InitForRecord(AttackRecordManager.RecordObjectData data, string guid){
 		data.id = guid;
 		InitForRecord (data);
@@ -143,6 +145,8 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 		}
 
 		burnable = GetComponent<Burnable> ();
+
+		defense = GetComponent<ShootingDefense> ();
 
 		// Every recordable must match at least one known component; otherwise subType stays null
 		// and this throws.
@@ -283,13 +287,15 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 			}
 		}
 
-		// Compares the new tick with the one before the last, with time zeroed; if equal, the last
+		// Compares the new tick with the last two, with time zeroed; if all three are equal, the last
 		// tick is redundant in the middle of a flat run and is dropped. Only its time needs to be
 		// kept, which the appended tick supplies.
 		if(recordData.ticks.Count > 1){
 			AttackRecordManager.RecordTickData lastData = recordData.ticks[recordData.ticks.Count-2];
+			AttackRecordManager.RecordTickData middleData = recordData.ticks[recordData.ticks.Count-1];
 			lastData.timeFromStart = 0;
-			if(newData.Equals(lastData)){
+			middleData.timeFromStart = 0;
+			if(newData.Equals(lastData) && newData.Equals(middleData)){
 				recordData.ticks.RemoveAt (recordData.ticks.Count-1);
 			}
 		}
@@ -322,8 +328,12 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 		}
 
 		// Past the last tick the object is finished: mark it destroyed after 0.2 s, then remove it
-		// 0.1 s later so destroy effects can run.
+		// 0.1 s later so destroy effects can run. This is scheduled once.
 		if(currentTick == null){
+			if(finished){
+				return;
+			}
+			finished = true;
 			DelayThenDo (0.2f, ()=>{
 				if(building!=null){
 					building.forceTaken = building.forceToEndure;

@@ -51,15 +51,16 @@ public class UIBattleLogList : GameViewBehaviour, IDisplayBattleLog
 
 	public void OnBattleLogHide()
 	{
-		// Rows are kept for 0.5 s after hiding starts, then destroyed and forgotten.
+		// Rows are kept for 0.5 s after hiding starts, then destroyed; rows of a later show stay.
+		List<UIBattleLogRow> hiddenLines = lines;
+		lines = new List<UIBattleLogRow>();
 		DelayThenDo(0.5f, () =>
 		{
-			lines.ForEach(x =>
+			hiddenLines.ForEach(x =>
 			{
 				x.transform.SetParent(null);
 				Destroy(x.gameObject);
 			});
-			lines.Clear();
 		});
 		animator.SetBool("showing", false);
 	}

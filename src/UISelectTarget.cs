@@ -89,7 +89,10 @@ public class UISelectTarget : GameViewBehaviour, IOpponetsFetched, IPVELevelSele
 
     public void NextCastle() {
         // The skip only happens if the gold is actually consumed; on failure the current castle
-        // stays.
+        // stays. With no castle listed there is nothing to skip to, and nothing is paid.
+        if (StaticGameUtility.attackCastles.Count == 0) {
+            return;
+        }
         ResourceManager.GetSingleton().AsyncTryConsumeResource(ResourceManager.ResourceType.GOLD, nextCastleCost, success => {
             if (!success) {
                 return;
@@ -101,7 +104,7 @@ public class UISelectTarget : GameViewBehaviour, IOpponetsFetched, IPVELevelSele
 
     /// <summary>
     /// Drops the front castle, if any, and asks for more opponents once two or fewer remain. If the
-    /// list is now empty nothing is shown until OpponentCastlesFetched fills it again.
+    /// list is now empty no castle is shown or targeted until OpponentCastlesFetched fills it again.
     /// </summary>
     private void AssignNextCastle() {
         if (StaticGameUtility.attackCastles.Count > 0)
@@ -113,6 +116,9 @@ public class UISelectTarget : GameViewBehaviour, IOpponetsFetched, IPVELevelSele
         if (StaticGameUtility.attackCastles.Count > 0) {
             SetPVPCastle(StaticGameUtility.attackCastles[0]);
             animator.SetTrigger("next_castle");
+        } else {
+            currentCastle = null;
+            playerName.text = availableGold.text = availableMana.text = playerLevel.text = string.Empty;
         }
     }
 

@@ -143,8 +143,10 @@ public class AttackTests
 		BuildingPiece storage = Room(BuildingPiece.BuildingType.GOLD_STORAGE);
 		storage.HitDamage(storage.forceToEndure / 4, false);
 		Assert.Equal(50f, attack.raidedGold, 3);
-		// Damage past the room's endurance pays nothing more.
+		// Damage past the room's endurance pays nothing more, and a further hit takes nothing back.
 		storage.HitDamage(storage.forceToEndure, false);
+		Assert.Equal(200f, attack.raidedGold, 3);
+		storage.HitDamage(storage.forceToEndure / 4, false);
 		Assert.Equal(200f, attack.raidedGold, 3);
 	}
 

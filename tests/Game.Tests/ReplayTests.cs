@@ -138,7 +138,16 @@ public class ReplayTests
 		UnityEngine.Object.FindObjectOfType<GameViewController>().RequestView(GameViewController.GameView.Attack, GameViewController.GameViewChangeSource.UI);
 		EngineHost.Run(4);
 		Commands commands = new Commands(TextWriter.Null);
-		foreach (string line in new[] { "click Attack/Troop1", "wait 1", "tap -8 -2", "wait 4", "click Attack/Retreat", "wait 3" })
+		foreach (string line in new[] { "click Attack/Troop1", "wait 1", "tap -8 -2", "wait 4" })
+			commands.Execute(line);
+		// A wall is knocked far aside for a moment and comes back; another breaks.
+		ConstructionPiece[] walls = UnityEngine.Object.FindObjectsOfType<ConstructionPiece>();
+		Vector3 place = walls[0].transform.position;
+		walls[0].transform.position = new Vector3(100, 100, 0);
+		EngineHost.Run(0.25f);
+		walls[0].transform.position = place;
+		walls[1].HitDamage(walls[1].forceToEndure, false);
+		foreach (string line in new[] { "wait 0.5", "click Attack/Retreat", "wait 3" })
 			commands.Execute(line);
 
 		// The defender's log holds the attack with its record: the castle, the whelp's ticks and its attacks.
@@ -151,6 +160,10 @@ public class ReplayTests
 		Assert.True(whelp.ticks.Count > 10);
 		Assert.Equal(6, record.recordObjects.Count(x => x.objectType == AttackRecordManager.RecordableType.BUILDING));
 		Assert.Equal(10, record.recordObjects.Count(x => x.objectType == AttackRecordManager.RecordableType.PIECE));
+		// The wall's moment aside is kept, and the harpoon's aim at the whelp.
+		Assert.Contains(record.recordObjects.SelectMany(x => x.ticks), x => x.position.x == 100);
+		Assert.Contains(record.recordObjects.Single(x => x.subType == "HARPOON_DEF").ticks, x => x.features != null && x.features[0].name == "worldAimTarget");
+		float broken = record.recordObjects.Where(x => x.objectType == AttackRecordManager.RecordableType.PIECE).Min(x => x.ticks.Last().timeFromStart);
 
 		// The notification shows; the list names the attacker; Watch plays it.
 		Assert.True(Commands.Find("Main/BattleLog/Notification/New").activeInHierarchy);
@@ -168,6 +181,12 @@ public class ReplayTests
 		FlyingSoldierController flier = UnityEngine.Object.FindObjectOfType<FlyingSoldierController>();
 		Assert.NotNull(flier);
 		Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<BuildingPiece>().Length);
+
+		// The broken wall falls to rubble once.
+		while (replay.GetRecordTime() < broken + 0.5f)
+			EngineHost.Step();
+		EffectManager.EffectPrefab rubble = UnityEngine.Object.FindObjectOfType<EffectManager>().effectPrefabs.Find(x => x.effectType == EffectManager.EffectType.BuildingRubble);
+		Assert.Single(rubble.instances, x => x.inUse);
 
 		// At 2X the rest plays in half the game time, then Main comes back.
 		float rest = record.recordEnded - replay.GetRecordTime();

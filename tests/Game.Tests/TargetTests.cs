@@ -61,6 +61,8 @@ public class TargetTests
 		Assert.Equal("200", select.availableMana.text);
 		Assert.Equal("50", select.nextCastlePrice.text);
 
+		// A second tap before new opponents arrive has nothing to skip to and costs nothing.
+		Tap("SelectTarget/NextCastle");
 		Tap("SelectTarget/NextCastle");
 		EngineHost.Run(1);
 		Assert.Equal(450, StaticGameUtility.GetResource(ResourceManager.ResourceType.GOLD));
