@@ -7,7 +7,7 @@ public static class PVEProgressionHelper
 
 	static PVEProgressionHelper()
 	{
-		PVEProgressionHelper.ids = new List<string>();
+		ids = new List<string>();
 	}
 
 	/// <summary>
@@ -16,12 +16,12 @@ public static class PVEProgressionHelper
 	/// </summary>
 	private static List<string> GetLevelIds()
 	{
-		if (PVEProgressionHelper.ids.Count == 0)
+		if (ids.Count == 0)
 		{
-			PVEProgressionHelper.ids = ((IEnumerable<string>)(from x in Configurations.GetSingleton().GetLevelConfigs()
-			select x.id)).ToList<string>();
+			ids = (from x in Configurations.GetSingleton().GetLevelConfigs()
+			select x.id).ToList();
 		}
-		return PVEProgressionHelper.ids;
+		return ids;
 	}
 
 	/// <summary>
@@ -30,15 +30,11 @@ public static class PVEProgressionHelper
 	/// </summary>
 	public static int GetStarsForLevel(int levelIndex)
 	{
-		using (List<StaticGameUtility.CompletedPVELevel>.Enumerator enumerator = StaticGameUtility.completedPVELevels.GetEnumerator())
+		foreach (StaticGameUtility.CompletedPVELevel level in StaticGameUtility.completedPVELevels)
 		{
-			while (enumerator.MoveNext())
+			if (level.levelId == GetLevelIds()[levelIndex])
 			{
-				StaticGameUtility.CompletedPVELevel current = enumerator.Current;
-				if (current.levelId == PVEProgressionHelper.GetLevelIds()[levelIndex])
-				{
-					return current.stars;
-				}
+				return level.stars;
 			}
 		}
 		return 0;
@@ -46,7 +42,7 @@ public static class PVEProgressionHelper
 
 	public static StaticGameUtility.CompletedPVELevel GetLevelProgressionInfo(string levelId)
 	{
-		return StaticGameUtility.completedPVELevels.Find((StaticGameUtility.CompletedPVELevel x) => x.levelId == levelId);
+		return StaticGameUtility.completedPVELevels.Find(x => x.levelId == levelId);
 	}
 
 	/// <summary>
@@ -59,19 +55,15 @@ public static class PVEProgressionHelper
 		{
 			return true;
 		}
-		using (List<string>.Enumerator enumerator = PVEProgressionHelper.GetLevelIds().GetEnumerator())
+		foreach (string levelId in GetLevelIds())
 		{
-			while (enumerator.MoveNext())
+			if (levelId == GetLevelIds()[levelIndex])
 			{
-				string levelIds = enumerator.Current;
-				if (levelIds == PVEProgressionHelper.GetLevelIds()[levelIndex])
-				{
-					return true;
-				}
-				if (PVEProgressionHelper.GetLevelProgressionInfo(levelIds) == null || PVEProgressionHelper.GetLevelProgressionInfo(levelIds).stars == 0)
-				{
-					return false;
-				}
+				return true;
+			}
+			if (GetLevelProgressionInfo(levelId) == null || GetLevelProgressionInfo(levelId).stars == 0)
+			{
+				return false;
 			}
 		}
 		return false;
@@ -79,13 +71,13 @@ public static class PVEProgressionHelper
 
 	public static string GetLevelIdFor(int levelIndex)
 	{
-		return PVEProgressionHelper.GetLevelIds()[levelIndex];
+		return GetLevelIds()[levelIndex];
 	}
 
 	public static Configurations.LevelConfiguration GetLevelInfoFor(int levelIndex)
 	{
 		// Returns null if no config has that id.
-		return Configurations.GetSingleton().GetLevelConfigs().Find((Configurations.LevelConfiguration x) => x.id == PVEProgressionHelper.GetLevelIdFor(levelIndex));
+		return Configurations.GetSingleton().GetLevelConfigs().Find(x => x.id == GetLevelIdFor(levelIndex));
 	}
 
 	/// <summary>
@@ -94,10 +86,8 @@ public static class PVEProgressionHelper
 	private static void SetLevelInfo(StaticGameUtility.CompletedPVELevel info, int stars, int lootedMana, int lootedGold)
 	{
 		info.stars = stars;
-		StaticGameUtility.CompletedPVELevel completedPVELevel = info;
-		completedPVELevel.lootedGold = completedPVELevel.lootedGold + lootedGold;
-		StaticGameUtility.CompletedPVELevel completedPVELevel1 = info;
-		completedPVELevel1.lootedMana = completedPVELevel1.lootedMana + lootedMana;
+		info.lootedGold += lootedGold;
+		info.lootedMana += lootedMana;
 	}
 
 	/// <summary>
@@ -107,7 +97,7 @@ public static class PVEProgressionHelper
 	public static void CompletedLevel(string levelId, int stars, int lootedGold, int lootedMana)
 	{
 		StaticGameUtility.CompletedPVELevel completedPVELevel = null;
-		if (StaticGameUtility.completedPVELevels.Find((StaticGameUtility.CompletedPVELevel x) => x.levelId == levelId) == null)
+		if (StaticGameUtility.completedPVELevels.Find(x => x.levelId == levelId) == null)
 		{
 			completedPVELevel = new StaticGameUtility.CompletedPVELevel()
 			{
@@ -117,23 +107,19 @@ public static class PVEProgressionHelper
 		}
 		else
 		{
-			using (List<StaticGameUtility.CompletedPVELevel>.Enumerator enumerator = StaticGameUtility.completedPVELevels.GetEnumerator())
+			foreach (StaticGameUtility.CompletedPVELevel level in StaticGameUtility.completedPVELevels)
 			{
-				while (enumerator.MoveNext())
+				if (level.levelId == levelId)
 				{
-					StaticGameUtility.CompletedPVELevel current = enumerator.Current;
-					if (current.levelId == levelId)
-					{
-						completedPVELevel = current;
-					}
+					completedPVELevel = level;
 				}
 			}
 		}
 		if (completedPVELevel != null)
 		{
-			PVEProgressionHelper.SetLevelInfo(completedPVELevel, stars, lootedMana, lootedGold);
+			SetLevelInfo(completedPVELevel, stars, lootedMana, lootedGold);
 			NetworkManager.GetSingleton().DoSavePVEInformation(levelId);
 		}
-		GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IPVELevelCompleted>((IPVELevelCompleted x, bool y) => x.PVELevelCompleted());
+		GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IPVELevelCompleted>((x, y) => x.PVELevelCompleted());
 	}
 }
