@@ -41,12 +41,12 @@ public class AttackManager : GameViewBehaviour, IRoomDamagedHandler, ICastleLoad
     /// </summary>
     private static System.Action tutoMakeWhelpBeat = delegate ()
     {
-        AttackInventory.AmmoConfig t = AttackInventory.GetSingleton().GetAmmoConfig(AerialLauncher.AmmoType.WHELP);
-        GameObject attack = (GameObject)Instantiate(t.ammoPrefab);
-        attack.transform.position = new Vector3(2, 20, 0);
+        AttackInventory.AmmoConfig whelpConfig = AttackInventory.GetSingleton().GetAmmoConfig(AerialLauncher.AmmoType.WHELP);
+        GameObject whelp = (GameObject)Instantiate(whelpConfig.ammoPrefab);
+        whelp.transform.position = new Vector3(2, 20, 0);
 
-        attack = (GameObject)Instantiate(t.ammoPrefab);
-        attack.transform.position = new Vector3(-5, 20, 0);
+        whelp = (GameObject)Instantiate(whelpConfig.ammoPrefab);
+        whelp.transform.position = new Vector3(-5, 20, 0);
     };
 
 	public void OnCastleLoaded()
@@ -68,15 +68,12 @@ public class AttackManager : GameViewBehaviour, IRoomDamagedHandler, ICastleLoad
 
 		if (tutorialCinematic)
 		{
-			float delay = 3.5f;
-		    delay.DelayThenDo(tutoMakeWhelpBeat);
+			3.5f.DelayThenDo(tutoMakeWhelpBeat);
 		}
 
 		// estimate gold and mana per room
-		var targetEnum = Target.GetTargetsWithAnyTag(Target.Team.Defender, new List<Target.TargetTag> { Target.TargetTag.Room }).GetEnumerator();
-		while (targetEnum.MoveNext())
+		foreach (var roomTarget in Target.GetTargetsWithAnyTag(Target.Team.Defender, new List<Target.TargetTag> { Target.TargetTag.Room }))
 		{
-			var roomTarget = targetEnum.Current;
 			var room = roomTarget.GetGameObject();
 			if (room == null)
 				continue;
@@ -123,8 +120,7 @@ public class AttackManager : GameViewBehaviour, IRoomDamagedHandler, ICastleLoad
 				BroadcastToAllGameObjectsWithInterface<ICompleteTutorialObjectiveHandler>(delegate(ICompleteTutorialObjectiveHandler x, bool exists) {
 					x.OnTutorialObjectiveCompleted();
 				});
-				float delay = 5;
-				delay.DelayThenDo(delegate {
+				5f.DelayThenDo(delegate {
 					BroadcastToAllGameObjectsWithInterface<ICompleteTutorialObjectiveHandler>(delegate(ICompleteTutorialObjectiveHandler x, bool exists) {
 						x.OnTutorialObjectiveCompleted();
 					});
