@@ -44,8 +44,7 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 	/// "True"/"False".
 	/// </summary>
 	private void SetFeatureValue(string key, object value){
-		string sValue = value.ToString ();
-		recordData.features.Add (new KeyValuePair<string, string> (key, sValue));
+		recordData.features.Add (new KeyValuePair<string, string> (key, value.ToString ()));
 	}
 
 	private string GetFeatureValue(string key){
@@ -291,17 +290,17 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 		// tick is redundant in the middle of a flat run and is dropped. Only its time needs to be
 		// kept, which the appended tick supplies.
 		if(recordData.ticks.Count > 1){
-			AttackRecordManager.RecordTickData lastData = recordData.ticks[recordData.ticks.Count-2];
+			AttackRecordManager.RecordTickData earlierData = recordData.ticks[recordData.ticks.Count-2];
 			AttackRecordManager.RecordTickData middleData = recordData.ticks[recordData.ticks.Count-1];
-			lastData.timeFromStart = 0;
+			earlierData.timeFromStart = 0;
 			middleData.timeFromStart = 0;
-			if(newData.Equals(lastData) && newData.Equals(middleData)){
+			if(newData.Equals(earlierData) && newData.Equals(middleData)){
 				recordData.ticks.RemoveAt (recordData.ticks.Count-1);
 			}
 		}
 
 		// Time is kept to hundredths, e.g. 3.14159 becomes 3.14.
-		newData.timeFromStart = Mathf.Round((float)timeFromStart * 100.0f) / 100.0f;
+		newData.timeFromStart = Mathf.Round(timeFromStart * 100.0f) / 100.0f;
 
 		recordData.ticks.Add (newData);
 	}
@@ -382,7 +381,7 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 		Vector3 oldPosition = transform.position;
 		// Fraction between the two ticks, e.g. old 1.0, new 1.5, now 1.2 gives t = 0.4. Ticks are
 		// strictly ordered in time, so the denominator is nonzero.
-		float t = (float)(timeFromStart - oldData.timeFromStart) / (float)(newData.timeFromStart - oldData.timeFromStart);
+		float t = (timeFromStart - oldData.timeFromStart) / (newData.timeFromStart - oldData.timeFromStart);
 		transform.position = Vector3.Lerp (oldData.position, newData.position, t);
 		transform.eulerAngles = new Vector3 (
 			Mathf.LerpAngle (oldData.rotation.x, newData.rotation.x, t),
@@ -501,9 +500,9 @@ public class RecordableObject : GameViewBehaviour , IRecordEventHandler {
 		// state before the object vanishes.
 		if (GUIViewController.GetSingleton () != null && GUIViewController.GetSingleton ().currentViewMode == GUIViewController.ViewMode.ATTACK) {
 			if (recordMode == AttackRecordManager.Mode.RECORD) {
-				AttackRecordManager attackManager = AttackRecordManager.GetSingleton ();
-				if (attackManager != null) {
-					OnRecordTick (attackManager.GetRecordTime ());
+				AttackRecordManager recordManager = AttackRecordManager.GetSingleton ();
+				if (recordManager != null) {
+					OnRecordTick (recordManager.GetRecordTime ());
 				}
 			}
 		}
