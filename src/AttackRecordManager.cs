@@ -106,10 +106,10 @@ public class AttackRecordManager : GameViewBehaviour, ISpawnHandler, IAttackHand
 		if (force || timeSinceLevelLoad > lastTick + recordTickInterval)
 		{
 			this.lastTick = timeSinceLevelLoad;
-			foreach (var val in this.objects.Values)
+			foreach (var recordable in this.objects.Values)
 			{
-				if (val != null)
-					val.OnRecordTick(this.GetRecordTime());
+				if (recordable != null)
+					recordable.OnRecordTick(this.GetRecordTime());
 			}
 		}
 	}
@@ -125,9 +125,9 @@ public class AttackRecordManager : GameViewBehaviour, ISpawnHandler, IAttackHand
 		// once, and speed and physics settings are restored.
 		if (data.recordEnded <= time)
 		{
-			foreach (var val in this.objects.Values)
+			foreach (var recordable in this.objects.Values)
 			{
-				val.OnReplayEvents(time);
+				recordable.OnReplayEvents(time);
 			}
 			this.replayEnded = true;
 
@@ -146,26 +146,26 @@ public class AttackRecordManager : GameViewBehaviour, ISpawnHandler, IAttackHand
 			// lastFrameTime starts at -1.
 			if (!this.objects.ContainsKey(recordObject) && recordObject.spawnedOn > this.lastFrameTime && recordObject.spawnedOn <= time)
 			{
-				var gameObject = InstantiateFor(recordObject.objectType, recordObject.subType);
+				var instance = InstantiateFor(recordObject.objectType, recordObject.subType);
 
-				var rigidbody = gameObject.GetComponent<Rigidbody2D>();
+				var rigidbody = instance.GetComponent<Rigidbody2D>();
 				if (rigidbody != null)
 				{
 					// Kinematic, so physics does not fight the recorded positions.
 					rigidbody.isKinematic = true;
 				}
 
-				var script = gameObject.GetComponent<RecordableObject>();
+				var script = instance.GetComponent<RecordableObject>();
 				script.InitForReplay(recordObject, recordObject.id);
 
 				this.objects.Add(recordObject, script);
 			}
 		}
 		
-		foreach (var val in this.objects.Values)
+		foreach (var recordable in this.objects.Values)
 		{
-			val.OnReplayTick(time);
-			val.OnReplayEvents(time);
+			recordable.OnReplayTick(time);
+			recordable.OnReplayEvents(time);
 		}
 
 		this.lastFrameTime = time;
@@ -203,8 +203,8 @@ public class AttackRecordManager : GameViewBehaviour, ISpawnHandler, IAttackHand
 	public void SerializeData()
 	{
 		// Despite the .xml file name, the contents are JSON compressed with GZip.
-		var xml = NetworkManager.objectToJSONString(data);
-		var bytes = Compress(xml);
+		var json = NetworkManager.objectToJSONString(data);
+		var bytes = Compress(json);
 
 		File.WriteAllBytes(Application.dataPath + "/attackData.xml", bytes);
 	}
@@ -393,14 +393,14 @@ public class AttackRecordManager : GameViewBehaviour, ISpawnHandler, IAttackHand
 		if (this.initialized)
 		{
 			var script = go.GetComponent<RecordableObject>();
-			var data = CreateRecordData();
+			var objectData = CreateRecordData();
 
-			data.spawnedOn = GetRecordTime();
+			objectData.spawnedOn = GetRecordTime();
 
-			script.InitForRecord(data, Guid.NewGuid().ToString());
+			script.InitForRecord(objectData, Guid.NewGuid().ToString());
 			script.OnRecordTick(this.GetRecordTime());
 
-			this.objects.Add(data, script);
+			this.objects.Add(objectData, script);
 		}
 	}
 

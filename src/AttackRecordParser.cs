@@ -21,12 +21,12 @@ public class AttackRecordParser
 	/// <summary>
 	/// Serializes to JSON, compresses, and appends under the lock. Each thread is handed its own record.
 	/// </summary>
-	private static void Parse(AttackRecordManager.RecordData lAttackData)
+	private static void Parse(AttackRecordManager.RecordData attackData)
 	{
-		lock (lAttackData)
+		lock (attackData)
 		{
-			String data = NetworkManager.objectToJSONString(lAttackData);
-			byte[] bytes = AttackRecordManager.Compress(data);
+			String json = NetworkManager.objectToJSONString(attackData);
+			byte[] bytes = AttackRecordManager.Compress(json);
 
 			lock (result)
 				result.AddRange(bytes);
