@@ -320,7 +320,7 @@ public class AerialLauncher : GameViewBehaviour, IAttackHandler, ISelectAmmoHand
 
 		Vector3 diff = endPoint - dragStartPoint;
 
-		var playerScreenPos = Camera.main.WorldToScreenPoint(base.transform.position);
+		var playerScreenPos = Camera.main.WorldToScreenPoint(transform.position);
 
 		// A pointer at or to the right of the player's screen x counts as too low and cancels the
 		// shot. The 0.05 offset is in pixels, so it is negligible.
@@ -368,8 +368,6 @@ public class AerialLauncher : GameViewBehaviour, IAttackHandler, ISelectAmmoHand
 		{
 			for(int i = 0; i < guides.Count; i++)
 	        {
-	            float time = i * 0.12f;
-
 	            // Guides are moved far off screen rather than deactivated, so they can reappear
 	            // without toggling.
 	            guides[i].position = Vector3.one * 10000;
@@ -425,7 +423,7 @@ public class AerialLauncher : GameViewBehaviour, IAttackHandler, ISelectAmmoHand
 
         Vector3 diff = endPoint - dragStartPoint;
 
-		var playerScreenPos = Camera.main.WorldToScreenPoint(base.transform.position);
+		var playerScreenPos = Camera.main.WorldToScreenPoint(transform.position);
 		// This must repeat Drag's test, so that a release in the cancel zone fires nothing even
 		// though a preview was shown.
 		bool tooLow = endPoint.x > playerScreenPos.x - 5.0f / 100.0f;
@@ -466,7 +464,7 @@ public class AerialLauncher : GameViewBehaviour, IAttackHandler, ISelectAmmoHand
 	        // The mass comes from the level 1 configuration of the projectile's own type.
 	        var config = Configurations.GetSingleton().GetAmmoConfigurations(proj.type, 1);
 
-	        ((Component) proj).GetComponent<Rigidbody2D>().mass = (float)config.mass;
+	        proj.GetComponent<Rigidbody2D>().mass = (float)config.mass;
 
 	        LoggingHelper.Logger.Log("ammo_launched", new Dictionary<string, object>(){{"type", selected.type}});
 
