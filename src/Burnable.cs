@@ -91,8 +91,7 @@ public class Burnable : GameViewBehaviour
 			TrySetFire (burnable);
 		}
 
-		BreakableBuildingJointController[] jointControllers = cp.GetComponentsInChildren<BreakableBuildingJointController>();
-		foreach (BreakableBuildingJointController bjc in jointControllers) {
+		foreach (BreakableBuildingJointController bjc in cp.GetComponentsInChildren<BreakableBuildingJointController>()) {
 			if (bjc.controlledJoint.connectedBody == null) {
 				continue;
 			}

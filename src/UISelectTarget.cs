@@ -70,8 +70,7 @@ public class UISelectTarget : GameViewBehaviour, IOpponetsFetched, IPVELevelSele
             return true;
         }
 
-        List<TroopHousingModel> troopHousings = StaticGameUtility.economyData.troopHousings;
-        return troopHousings.Count > 0;
+        return StaticGameUtility.economyData.troopHousings.Count > 0;
     }
 
     public void SetPVPCastle(StaticGameUtility.PlayerCastleToAttack castleToAttack) {
