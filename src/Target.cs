@@ -36,22 +36,22 @@ public class Target
 
     public static void TargetCreated(ITargetHandler target)
     {
-        Team key = target.GetTeam();
-        if (!targets.ContainsKey(key))
+        Team team = target.GetTeam();
+        if (!targets.ContainsKey(team))
         {
-            targets[key] = new List<ITargetHandler>();
+            targets[team] = new List<ITargetHandler>();
         }
-        targets[key].Add(target);
+        targets[team].Add(target);
     }
 
     public static void TargetDestroyed(ITargetHandler target)
     {
         // The team is read again on removal, so a target that switched teams after registering
         // stays in the old list.
-        Team key = target.GetTeam();
-        if (targets.ContainsKey(key))
+        Team team = target.GetTeam();
+        if (targets.ContainsKey(team))
         {
-            targets[key].Remove(target);
+            targets[team].Remove(target);
         }
         else
         {
@@ -84,10 +84,8 @@ public class Target
 
         // Unlike the team query, this scans every scene object with the interface rather than the
         // registry.
-        List<GameObject> gameObjects = GameViewBehaviour.GetAllGameObjectsWithInterface<ITargetHandler>();
-
         List<ITargetHandler> results = new List<ITargetHandler>();
-        foreach (GameObject go in gameObjects)
+        foreach (GameObject go in GameViewBehaviour.GetAllGameObjectsWithInterface<ITargetHandler>())
         {
             // An infinite range skips the distance test entirely.
             if (maxDistance < Mathf.Infinity && Vector3.Distance(worldPosition, go.transform.position) > maxDistance)
