@@ -12,14 +12,14 @@ public class IgnitingAmmo : MonoBehaviour {
 	/// </summary>
 	void Explode()
 	{
-		var layer = 1 << LayerMask.NameToLayer ("Rooms") | 1 << LayerMask.NameToLayer ("Pieces");
-		var cols = Physics2D.OverlapCircleAll(transform.position, radius, layer);
+		var layerMask = 1 << LayerMask.NameToLayer ("Rooms") | 1 << LayerMask.NameToLayer ("Pieces");
+		var cols = Physics2D.OverlapCircleAll(transform.position, radius, layerMask);
 		foreach (var col in cols) {
 			var burnable = col.GetComponent<Burnable> ();
 			if (burnable) {
 				//make sure that there are no obstacles.
 				bool flameFree = true;
-				foreach (var hit in Physics2D.RaycastAll(transform.position, burnable.transform.position - transform.position, Vector3.Distance(transform.position, burnable.transform.position), layer)) {
+				foreach (var hit in Physics2D.RaycastAll(transform.position, burnable.transform.position - transform.position, Vector3.Distance(transform.position, burnable.transform.position), layerMask)) {
 					if (hit.collider.gameObject.GetComponent<Burnable> () == null) {
 						flameFree = false;
 						break;

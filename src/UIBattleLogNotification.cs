@@ -24,8 +24,8 @@ public class UIBattleLogNotification : GameViewBehaviour, IPlayerInfoChangedHand
 	public void OnPlayerInfoChanged(GameViewData.PlayerInfo infoType, string oldValue, string newValue)
 	{
 		// The image is shown only for a non-null, non-empty value.
-		var success = !string.IsNullOrEmpty(newValue);
-		image.gameObject.SetActive(success);
+		var hasNotification = !string.IsNullOrEmpty(newValue);
+		image.gameObject.SetActive(hasNotification);
 	}
 
 	public void OnBattleLogLoaded()

@@ -35,9 +35,9 @@ public class UIFindOpponent : GameViewBehaviour, IFindOpponentHandler, IUIGameVi
 
 			var file = config == null ? levelToAttack : config.fileName;
 
-			var data = Resources.Load("PvE castles/" + file);
+			var levelAsset = Resources.Load("PvE castles/" + file);
 			
-			var constructionData = SaveGameStateManager.ParseXMLData<SaveGameStateManager.ConstructionData>(data.ToString());
+			var constructionData = SaveGameStateManager.ParseXMLData<SaveGameStateManager.ConstructionData>(levelAsset.ToString());
 
 			var pve = new StaticGameUtility.PveCastleToAttack();
 

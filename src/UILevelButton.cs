@@ -90,12 +90,12 @@ public class UILevelButton : GameViewBehaviour, IPVELevelCompleted {
 	private void UpdateStars()
 	{
 		var pveConfig = PVEProgressionHelper.GetLevelInfoFor(levelIndex);
-		var stars = PVEProgressionHelper.GetStarsForLevel(levelIndex);
+		var starCount = PVEProgressionHelper.GetStarsForLevel(levelIndex);
 
-		for(int i = 0; i < this.stars.Count; i++)
+		for(int i = 0; i < stars.Count; i++)
 		{
 			// Star i shows when the level has more than i stars; 2 stars shows stars 0 and 1.
-			this.stars[i].SetActive(stars > i);
+			stars[i].SetActive(starCount > i);
 		}
 
 		isPlayable = PVEProgressionHelper.IsPlayable(levelIndex);
@@ -109,17 +109,17 @@ public class UILevelButton : GameViewBehaviour, IPVELevelCompleted {
 		{
 			// Three stars count as completed; the loot icon is shown only for levels not
 			// completed.
-			notCompleted[i].SetActive(stars < 3);
+			notCompleted[i].SetActive(starCount < 3);
 		}
 
 		for(int i = 0; i < completed.Count; i++)
 		{
-			completed[i].SetActive(stars >= 3);
+			completed[i].SetActive(starCount >= 3);
 		}
 
-		lootGold.SetActive(pveConfig.iconType == LevelIconType.Gold && stars < 3);
-		lootMana.SetActive(pveConfig.iconType == LevelIconType.Mana && stars < 3);
-		lootGems.SetActive(pveConfig.iconType == LevelIconType.Crystal && stars < 3);
+		lootGold.SetActive(pveConfig.iconType == LevelIconType.Gold && starCount < 3);
+		lootMana.SetActive(pveConfig.iconType == LevelIconType.Mana && starCount < 3);
+		lootGems.SetActive(pveConfig.iconType == LevelIconType.Crystal && starCount < 3);
 	}
 
 	public void PVELevelCompleted()
