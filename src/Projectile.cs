@@ -58,7 +58,7 @@ public class Projectile : InputObject, ITargetHandler
         this.panEnded = false;
         if (GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.ATTACK)
         {
-			GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IPanCameraToTargetHandler>((x, y) => x.OnPanCameraToTarget(transform, new Vector3(0.0f, 0.0f, Camera.main.transform.position.z), true, MyPanEnded, false));
+			BroadcastToAllGameObjectsWithInterface<IPanCameraToTargetHandler>((x, y) => x.OnPanCameraToTarget(transform, new Vector3(0.0f, 0.0f, Camera.main.transform.position.z), true, MyPanEnded, false));
         }
     }
 
@@ -79,7 +79,7 @@ public class Projectile : InputObject, ITargetHandler
             // A shot that falls below y=-5 before the pan ends resets the camera itself.
             if (transform.position.y < -5.0f && GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.ATTACK)
             {
-				GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IPanCameraToTargetHandler>((x, y) => x.OnResetCameraPan());
+				BroadcastToAllGameObjectsWithInterface<IPanCameraToTargetHandler>((x, y) => x.OnResetCameraPan());
                 panEnded = true;
             }
         }
@@ -101,7 +101,7 @@ public class Projectile : InputObject, ITargetHandler
 
         if (!panEnded && GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.ATTACK)
         {
-			GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IPanCameraToTargetHandler>((x, y) => x.OnResetCameraPan());
+			BroadcastToAllGameObjectsWithInterface<IPanCameraToTargetHandler>((x, y) => x.OnResetCameraPan());
         }
 
         Destroy(gameObject);
@@ -128,7 +128,7 @@ public class Projectile : InputObject, ITargetHandler
 
         if (hitSoundKey != string.Empty)
         {
-            GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IPlaySoundHandler>((x, y) => x.OnPlayWorldSoundEvent(hitSoundKey, transform.position, 1.0f));
+            BroadcastToAllGameObjectsWithInterface<IPlaySoundHandler>((x, y) => x.OnPlayWorldSoundEvent(hitSoundKey, transform.position, 1.0f));
         }
     }
 
