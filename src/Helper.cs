@@ -11,33 +11,33 @@ public static class Helper
 
 	public static bool DoLinesIntersect(Vector3 L1P1, Vector3 L1P2, Vector3 L2P1, Vector3 L2P2)
 	{
-		Vector3 vector3 = new Vector3();
-		return Helper.DoLinesIntersect(L1P1, L1P2, L2P1, L2P2, ref vector3);
+		Vector3 ptIntersection = new Vector3();
+		return DoLinesIntersect(L1P1, L1P2, L2P1, L2P2, ref ptIntersection);
 	}
 
 	/// <summary>
-	/// Tests two 2D segments in the x/y plane and ignores z. num is the cross-product denominator;
+	/// Tests two 2D segments in the x/y plane and ignores z. denominator is the directions' cross product;
 	/// when it is zero the segments are parallel or collinear and count as not intersecting.
 	/// </summary>
 	public static bool DoLinesIntersect(Vector3 L1P1, Vector3 L1P2, Vector3 L2P1, Vector3 L2P2, ref Vector3 ptIntersection)
 	{
-		float num = (L2P2.y - L2P1.y) * (L1P2.x - L1P1.x) - (L2P2.x - L2P1.x) * (L1P2.y - L1P1.y);
-		float num1 = (L2P2.x - L2P1.x) * (L1P1.y - L2P1.y) - (L2P2.y - L2P1.y) * (L1P1.x - L2P1.x);
-		float num2 = (L1P2.x - L1P1.x) * (L1P1.y - L2P1.y) - (L1P2.y - L1P1.y) * (L1P1.x - L2P1.x);
-		if (num == 0f)
+		float denominator = (L2P2.y - L2P1.y) * (L1P2.x - L1P1.x) - (L2P2.x - L2P1.x) * (L1P2.y - L1P1.y);
+		float numerator1 = (L2P2.x - L2P1.x) * (L1P1.y - L2P1.y) - (L2P2.y - L2P1.y) * (L1P1.x - L2P1.x);
+		float numerator2 = (L1P2.x - L1P1.x) * (L1P1.y - L2P1.y) - (L1P2.y - L1P1.y) * (L1P1.x - L2P1.x);
+		if (denominator == 0f)
 		{
 			return false;
 		}
-		float num3 = num1 / num;
-		float single = num2 / num;
-		// num3 and single are the positions along each segment; both must lie in 0..1 for the
+		float along1 = numerator1 / denominator;
+		float along2 = numerator2 / denominator;
+		// along1 and along2 are the positions along each segment; both must lie in 0..1 for the
 		// crossing to fall inside both segments.
-		if (num3 < 0f || num3 > 1f || single < 0f || single > 1f)
+		if (along1 < 0f || along1 > 1f || along2 < 0f || along2 > 1f)
 		{
 			return false;
 		}
-		ptIntersection.x = L1P1.x + num3 * (L1P2.x - L1P1.x);
-		ptIntersection.y = L1P1.y + num3 * (L1P2.y - L1P1.y);
+		ptIntersection.x = L1P1.x + along1 * (L1P2.x - L1P1.x);
+		ptIntersection.y = L1P1.y + along1 * (L1P2.y - L1P1.y);
 		// A crossing within 0.1 units of either end of the first segment is rejected, so segments
 		// that only touch at an endpoint don't count. Only x and y of ptIntersection are written.
 		if (Vector3.Distance(ptIntersection, L1P1) >= 0.1f && Vector3.Distance(ptIntersection, L1P2) >= 0.1f)
@@ -72,11 +72,11 @@ public static class Helper
 
 	public static Vector3 MousePosOnGrid()
 	{
-		Ray mainCamera = Camera.main.ScreenPointToRay(Input.mousePosition);
+		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		// The & 31 keeps the shift inside 0..31. If the "Grid" layer doesn't exist, NameToLayer
 		// gives -1, which becomes layer 31.
-		int value = 1 << (LayerMask.NameToLayer("Grid") & 31);
-		return Physics2D.GetRayIntersection(mainCamera, float.PositiveInfinity, value).point;
+		int gridMask = 1 << (LayerMask.NameToLayer("Grid") & 31);
+		return Physics2D.GetRayIntersection(ray, float.PositiveInfinity, gridMask).point;
 	}
 
 	public static string GetBuildingName(BuildingPiece.BuildingType type)
@@ -134,10 +134,10 @@ public static class Helper
 	/// </summary>
 	public static Vector3 RoundPositionToGrid(Vector3 worldPos, Vector2 offset = default(Vector2))
 	{
-		float single = Mathf.Clamp(worldPos.x, Mathf.Floor(worldPos.x), Mathf.Ceil(worldPos.x));
-		int num = ((double)single == Math.Floor((double)worldPos.x) ? -1 : 1);
-		float single1 = Mathf.Clamp(worldPos.y, Mathf.Floor(worldPos.y), Mathf.Ceil(worldPos.y));
-		return new Vector3(Mathf.Round(worldPos.x / 2f) * 2f + (float)num * offset.x, Mathf.Round(worldPos.y / 2f) * 2f + (float)((double)single1 == Math.Floor((double)worldPos.y) ? -1 : 1) * offset.y, 0f);
+		float clampedX = Mathf.Clamp(worldPos.x, Mathf.Floor(worldPos.x), Mathf.Ceil(worldPos.x));
+		int xSign = (clampedX == Math.Floor(worldPos.x) ? -1 : 1);
+		float clampedY = Mathf.Clamp(worldPos.y, Mathf.Floor(worldPos.y), Mathf.Ceil(worldPos.y));
+		return new Vector3(Mathf.Round(worldPos.x / 2f) * 2f + xSign * offset.x, Mathf.Round(worldPos.y / 2f) * 2f + (clampedY == Math.Floor(worldPos.y) ? -1 : 1) * offset.y, 0f);
 	}
 
 	public static double LongMillisecondsToDoubleSeconds(long longTimestamp)
