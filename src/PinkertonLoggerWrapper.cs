@@ -37,7 +37,7 @@ public class PinkertonLogging : GameViewBehaviour, ILogging
 
 	protected override void Awake()
 	{
-		this.seq = PlayerPrefs.GetInt("PINKERTON_SEQ", 1);
+		this.seq = PlayerPrefs.GetInt(PINKERTONSEQ, 1);
 		if (this.seq == 1)
 		{
 			this.Log("pinkerton_device", new Dictionary<string, object>()
@@ -61,11 +61,11 @@ public class PinkertonLogging : GameViewBehaviour, ILogging
 	public void Log(string message, Dictionary<string, object> content)
 	{
 		content.Add("_tf_msg", message);
-		string empty = "unk_";
+		string devicePrefix = "unk_";
 #if UNITY_ANDROID
-		empty = "gp_";
+		devicePrefix = "gp_";
 #endif
-		content.Add("_tf_device", string.Concat(empty, LoggingHelper.GetDeviceId()));
+		content.Add("_tf_device", string.Concat(devicePrefix, LoggingHelper.GetDeviceId()));
 		content.Add("_tf_ver", LoggingHelper.GetVersion());
 		content.Add("_tf_ts", (int)LoggingHelper.GetTimestamp());
 		content.Add("_tf_uid", LoggingHelper.GetUserId());
@@ -76,8 +76,8 @@ public class PinkertonLogging : GameViewBehaviour, ILogging
 
 	private void LoadQueue()
 	{
-		string str = PlayerPrefs.GetString("pinkerton_log_content", string.Empty);
-		if (str.Length <= 0)
+		string savedQueue = PlayerPrefs.GetString(PINKERTON_LOG_CONTENT_PATH, string.Empty);
+		if (savedQueue.Length <= 0)
 		{
 			this.pinkertonMessageQueue = new Queue<string>();
 			return;
@@ -85,11 +85,11 @@ public class PinkertonLogging : GameViewBehaviour, ILogging
 		using (MemoryStream memoryStream = new MemoryStream())
 		{
 			StreamWriter streamWriter = new StreamWriter(memoryStream);
-			streamWriter.Write(str);
+			streamWriter.Write(savedQueue);
 			streamWriter.Flush();
-			memoryStream.Position = (long)0;
-			PinkertonLogging.MessageSaveData messageSaveDatum = this.serializer.Deserialize(memoryStream) as PinkertonLogging.MessageSaveData;
-			this.pinkertonMessageQueue = new Queue<string>(messageSaveDatum.messages);
+			memoryStream.Position = 0;
+			PinkertonLogging.MessageSaveData saveData = this.serializer.Deserialize(memoryStream) as PinkertonLogging.MessageSaveData;
+			this.pinkertonMessageQueue = new Queue<string>(saveData.messages);
 		}
 	}
 
@@ -104,21 +104,21 @@ public class PinkertonLogging : GameViewBehaviour, ILogging
 	private void LogPinkertonEvent(IDictionary<string, object> content)
 	{
 		this.seq++;
-		PlayerPrefs.SetInt("PINKERTON_SEQ", (int)this.seq);
+		PlayerPrefs.SetInt(PINKERTONSEQ, this.seq);
 		content.Add("_tf_nr", this.seq);
-		JSONObject jSONObject = new JSONObject(JSONObject.Type.ARRAY);
-		JSONObject jSONObject1 = new JSONObject();
-		jSONObject.Add(jSONObject1);
-		jSONObject1.AddField("_tf_app", PinkertonLogging.pinkertonAppId);
-		foreach (KeyValuePair<string, object> keyValuePair in content)
+		JSONObject events = new JSONObject(JSONObject.Type.ARRAY);
+		JSONObject eventFields = new JSONObject();
+		events.Add(eventFields);
+		eventFields.AddField("_tf_app", pinkertonAppId);
+		foreach (KeyValuePair<string, object> field in content)
 		{
-			jSONObject1.AddField(keyValuePair.Key, keyValuePair.Value.ToString());
+			eventFields.AddField(field.Key, field.Value.ToString());
 		}
 		if (this.pinkertonMessageQueue == null)
 		{
 			this.LoadQueue();
 		}
-		this.pinkertonMessageQueue.Enqueue(jSONObject.ToString());
+		this.pinkertonMessageQueue.Enqueue(events.ToString());
 		this.SaveQueue();
 	}
 
@@ -126,28 +126,28 @@ public class PinkertonLogging : GameViewBehaviour, ILogging
 	{
 		using (MemoryStream memoryStream = new MemoryStream())
 		{
-			PinkertonLogging.MessageSaveData messageSaveDatum = new PinkertonLogging.MessageSaveData()
+			PinkertonLogging.MessageSaveData saveData = new PinkertonLogging.MessageSaveData()
 			{
 				messages = new List<string>(this.pinkertonMessageQueue)
 			};
-			this.serializer.Serialize(memoryStream, messageSaveDatum);
+			this.serializer.Serialize(memoryStream, saveData);
 			memoryStream.Flush();
-			memoryStream.Position = (long)0;
-			string end = (new StreamReader(memoryStream)).ReadToEnd();
-			PlayerPrefs.SetString("pinkerton_log_content", end);
+			memoryStream.Position = 0;
+			string savedQueue = (new StreamReader(memoryStream)).ReadToEnd();
+			PlayerPrefs.SetString(PINKERTON_LOG_CONTENT_PATH, savedQueue);
 		}
 	}
 
 	private void SendPinkertonMessage(string content)
 	{
 		this.sending = true;
-		Dictionary<string, string> strs = new Dictionary<string, string>()
+		Dictionary<string, string> headers = new Dictionary<string, string>()
 		{
 			{ "Content-Type", "application/json" }
 		};
 		byte[] bytes = Encoding.UTF8.GetBytes(content.ToCharArray());
-		strs.Add("Content-Length", bytes.Length.ToString());
-		base.StartCoroutine(this.WaitForFinish(new WWW("http://pinkerton.zentalor.example:8085/1/log_event", bytes, strs)));
+		headers.Add("Content-Length", bytes.Length.ToString());
+		base.StartCoroutine(this.WaitForFinish(new WWW(pinkertonAddress + ":" + pinkertonPort + pinkertonPath, bytes, headers)));
 	}
 
 	private void Update()
@@ -173,7 +173,7 @@ public class PinkertonLogging : GameViewBehaviour, ILogging
 		else
 		{
 			Debug.LogWarning(string.Concat("Pinkerton logging failed: ", www.error, ": ", www.text));
-			this.waitFor = Time.time + 5f;
+			this.waitFor = Time.time + waitOnFail;
 		}
 	}
 
