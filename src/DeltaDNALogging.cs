@@ -13,10 +13,9 @@ public class DeltaDNALogging : ILogging
 	/// </summary>
 	static DeltaDNALogging()
 	{
-		string str = string.Empty;
-		str = "YOUR_DELTADNA_ENVIRONMENT_KEY";
+		string environmentKey = "YOUR_DELTADNA_ENVIRONMENT_KEY";
 		DDNA.Instance.ClientVersion = VersionSetup.GetBundleVersion();
-		DDNA.Instance.StartSDK(str, "http://collect-placeholder.deltadna.net/collect/api", "http://engage-placeholder.deltadna.net", DDNA.AUTO_GENERATED_USER_ID);
+		DDNA.Instance.StartSDK(environmentKey, "http://collect-placeholder.deltadna.net/collect/api", "http://engage-placeholder.deltadna.net", DDNA.AUTO_GENERATED_USER_ID);
 	}
 
 	public void Log(string message)

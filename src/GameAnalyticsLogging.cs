@@ -26,7 +26,7 @@ public class GameAnalyticsLogging : ILogging
 		content.Add("device_id", LoggingHelper.GetDeviceId());
 		// Flattens the event into one design-event string, e.g.
 		// "level_won:{stars=3,client_version=...}". A null value throws on ToString.
-		GameAnalyticsSDK.GameAnalytics.NewDesignEvent(string.Concat(message, ":", string.Concat("{", string.Join(",", ((IEnumerable<string>)content.Select<KeyValuePair<string, object>, string>((KeyValuePair<string, object> kv) => string.Concat(kv.Key.ToString(), "=", kv.Value.ToString()))).ToArray<string>()), "}")));
+		GameAnalytics.NewDesignEvent(string.Concat(message, ":", string.Concat("{", string.Join(",", content.Select((KeyValuePair<string, object> kv) => string.Concat(kv.Key, "=", kv.Value.ToString())).ToArray()), "}")));
 	}
 
 	public void LogView(string viewName)

@@ -17,9 +17,9 @@ public class GoogleAnalyticsLogging : ILogging
 	/// </summary>
 	private void Init()
 	{
-		GameObject googleAnalytics = UnityEngine.Object.Instantiate(Resources.Load("GAv3")) as GameObject;
-		UnityEngine.Object.DontDestroyOnLoad(googleAnalytics);
-		this.googleAnalytics = googleAnalytics.GetComponent<GoogleAnalyticsV3>();
+		GameObject tracker = UnityEngine.Object.Instantiate(Resources.Load("GAv3")) as GameObject;
+		UnityEngine.Object.DontDestroyOnLoad(tracker);
+		this.googleAnalytics = tracker.GetComponent<GoogleAnalyticsV3>();
 		this.googleAnalytics.androidTrackingCode = "UA-XXXXXXXX-X";
 		this.googleAnalytics.IOSTrackingCode = "UA-XXXXXXXX-X";
 		this.googleAnalytics.otherTrackingCode = "UA-XXXXXXXX-X";
@@ -47,10 +47,10 @@ public class GoogleAnalyticsLogging : ILogging
 		content.Add("session_id", LoggingHelper.GetSessionId());
 		content.Add("device_id", LoggingHelper.GetDeviceId());
 		// Same flattening as the other loggers: "{key=value,...}". A null value throws here.
-		string eventValue = string.Concat("{", string.Join(",", ((IEnumerable<string>)content.Select<KeyValuePair<string, object>, string>((KeyValuePair<string, object> kv) => string.Concat(kv.Key.ToString(), "=", kv.Value.ToString()))).ToArray<string>()), "}");
+		string eventLabel = string.Concat("{", string.Join(",", content.Select((KeyValuePair<string, object> kv) => string.Concat(kv.Key, "=", kv.Value.ToString())).ToArray()), "}");
 		// Every event uses category "app_event", the message as action, the flattened fields as
 		// label, and value 0.
-		this.googleAnalytics.LogEvent("app_event", message, eventValue, (long)0);
+		this.googleAnalytics.LogEvent("app_event", message, eventLabel, 0);
 	}
 
 	public void LogView(string viewName)
