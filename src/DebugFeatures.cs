@@ -26,12 +26,12 @@ public class DebugFeatures : MonoBehaviour
 	{
 		if (!DebugFeatures.showDebug)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 			return;
 		}
 		// Restores the accumulated time warp so timers stay shifted across restarts; PlayerPrefs
 		// stores it as a float, so very large jumps lose precision.
-		Helper.debugJumpedTime = (double)PlayerPrefs.GetFloat("jumpedTime");
+		Helper.debugJumpedTime = PlayerPrefs.GetFloat("jumpedTime");
 		this.SetButtons();
 	}
 

@@ -44,7 +44,7 @@ public static class LoggingHelper
 
 	public static long GetUserId()
 	{
-		return (long)ClientConfig.uid;
+		return ClientConfig.uid;
 	}
 
 	public static string GetVersion()

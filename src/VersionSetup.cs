@@ -7,9 +7,9 @@ public class VersionSetup
 	/// </summary>
 	public static string GetBundleVersion()
 	{
-		var obj = Resources.Load("version") as TextAsset;
-		if (obj == null)
+		var versionAsset = Resources.Load("version") as TextAsset;
+		if (versionAsset == null)
 			return "0.1";
-		return obj.text;
+		return versionAsset.text;
 	}
 }
