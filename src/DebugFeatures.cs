@@ -24,7 +24,7 @@ public class DebugFeatures : MonoBehaviour
 
 	private void Awake()
 	{
-		if (!DebugFeatures.showDebug)
+		if (!showDebug)
 		{
 			Destroy(gameObject);
 			return;
@@ -37,12 +37,12 @@ public class DebugFeatures : MonoBehaviour
 
 	private void SetButtons()
 	{
-		this.buttonsRoot.SetActive(DebugFeatures.DebugFeaturesEnabled);
+		this.buttonsRoot.SetActive(DebugFeaturesEnabled);
 	}
 
 	public void ToggleDebugFeatures()
 	{
-		DebugFeatures.DebugFeaturesEnabled = !DebugFeatures.DebugFeaturesEnabled;
+		DebugFeaturesEnabled = !DebugFeaturesEnabled;
 		this.SetButtons();
 	}
 

@@ -52,7 +52,7 @@ public static class Helper
 	/// </summary>
 	public static double GetDebuggedTimestamp()
 	{
-		return Helper.GetTimestamp() + Helper.debugJumpedTime;
+		return GetTimestamp() + debugJumpedTime;
 	}
 
 	public static double GetTimestamp()
@@ -62,7 +62,7 @@ public static class Helper
 
 	public static string GetTimeLeftUntil(double timestamp)
 	{
-		return Helper.GetTimeLeft(timestamp - Helper.GetDebuggedTimestamp());
+		return GetTimeLeft(timestamp - GetDebuggedTimestamp());
 	}
 
 	public static string GetTimeLeft(double seconds)
@@ -148,7 +148,7 @@ public static class Helper
 	public static string WhenHappened(double timestamp)
 	{
 		// Elapsed time since the timestamp; it uses the real clock, not the debugged one.
-		return Helper.GetTimeLeft(Helper.GetTimestamp() - timestamp);
+		return GetTimeLeft(GetTimestamp() - timestamp);
 	}
 
 	public class TimeToWait

@@ -17,9 +17,9 @@ public class InitializeHelper : GameViewBehaviour
 
 	private void Start()
 	{
-		if (!InitializeHelper.isInited)
+		if (!isInited)
 		{
-			InitializeHelper.isInited = true;
+			isInited = true;
 			// Both SDK starts are delayed one second and happen only once per process, even if
 			// this component is created again in later scenes.
 			base.DelayThenDo(1f, () => {
@@ -36,7 +36,7 @@ public class InitializeHelper : GameViewBehaviour
 			base.DelayThenDo(1f, () => {
 				if (!Advertisement.isInitialized)
 				{
-					Advertisement.Initialize(InitializeHelper.UnityAdsID, false);
+					Advertisement.Initialize(UnityAdsID, false);
 				}
 			});
 		}

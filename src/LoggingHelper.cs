@@ -15,9 +15,9 @@ public static class LoggingHelper
 	/// </summary>
 	static LoggingHelper()
 	{
-		LoggingHelper.Logger = new DummyLogging();
-		LoggingHelper.version = string.Empty;
-		LoggingHelper.sessionId = string.Empty;
+		Logger = new DummyLogging();
+		version = string.Empty;
+		sessionId = string.Empty;
 	}
 
 	public static string GetDeviceId()
@@ -30,11 +30,11 @@ public static class LoggingHelper
 	/// </summary>
 	public static string GetSessionId()
 	{
-		if (LoggingHelper.sessionId == string.Empty)
+		if (sessionId == string.Empty)
 		{
-			LoggingHelper.sessionId = Guid.NewGuid().ToString();
+			sessionId = Guid.NewGuid().ToString();
 		}
-		return LoggingHelper.sessionId;
+		return sessionId;
 	}
 
 	public static double GetTimestamp()
@@ -50,20 +50,20 @@ public static class LoggingHelper
 	public static string GetVersion()
 	{
 		// Cached after the first read; an empty bundle version would be read again on every call.
-		if (LoggingHelper.version == string.Empty)
+		if (version == string.Empty)
 		{
-			LoggingHelper.version = VersionSetup.GetBundleVersion();
+			version = VersionSetup.GetBundleVersion();
 		}
-		return LoggingHelper.version;
+		return version;
 	}
 
 	public static void InitLogger()
 	{
-		LoggingHelper.Logger = new MasterLogger();
+		Logger = new MasterLogger();
 	}
 
 	public static void ClearSessionId()
 	{
-		LoggingHelper.sessionId = string.Empty;
+		sessionId = string.Empty;
 	}
 }

@@ -12,7 +12,7 @@ public class MasterLogger : ILogging
 
 	static MasterLogger()
 	{
-		MasterLogger.loggers = new List<ILogging>()
+		loggers = new List<ILogging>()
 		{
 			new UnityAnalyticsLogging(),
 			new GameAnalyticsLogging(),
@@ -34,7 +34,7 @@ public class MasterLogger : ILogging
 	{
 		// Each sink gets its own copy of content because the sinks add their own keys; a failing
 		// sink is logged and skipped so the others still receive the event.
-		MasterLogger.loggers.ForEach((ILogging x) => {
+		loggers.ForEach((ILogging x) => {
 			try
 			{
 				x.Log(message, new Dictionary<string, object>(content));
@@ -48,7 +48,7 @@ public class MasterLogger : ILogging
 
 	public void LogView(string viewName)
 	{
-		MasterLogger.loggers.ForEach((ILogging x) => {
+		loggers.ForEach((ILogging x) => {
 			try
 			{
 				x.LogView(viewName);

@@ -203,27 +203,27 @@ public class PinkertonLoggerWrapper : ILogging
 
 	public static PinkertonLogging GetPinkertonLogger()
 	{
-		if (PinkertonLoggerWrapper.logger == null)
+		if (logger == null)
 		{
 			GameObject gameObject = new GameObject("PinkertonLogger");
 			UnityEngine.Object.DontDestroyOnLoad(gameObject);
-			PinkertonLoggerWrapper.logger = gameObject.AddComponent<PinkertonLogging>();
+			logger = gameObject.AddComponent<PinkertonLogging>();
 		}
-		return PinkertonLoggerWrapper.logger;
+		return logger;
 	}
 
 	public void Log(string message)
 	{
-		PinkertonLoggerWrapper.GetPinkertonLogger().Log(message);
+		GetPinkertonLogger().Log(message);
 	}
 
 	public void Log(string message, Dictionary<string, object> content)
 	{
-		PinkertonLoggerWrapper.GetPinkertonLogger().Log(message, content);
+		GetPinkertonLogger().Log(message, content);
 	}
 
 	public void LogView(string viewName)
 	{
-		PinkertonLoggerWrapper.GetPinkertonLogger().LogView(viewName);
+		GetPinkertonLogger().LogView(viewName);
 	}
 }
