@@ -24,25 +24,25 @@ public class DebugFeatures : MonoBehaviour
 
 	private void Awake()
 	{
-		if (!DebugFeatures.showDebug)
+		if (!showDebug)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 			return;
 		}
 		// Restores the accumulated time warp so timers stay shifted across restarts; PlayerPrefs
 		// stores it as a float, so very large jumps lose precision.
-		Helper.debugJumpedTime = (double)PlayerPrefs.GetFloat("jumpedTime");
+		Helper.debugJumpedTime = PlayerPrefs.GetFloat("jumpedTime");
 		this.SetButtons();
 	}
 
 	private void SetButtons()
 	{
-		this.buttonsRoot.SetActive(DebugFeatures.DebugFeaturesEnabled);
+		this.buttonsRoot.SetActive(DebugFeaturesEnabled);
 	}
 
 	public void ToggleDebugFeatures()
 	{
-		DebugFeatures.DebugFeaturesEnabled = !DebugFeatures.DebugFeaturesEnabled;
+		DebugFeaturesEnabled = !DebugFeaturesEnabled;
 		this.SetButtons();
 	}
 
