@@ -52,7 +52,7 @@ public class SaveGameStateManager : MonoBehaviour
     public bool useOpponents = false;
     public bool postCastle = false;
     public bool postEconomy = false;
-	private Dictionary<int, string[]> myDict = new Dictionary<int, string[]>();
+	private Dictionary<int, string[]> levelFiles = new Dictionary<int, string[]>();
 	public static int importLvlNumber = 0;
 	public static int totalLevels = 0;
 
@@ -122,8 +122,8 @@ public class SaveGameStateManager : MonoBehaviour
         // Loads only once per run; dataLoaded stays true until set elsewhere.
         if (!StaticGameUtility.dataLoaded)
         {
-            string str = !StaticGameUtility.useSketch ? SaveGameStateManager.constructionFilename : SaveGameStateManager.sketchFilename;
-            SaveGameStateManager.ConstructionData constructionData = this.LoadData<SaveGameStateManager.ConstructionData>(str);
+            string constructionKey = !StaticGameUtility.useSketch ? constructionFilename : sketchFilename;
+            ConstructionData constructionData = LoadData<ConstructionData>(constructionKey);
             SaveGameStateManager.EconomyData economyData = this.LoadData<SaveGameStateManager.EconomyData>(!StaticGameUtility.useSketch ? economyFilename : "sketch_economy_data");
             // Seeds a fresh player from bundled initial data only when both saves are missing and
             // opponents are off; the seed is written to the normal, non-sketch keys.
@@ -282,41 +282,39 @@ public class SaveGameStateManager : MonoBehaviour
     /// </summary>
     private static SaveGameStateManager.EconomyData LoadEconomyDataFromResource(string resourceName)
     {
-        TextAsset obj2 = (TextAsset) Resources.Load(resourceName);
-        if (obj2 == null)
-            return (EconomyData)null;
-        string text = obj2.text;
-        if (text.Length == 0)
-            return (EconomyData)null;
+        TextAsset asset = (TextAsset) Resources.Load(resourceName);
+        if (asset == null)
+            return null;
+        string xml = asset.text;
+        if (xml.Length == 0)
+            return null;
         XmlSerializer serializer = new XmlSerializer(typeof (SaveGameStateManager.EconomyData));
         using (var stream = new MemoryStream())
         {
             var writer = new StreamWriter(stream);
-            writer.Write(text);
+            writer.Write(xml);
             writer.Flush();
             stream.Position = 0;
-            var ret = serializer.Deserialize(stream) as SaveGameStateManager.EconomyData;
-            return ret;
+            return serializer.Deserialize(stream) as EconomyData;
         }
     }
 
     private static SaveGameStateManager.ConstructionData LoadConstructionDataFromResource(string resourceName)
     {
-        TextAsset obj2 = (TextAsset) Resources.Load(resourceName);
-        if (obj2 == null)
-            return (ConstructionData)null;
-        string text = obj2.text;
-        if (text.Length == 0)
-            return (ConstructionData)null;
+        TextAsset asset = (TextAsset) Resources.Load(resourceName);
+        if (asset == null)
+            return null;
+        string xml = asset.text;
+        if (xml.Length == 0)
+            return null;
         XmlSerializer serializer = new XmlSerializer(typeof (SaveGameStateManager.ConstructionData));
 
         MemoryStream stream = new MemoryStream();
         var writer = new StreamWriter(stream);
-        writer.Write(text);
+        writer.Write(xml);
         writer.Flush();
         stream.Position = 0;
-        var ret = serializer.Deserialize(stream) as SaveGameStateManager.ConstructionData;
-        return ret;
+        return serializer.Deserialize(stream) as ConstructionData;
     }
 
     /// <summary>
@@ -343,11 +341,11 @@ public class SaveGameStateManager : MonoBehaviour
     /// </summary>
     private T LoadData<T>(string pathToUse) where T : class
     {
-        string @string = PlayerPrefs.GetString("" + pathToUse);
-        if (@string.Length == 0)
-            return (T) null;
+        string xml = PlayerPrefs.GetString("" + pathToUse);
+        if (xml.Length == 0)
+            return null;
         else
-        return ParseXMLData<T>(@string);
+        return ParseXMLData<T>(xml);
     }
 
     /// <summary>
@@ -377,13 +375,13 @@ public class SaveGameStateManager : MonoBehaviour
     /// </summary>
     private string StoreData<T>(string pathToUse, T data, bool export = false) where T : class
     {
-        string res = ParseData<T>(data);
+        string xml = ParseData<T>(data);
 		if (!export) {
-        	PlayerPrefs.SetString("" + pathToUse, res);
+        	PlayerPrefs.SetString("" + pathToUse, xml);
 		} else {
-			File.WriteAllText(Application.persistentDataPath + "/" + "pve_level_" + totalLevels + "-" + pathToUse + ".xml", res);
+			File.WriteAllText(Application.persistentDataPath + "/" + "pve_level_" + totalLevels + "-" + pathToUse + ".xml", xml);
 		}
-        return res;
+        return xml;
     }
 
     public static void Reset()
@@ -412,22 +410,22 @@ public class SaveGameStateManager : MonoBehaviour
     /// </summary>
     public void updateDictionary()
     {
-        myDict.Clear();
-        DirectoryInfo TheFolder = new DirectoryInfo(Application.persistentDataPath);
-        FileSystemInfo[] temp = TheFolder.GetFileSystemInfos();
+        levelFiles.Clear();
+        DirectoryInfo folder = new DirectoryInfo(Application.persistentDataPath);
+        FileSystemInfo[] entries = folder.GetFileSystemInfos();
 
         int key = 1;
-        for (int i = 0; i < temp.Length; i = i + 1)
+        for (int i = 0; i < entries.Length; i = i + 1)
         {
-            if (temp.GetValue(i).ToString().Contains("-construction_data.xml"))
+            if (entries.GetValue(i).ToString().Contains("-construction_data.xml"))
             {
                 // Named as StoreData names them, not taken from the directory order.
                 string level = Application.persistentDataPath + "/" + "pve_level_" + key + "-";
-                myDict.Add(key, new string[] { level + constructionFilename + ".xml", level + economyFilename + ".xml" });
+                levelFiles.Add(key, new string[] { level + constructionFilename + ".xml", level + economyFilename + ".xml" });
                 key++;
             }
         }
-		totalLevels = myDict.Keys.Count;
+		totalLevels = levelFiles.Keys.Count;
     }
 
     /// <summary>
@@ -437,10 +435,10 @@ public class SaveGameStateManager : MonoBehaviour
     {
         updateDictionary();
 
-        if (importLvlNumber > 0 && importLvlNumber <= myDict.Keys.Count)
+        if (importLvlNumber > 0 && importLvlNumber <= levelFiles.Keys.Count)
         {
-            importConstruction = myDict[importLvlNumber].GetValue(0).ToString();
-            importEconomy = myDict[importLvlNumber].GetValue(1).ToString();
+            importConstruction = levelFiles[importLvlNumber].GetValue(0).ToString();
+            importEconomy = levelFiles[importLvlNumber].GetValue(1).ToString();
 
             StaticGameUtility.castleData = ParseXMLData<SaveGameStateManager.ConstructionData>(File.ReadAllText(importConstruction));
             StaticGameUtility.economyData = ParseXMLData<SaveGameStateManager.EconomyData>(File.ReadAllText(importEconomy));
