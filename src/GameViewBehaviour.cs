@@ -41,20 +41,20 @@ public partial class GameViewBehaviour : MonoBehaviour
 		if(eventHandlerGameObjects == null)
 			eventHandlerGameObjects = new Dictionary<Type, List<GameObject>>();
 
-		foreach(Type newInterface in interfaces)
+		foreach(Type interfaceType in interfaces)
 		{
-			if(!eventHandlerGameObjects.ContainsKey(newInterface))
+			if(!eventHandlerGameObjects.ContainsKey(interfaceType))
 			{
-				eventHandlerGameObjects.Add(newInterface, new List<GameObject>());
-				eventHandlerInterfaces.Add(newInterface, new ArrayList());
+				eventHandlerGameObjects.Add(interfaceType, new List<GameObject>());
+				eventHandlerInterfaces.Add(interfaceType, new ArrayList());
 			}
 			
-			if(!eventHandlerGameObjects[newInterface].Contains(gameObject))
-            	eventHandlerGameObjects[newInterface].Add(gameObject);
+			if(!eventHandlerGameObjects[interfaceType].Contains(gameObject))
+            	eventHandlerGameObjects[interfaceType].Add(gameObject);
             
 			// Guards against double registration if Awake runs more than once.
-			if(!eventHandlerInterfaces[newInterface].Contains(this))
-            	eventHandlerInterfaces[newInterface].Add(this);
+			if(!eventHandlerInterfaces[interfaceType].Contains(this))
+            	eventHandlerInterfaces[interfaceType].Add(this);
 		}
 
         animator = GetComponent<Animator>();
@@ -72,10 +72,10 @@ public partial class GameViewBehaviour : MonoBehaviour
 		if(interfaces == null)
 			return;
 
-		foreach(Type newInterface in interfaces)
+		foreach(Type interfaceType in interfaces)
 		{
-			eventHandlerGameObjects[newInterface].Remove(gameObject);
-			eventHandlerInterfaces[newInterface].Remove(this);
+			eventHandlerGameObjects[interfaceType].Remove(gameObject);
+			eventHandlerInterfaces[interfaceType].Remove(this);
 		}
 		
 		interfaces = null;
@@ -104,28 +104,27 @@ public partial class GameViewBehaviour : MonoBehaviour
 	/// </summary>
 	public static IList GetAllInterfaces(Type type)
 	{
-		ArrayList arr = new ArrayList();
+		ArrayList handlers = new ArrayList();
 		if(eventHandlerGameObjects.ContainsKey(type))
 		{
-			arr.AddRange(eventHandlerInterfaces[type]);
+			handlers.AddRange(eventHandlerInterfaces[type]);
 		}
 
-			return arr;
+			return handlers;
 	}
 
 	public static List<GameObject> GetAllGameObjectsWithInterface(Type type)
 	{
-		List<GameObject> arr = new List<GameObject>();
+		List<GameObject> gameObjects = new List<GameObject>();
 		if(eventHandlerGameObjects.ContainsKey(type))
 		{
-			arr.AddRange(eventHandlerGameObjects[type]);
+			gameObjects.AddRange(eventHandlerGameObjects[type]);
 		}
 		
-		return arr;
+		return gameObjects;
 	}
     public static List<GameObject> GetAllGameObjectsWithInterface<T>()
     {
-        List<GameObject> arr = new List<GameObject>();
         return GetAllGameObjectsWithInterface(typeof(T));
     }
     /// <summary>
@@ -135,8 +134,8 @@ public partial class GameViewBehaviour : MonoBehaviour
     {
         IList interfaces = GetAllInterfaces(typeof(T));
         for (int i = 0; i < interfaces.Count; i++) {
-            T component = (T)interfaces[i];
-            functor((T)component, true);
+            T handler = (T)interfaces[i];
+            functor(handler, true);
         }
     }
     /// <summary>
