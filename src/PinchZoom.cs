@@ -229,16 +229,16 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
         // it'll interuppt the player - do a quick check when we're close enough
         if (!rotatorSet && Vector3.Distance(lookCenterPos, centerObject + lookOffset * scaleMultipler) < 0.1f )
         {
-            RotateAround ra = GetComponentInChildren<RotateAround>();
-            if (ra != null)
+            RotateAround rotator = GetComponentInChildren<RotateAround>();
+            if (rotator != null)
             {
-                ra.ResetPan();
+                rotator.ResetPan();
                 // in the case of the multipivot, look at doesn't sit at the end of the rot ray like
                 // single pivots, so set the rotation point to match
-                ra.target = pivot != null ? pivot.transform : lookTarget;
+                rotator.target = pivot != null ? pivot.transform : lookTarget;
                 rotatorSet = true;
                 // Pause(2) presumably holds off RotateAround while the camera settles.
-                ra.Pause(2);
+                rotator.Pause(2);
             }
         }
 
@@ -275,11 +275,11 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
         {
             returningFromLook = false;
 
-            RotateAround ra = GetComponentInChildren<RotateAround>();
-            if (ra != null)
+            RotateAround rotator = GetComponentInChildren<RotateAround>();
+            if (rotator != null)
             {
-                ra.target = null;
-                ra.ResetPan();
+                rotator.target = null;
+                rotator.ResetPan();
             }
         }
     }
@@ -291,7 +291,7 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
     Vector3 GetInputPos()
     {
         // Returns the pointer, or the centroid of all touches, in world space with z flattened.
-        Vector3 thisPos = Vector3.zero;
+        Vector3 inputPos = Vector3.zero;
         if (Input.touchCount > 0)
         {
             Vector2 center = Vector2.zero;
@@ -302,24 +302,24 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
             }
             center /= Input.touchCount;
 
-            thisPos = center;
+            inputPos = center;
         }
         else
         {
-            thisPos = Input.mousePosition;
+            inputPos = Input.mousePosition;
         }
 
         // Passing the camera's z, which is negative, as depth is what this projection relies on.
-        thisPos = Camera.main.ScreenToWorldPoint(thisPos + new Vector3(0, 0, transform.position.z));
-        thisPos.z = 0;
+        inputPos = Camera.main.ScreenToWorldPoint(inputPos + new Vector3(0, 0, transform.position.z));
+        inputPos.z = 0;
         
         if (camera.orthographic)
         {
             // In orthographic mode the sign is flipped so that adding the frame delta drags the
             // scene with the finger.
-            thisPos *= -1;
+            inputPos *= -1;
         }
-        return thisPos;
+        return inputPos;
     }
     
     // MOVE FUNCTION
@@ -402,37 +402,37 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
         }
         
         // check for reigon boundaries
-        Vector3 p1 = camera.ScreenToWorldPoint(new Vector3(0, 0, 0));
-        Vector3 p2 = camera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
+        Vector3 bottomLeft = camera.ScreenToWorldPoint(new Vector3(0, 0, 0));
+        Vector3 topRight = camera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
         Vector3 bounce = new Vector3();
         
-        float p1y = p1.y;
-        float p2y = p2.y;
-        float p1x = p1.x;
-        float p2x = p2.x;
+        float bottom = bottomLeft.y;
+        float top = topRight.y;
+        float left = bottomLeft.x;
+        float right = topRight.x;
         
         if (camera.orthographic)
         {
             // Orthographic view gets an extra 18 units below the bottom limit.
-            p1y += 18;
+            bottom += 18;
         }
         
         // Only one vertical and one horizontal correction apply, so a view wider than the bounds
         // snaps to one edge rather than oscillating.
-        if (p1y < limitBottom)
+        if (bottom < limitBottom)
         {
-            bounce += new Vector3(0, limitBottom - p1y, 0);
-        } else if (p2y > limitTop)
+            bounce += new Vector3(0, limitBottom - bottom, 0);
+        } else if (top > limitTop)
         {
-            bounce += new Vector3(0, limitTop - p2y, 0);
+            bounce += new Vector3(0, limitTop - top, 0);
         }
         
-        if (p1x < -limitSide)
+        if (left < -limitSide)
         {
-            bounce += new Vector3(-limitSide - p1x, 0, 0);
-        } else if (p2x > limitSide)
+            bounce += new Vector3(-limitSide - left, 0, 0);
+        } else if (right > limitSide)
         {
-            bounce += new Vector3(limitSide - p2x, 0, 0);
+            bounce += new Vector3(limitSide - right, 0, 0);
         }
         
         transform.position += bounce;
@@ -567,7 +567,7 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
             }
             
             // do the zoom            
-            float viewportDistance = Vector3.Distance(touchZeroV, touchOneV);;
+            float viewportDistance = Vector3.Distance(touchZeroV, touchOneV);
             
             if (camera.orthographic)
             {
@@ -579,8 +579,7 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
             }
             else
             {
-                Vector3 thisPos = transform.position;
-                Vector3 zPos = new Vector3(thisPos.x, transform.position.y, transform.position.z);
+                Vector3 zPos = new Vector3(transform.position.x, transform.position.y, transform.position.z);
                 // 0.1 viewport of spread moves the camera 10 units along z.
                 zPos.z = zPos.z + (viewportDistance - zoomStartViewportDistance) * 100;
                 zPos.z = Mathf.Clamp(zPos.z, minPersp, maxPersp);
@@ -609,9 +608,9 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
                 if ( scroll > 0 && camera.orthographicSize != minOrto)
                 {
                     // While zooming in, nudges 10% toward the cursor so the cursor drifts less.
-                    var m = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-                    var c = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width / 2, Screen.height / 2, 0));
-                    Vector3 delta = m - c;
+                    var mouseWorld = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                    var centreWorld = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width / 2, Screen.height / 2, 0));
+                    Vector3 delta = mouseWorld - centreWorld;
 
                     // this doesn't work consistantly when zoomed in close to the scene
                     transform.position += delta * 0.1F;
@@ -858,22 +857,20 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
         }
 
 
-        Camera cam = camera;
-
         float aspect = (float) Screen.width / Screen.height;
         // 13 world units of margin on every side.
-        float aspectMultiplier = 13;
+        float margin = 13;
 
-        minX -= aspectMultiplier;
-        maxX += aspectMultiplier;
-        maxY += aspectMultiplier;
-        minY -= aspectMultiplier;
+        minX -= margin;
+        maxX += margin;
+        maxY += margin;
+        minY -= margin;
 
-        if (cam.orthographic)
+        if (camera.orthographic)
         {
             // Half the larger of width over aspect or height, capped at maxOrto.
-            cam.orthographicSize = Mathf.Max((maxX - minX) / aspect, maxY - minY) / 2;
-            cam.orthographicSize = Mathf.Min(cam.orthographicSize, maxOrto);
+            camera.orthographicSize = Mathf.Max((maxX - minX) / aspect, maxY - minY) / 2;
+            camera.orthographicSize = Mathf.Min(camera.orthographicSize, maxOrto);
             transform.position = new Vector3((minX) * 0.5f + (maxX) * 0.5f,
                                              maxY * 0.5f + minY * 0.5f,
                                              transform.position.z);
@@ -883,7 +880,7 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
             float size = Mathf.Max(maxX - minX, maxY - minY);
 
             // Uses the full field of view angle, not half, so the fit leaves extra room.
-            float dist = size / Mathf.Tan(cam.fieldOfView * Mathf.Deg2Rad);
+            float dist = size / Mathf.Tan(camera.fieldOfView * Mathf.Deg2Rad);
 
             if (instant)
             {
