@@ -26,15 +26,15 @@ public class AccelerationPanning : GameViewBehaviour {
 		// disturbed; it eases back to 1 afterwards.
 		if(Input.touchCount > 1)
 		{
-			float vel = 0f;
-			factor = Mathf.SmoothDamp(factor, 0f, ref vel, 0.05f);
+			float factorVel = 0f;
+			factor = Mathf.SmoothDamp(factor, 0f, ref factorVel, 0.05f);
 		}
 		else
 		{
 			if(factor < 1f)
 			{
-				float vel = 0f;
-				factor = Mathf.SmoothDamp(factor, 1f, ref vel, 0.15f);
+				float factorVel = 0f;
+				factor = Mathf.SmoothDamp(factor, 1f, ref factorVel, 0.15f);
 			}
 		}
 
@@ -45,13 +45,13 @@ public class AccelerationPanning : GameViewBehaviour {
 
 		// The 0.5 offset makes a device held at z = -0.5 count as level, e.g. z -0.5 gives zero
 		// vertical tilt.
-		Vector3 dt = new Vector3 (-horizAmt, -(desiredTilt.z + 0.5f));
+		Vector3 targetTilt = new Vector3 (-horizAmt, -(desiredTilt.z + 0.5f));
 
 		// Without an accelerometer an unchanged reading is treated as no input, so the camera
 		// settles back to centre.
 		if(!SystemInfo.supportsAccelerometer && lastAccel == desiredTilt)
 		{
-			dt = Vector3.zero;
+			targetTilt = Vector3.zero;
 		}
 		
 		lastAccel = desiredTilt;
@@ -65,7 +65,7 @@ public class AccelerationPanning : GameViewBehaviour {
             return;
         }
 
-		currentTilt = Vector3.SmoothDamp(currentTilt, dt, ref vel, 0.25f);
+		currentTilt = Vector3.SmoothDamp(currentTilt, targetTilt, ref vel, 0.25f);
 
 		transform.localPosition = Vector3.zero;
 		transform.localEulerAngles = Vector3.zero;
