@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public class LanguageLabel : GameViewBehaviour, ILanguageSetHandler {
     string fieldKey;
 
-    Text text;
+    Text label;
 
     /// <summary>
     /// The text typed on the component in the editor is kept as the localisation key before any
@@ -13,8 +13,8 @@ public class LanguageLabel : GameViewBehaviour, ILanguageSetHandler {
     /// </summary>
     protected override void Awake () {
         base.Awake();
-        text = GetComponent<Text>();
-        fieldKey = text.text;
+        label = GetComponent<Text>();
+        fieldKey = label.text;
     }
 
     /// <summary>
@@ -22,7 +22,7 @@ public class LanguageLabel : GameViewBehaviour, ILanguageSetHandler {
     /// </summary>
     void Start () {
         if (LanguageController.hasLanguageBeenSet) {
-            text.text = GetLocalizedText(fieldKey);
+            label.text = GetLocalizedText(fieldKey);
         }
     }
 
@@ -37,14 +37,14 @@ public class LanguageLabel : GameViewBehaviour, ILanguageSetHandler {
             return fieldKey;
         }
         else {
-            if (text == null) text = GetComponent<Text>();
-            return text.text;
+            if (label == null) label = GetComponent<Text>();
+            return label.text;
         }
     }
 
     #region ILanguageSetHandler implementation
     public void OnLanguageSet (LanguageController.Language oldLanguage, LanguageController.Language newLanguage) {
-        text.text = GetLocalizedText(fieldKey);
+        label.text = GetLocalizedText(fieldKey);
     }
     #endregion
 
@@ -52,8 +52,8 @@ public class LanguageLabel : GameViewBehaviour, ILanguageSetHandler {
     /// Reads the current text as the new key, so set the untranslated key before calling this.
     /// </summary>
     public void UpdateText () {
-        fieldKey = text.text;
-        text.text = GetLocalizedText(fieldKey);
+        fieldKey = label.text;
+        label.text = GetLocalizedText(fieldKey);
     }
 
 }
