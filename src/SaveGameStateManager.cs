@@ -114,7 +114,7 @@ public class SaveGameStateManager : MonoBehaviour
 		// Indexes exported level files first so totalLevels is set before any export.
 		updateDictionary();
         singleton = this;
-        this.LoadState();
+        LoadState();
     }
 
     public void LoadState()
@@ -124,16 +124,16 @@ public class SaveGameStateManager : MonoBehaviour
         {
             string constructionKey = !StaticGameUtility.useSketch ? constructionFilename : sketchFilename;
             ConstructionData constructionData = LoadData<ConstructionData>(constructionKey);
-            SaveGameStateManager.EconomyData economyData = this.LoadData<SaveGameStateManager.EconomyData>(!StaticGameUtility.useSketch ? economyFilename : "sketch_economy_data");
+            EconomyData economyData = LoadData<EconomyData>(!StaticGameUtility.useSketch ? economyFilename : "sketch_economy_data");
             // Seeds a fresh player from bundled initial data only when both saves are missing and
             // opponents are off; the seed is written to the normal, non-sketch keys.
             bool seeded = constructionData == null && !useOpponents && economyData == null;
             if (seeded)
             {
-                constructionData = SaveGameStateManager.LoadConstructionDataFromResource("InitialConstructionData");
-                economyData = SaveGameStateManager.LoadEconomyDataFromResource("InitialEconomyData");
-                this.StoreData<SaveGameStateManager.ConstructionData>(SaveGameStateManager.constructionFilename, constructionData, false);
-                this.StoreData<SaveGameStateManager.EconomyData>(economyFilename, economyData, false);
+                constructionData = LoadConstructionDataFromResource("InitialConstructionData");
+                economyData = LoadEconomyDataFromResource("InitialEconomyData");
+                StoreData<ConstructionData>(constructionFilename, constructionData, false);
+                StoreData<EconomyData>(economyFilename, economyData, false);
             }
             if (economyData != null)
             {
@@ -207,7 +207,7 @@ public class SaveGameStateManager : MonoBehaviour
         {
             SaveConstructionData(false);
             postCastle = false;
-            NetworkManager.GetSingleton().DoSaveCastle(SaveGameStateManager.ParseData<ConstructionData>(StaticGameUtility.castleData));
+            NetworkManager.GetSingleton().DoSaveCastle(ParseData<ConstructionData>(StaticGameUtility.castleData));
         }
     }
 
@@ -220,16 +220,16 @@ public class SaveGameStateManager : MonoBehaviour
         {
             SaveEconomyData(false);
             postEconomy = false;
-            NetworkManager.GetSingleton().DoSaveEconomy(SaveGameStateManager.ParseData<EconomyData>(StaticGameUtility.economyData));
+            NetworkManager.GetSingleton().DoSaveEconomy(ParseData<EconomyData>(StaticGameUtility.economyData));
         }
     }
 
     public void SaveConstructionData(bool sketch, bool export = false)
     {
         // In validate view the sketch is re-saved from storage, not serialized from the scene.
-        SaveGameStateManager.ConstructionData constructionData = !(GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.VALIDATE) ? ConstructionSingleton.GetSingleton().SerializeConstruction() : this.LoadData<SaveGameStateManager.ConstructionData>(sketchFilename);
+        ConstructionData constructionData = !(GUIViewController.GetSingleton().currentViewMode == GUIViewController.ViewMode.VALIDATE) ? ConstructionSingleton.GetSingleton().SerializeConstruction() : LoadData<ConstructionData>(sketchFilename);
 
-        this.StoreData<SaveGameStateManager.ConstructionData>(!sketch ? constructionFilename : sketchFilename, constructionData, export);
+        StoreData<ConstructionData>(!sketch ? constructionFilename : sketchFilename, constructionData, export);
         if (!sketch)
             StaticGameUtility.castleData = constructionData;
         else
@@ -238,7 +238,7 @@ public class SaveGameStateManager : MonoBehaviour
 
     public void SaveEconomyData(bool sketch, bool export = false)
     {
-        SaveGameStateManager.EconomyData economyData = ConstructionSingleton.GetSingleton().SerializeEconomy();
+        EconomyData economyData = ConstructionSingleton.GetSingleton().SerializeEconomy();
         economyData.resourceMaterialModel.goldAmount = ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.GOLD);
         economyData.resourceMaterialModel.manaAmount = ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.MANA);
         economyData.resourceMaterialModel.crystalAmount = ResourceManager.GetSingleton().GetAmount(ResourceManager.ResourceType.CRYSTAL);
@@ -247,7 +247,7 @@ public class SaveGameStateManager : MonoBehaviour
         economyData.resourceMaterialModel.unpickedCrystalsCount = CrystalLottery.info.count;
         economyData.resourceMaterialModel.crystalLastGenerated = CrystalLottery.info.lastGenerated;
 
-        this.StoreData<SaveGameStateManager.EconomyData>(!sketch ? economyFilename : "sketch_economy_data", economyData, export);
+        StoreData<EconomyData>(!sketch ? economyFilename : "sketch_economy_data", economyData, export);
         if (!sketch)
             StaticGameUtility.economyData = economyData;
         else
@@ -274,13 +274,13 @@ public class SaveGameStateManager : MonoBehaviour
 
     public static ConstructionData ParseStringToConstructionData(string content)
     {
-        return SaveGameStateManager.ParseXMLData<ConstructionData>(content);
+        return ParseXMLData<ConstructionData>(content);
     }
     
     /// <summary>
     /// Reads a bundled XML resource; null when missing or empty.
     /// </summary>
-    private static SaveGameStateManager.EconomyData LoadEconomyDataFromResource(string resourceName)
+    private static EconomyData LoadEconomyDataFromResource(string resourceName)
     {
         TextAsset asset = (TextAsset) Resources.Load(resourceName);
         if (asset == null)
@@ -288,7 +288,7 @@ public class SaveGameStateManager : MonoBehaviour
         string xml = asset.text;
         if (xml.Length == 0)
             return null;
-        XmlSerializer serializer = new XmlSerializer(typeof (SaveGameStateManager.EconomyData));
+        XmlSerializer serializer = new XmlSerializer(typeof (EconomyData));
         using (var stream = new MemoryStream())
         {
             var writer = new StreamWriter(stream);
@@ -299,7 +299,7 @@ public class SaveGameStateManager : MonoBehaviour
         }
     }
 
-    private static SaveGameStateManager.ConstructionData LoadConstructionDataFromResource(string resourceName)
+    private static ConstructionData LoadConstructionDataFromResource(string resourceName)
     {
         TextAsset asset = (TextAsset) Resources.Load(resourceName);
         if (asset == null)
@@ -307,7 +307,7 @@ public class SaveGameStateManager : MonoBehaviour
         string xml = asset.text;
         if (xml.Length == 0)
             return null;
-        XmlSerializer serializer = new XmlSerializer(typeof (SaveGameStateManager.ConstructionData));
+        XmlSerializer serializer = new XmlSerializer(typeof (ConstructionData));
 
         MemoryStream stream = new MemoryStream();
         var writer = new StreamWriter(stream);
@@ -440,8 +440,8 @@ public class SaveGameStateManager : MonoBehaviour
             importConstruction = levelFiles[importLvlNumber].GetValue(0).ToString();
             importEconomy = levelFiles[importLvlNumber].GetValue(1).ToString();
 
-            StaticGameUtility.castleData = ParseXMLData<SaveGameStateManager.ConstructionData>(File.ReadAllText(importConstruction));
-            StaticGameUtility.economyData = ParseXMLData<SaveGameStateManager.EconomyData>(File.ReadAllText(importEconomy));
+            StaticGameUtility.castleData = ParseXMLData<ConstructionData>(File.ReadAllText(importConstruction));
+            StaticGameUtility.economyData = ParseXMLData<EconomyData>(File.ReadAllText(importEconomy));
             GameViewBehaviour.currentGameView = GameViewController.GameView.None;
 
             // Reloads the Init scene so the replaced castle and economy data take effect.
