@@ -5,6 +5,6 @@ public class ClosableDialog : MonoBehaviour
     public void Close()
     {
         // Destroys the whole dialog GameObject, children included.
-        Object.Destroy(gameObject);
+        Destroy(gameObject);
     }
 }

@@ -14,7 +14,7 @@ public class CopyCameraFeatures : MonoBehaviour {
 
 	// Use this for initialization
 	void OnEnable () {
-		me = this.GetComponent<Camera>();
+		me = GetComponent<Camera>();
 	}
 
 	void Update() {

@@ -187,7 +187,7 @@ public class GameViewController : GameViewBehaviour
         bool hideTransitionUIAtEnd = HideTransitionUIAtEnd(currentGameView, newGameView);
 
         viewChangePending = true;
-        GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IViewTransitionHandler>((x, y) => x.OnHideViewUI(currentGameView, newGameView, showTransitionUIAtBegin));
+        BroadcastToAllGameObjectsWithInterface<IViewTransitionHandler>((x, y) => x.OnHideViewUI(currentGameView, newGameView, showTransitionUIAtBegin));
 
         // One second lets the transition UI cover the old view; leaving None or without transition
         // UI switches immediately.
@@ -197,16 +197,16 @@ public class GameViewController : GameViewBehaviour
                 GameView oldView = currentGameView;
                 currentGameView = newGameView;
                 viewChangePending = false;
-                GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IGameViewChangedHandler>((x, y) => x.OnGameViewChanged(oldView, currentGameView, source));
+                BroadcastToAllGameObjectsWithInterface<IGameViewChangedHandler>((x, y) => x.OnGameViewChanged(oldView, currentGameView, source));
                 // Each view's script is named "UI" + its view (UIStart, UICheckServer, UIMain...).
-                GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IUIGameViewHandler>((x, y) => { if (x.GetType().Name == "UI" + oldView) x.OnGameViewHidden(); });
+                BroadcastToAllGameObjectsWithInterface<IUIGameViewHandler>((x, y) => { if (x.GetType().Name == "UI" + oldView) x.OnGameViewHidden(); });
 
                 // A second 1 s delay before showing the new UI, unless coming from None or hiding
                 // is off.
                 DelayThenDo(oldView != GameView.None && hideTransitionUIAtEnd == true ? 1f : 0f,
                     () => {
-                        GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IViewTransitionHandler>((x, y) => x.OnDisplayNewUI(currentGameView, oldView, hideTransitionUIAtEnd));
-                        GameViewBehaviour.BroadcastToAllGameObjectsWithInterface<IUIGameViewHandler>((x, y) => { if (x.GetType().Name == "UI" + currentGameView) x.OnGameViewShown(); });
+                        BroadcastToAllGameObjectsWithInterface<IViewTransitionHandler>((x, y) => x.OnDisplayNewUI(currentGameView, oldView, hideTransitionUIAtEnd));
+                        BroadcastToAllGameObjectsWithInterface<IUIGameViewHandler>((x, y) => { if (x.GetType().Name == "UI" + currentGameView) x.OnGameViewShown(); });
                     });
                 
             });

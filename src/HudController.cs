@@ -174,7 +174,7 @@ public class HudController : GameViewBehaviour, IUnitCreatedHandler, ICrystalBun
 			hudScript.gameObject.SetActive(true);
 		}
 		else {
-			GameObject hud = GameObject.Instantiate(roomHudPrefab) as GameObject;
+			GameObject hud = Instantiate(roomHudPrefab) as GameObject;
 			hud.SetActive(true);
 			hudScript = hud.GetComponent<UIRoomHud>();
 			hud.transform.SetParent(transform);
@@ -193,7 +193,7 @@ public class HudController : GameViewBehaviour, IUnitCreatedHandler, ICrystalBun
 			hudScript.gameObject.SetActive(true);
 		}
 		else {
-			GameObject hud = GameObject.Instantiate(unitHudPrefab) as GameObject;
+			GameObject hud = Instantiate(unitHudPrefab) as GameObject;
 			hudScript = hud.GetComponent<UIUnitHud>();
 			hud.transform.SetParent(transform);
 			hud.transform.localScale = Vector3.one;
@@ -215,7 +215,7 @@ public class HudController : GameViewBehaviour, IUnitCreatedHandler, ICrystalBun
 			hudScript.gameObject.SetActive(true);
 		}
 		else {
-			GameObject hud = GameObject.Instantiate(roomOutlinePrefab) as GameObject;
+			GameObject hud = Instantiate(roomOutlinePrefab) as GameObject;
 			hudScript = hud.GetComponent<UIRoomOutlineHud>();
 			hud.transform.SetParent(transform);
 			usedRoomOutlineHuds.Add(hudScript);
@@ -233,7 +233,7 @@ public class HudController : GameViewBehaviour, IUnitCreatedHandler, ICrystalBun
 			hudScript.gameObject.SetActive(true);
 		}
 		else {
-			GameObject hud = GameObject.Instantiate(weakPointPrefab) as GameObject;
+			GameObject hud = Instantiate(weakPointPrefab) as GameObject;
 			hudScript = hud.GetComponent<UIWeakPointHud>();
 			hud.transform.SetParent(transform);
 			hud.transform.localScale = Vector3.one;
@@ -252,7 +252,7 @@ public class HudController : GameViewBehaviour, IUnitCreatedHandler, ICrystalBun
 			hudScript.gameObject.SetActive(true);
 		}
 		else {
-			GameObject hud = GameObject.Instantiate(crystalHudPrefab) as GameObject;
+			GameObject hud = Instantiate(crystalHudPrefab) as GameObject;
 			hudScript = hud.GetComponent<UICrystalHud>();
 			hud.transform.SetParent(transform);
 			hud.transform.localScale = Vector3.one;

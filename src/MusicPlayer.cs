@@ -17,7 +17,7 @@ public class MusicPlayer : GameViewBehaviour, IGameViewChangedHandler
     [Serializable]
     public class MusicConfiguration
     {
-        public MusicPlayer.MusicState musicState;
+        public MusicState musicState;
         public List<AudioClip> songs;
     }
 

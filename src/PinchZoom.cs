@@ -190,7 +190,7 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
 
         float lookDist = Vector3.Distance(transform.position, centerObject);
 
-        if (lookUITarget != null && GameViewBehaviour.uiCamera != null)
+        if (lookUITarget != null && uiCamera != null)
         {
             // When the inspect UI element exists, its viewport position becomes where the building
             // should appear on screen instead of the centre.
@@ -671,7 +671,7 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
 
                 if (isBeyondMid)
                 {
-                    this.transform.position += diff;
+                    transform.position += diff;
                 }
                 
                 // Tracks the last position even when the camera does not move, so the next delta

@@ -48,6 +48,6 @@ public class RandomSFXPlayer : MonoBehaviour {
 
 	private IEnumerator DieInDelay(float time) {
 		yield return new WaitForSeconds(time);
-		UnityEngine.Object.Destroy(gameObject);
+		Destroy(gameObject);
 	}
 }

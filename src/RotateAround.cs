@@ -27,22 +27,22 @@ public class RotateAround : MonoBehaviour {
 			return;
 		}
 
-        Vector3 disp = (this.transform.position - target.position).normalized;
+        Vector3 disp = (transform.position - target.position).normalized;
         var rot = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0, Time.deltaTime * 180, 0), Vector3.one);
         disp = rot.MultiplyPoint(disp);
 		// The local pose is reset first so RotateAround applies an absolute angle of path(t *
 		// speed) * range degrees.
-		this.transform.localPosition = Vector3.zero;
-		this.transform.localRotation = Quaternion.identity;
+		transform.localPosition = Vector3.zero;
+		transform.localRotation = Quaternion.identity;
 		t += Time.deltaTime;
 
-        this.transform.RotateAround(target.position, Vector3.up, path.Evaluate (t * speed) * range);
+        transform.RotateAround(target.position, Vector3.up, path.Evaluate (t * speed) * range);
     }
 
 	public void ResetPan()
 	{
-		this.transform.localPosition = Vector3.zero;
-		this.transform.localRotation = Quaternion.identity;
+		transform.localPosition = Vector3.zero;
+		transform.localRotation = Quaternion.identity;
 		t = 0;
 		pauseTimer = 0;
 	}

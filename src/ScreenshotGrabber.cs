@@ -11,7 +11,7 @@ public class ScreenshotGrabber : MonoBehaviour
 		// Outside play mode the engine refuses it.
 		if(Application.isPlaying)
 		{
-			DontDestroyOnLoad(this.gameObject);
+			DontDestroyOnLoad(gameObject);
 		}
 	}
 	

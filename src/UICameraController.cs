@@ -15,7 +15,7 @@ public class UICameraController : GameViewBehaviour, ITakeBlurSnapshotHandler
     void Awake() 
 	{
 		base.Awake();
-        GameViewBehaviour.uiCamera = this;
+        uiCamera = this;
         cam = GetComponent<Camera>();
 
         normalReferenceResolution = canvasScaler.referenceResolution;

@@ -12,7 +12,7 @@ public class UIDialogButton : GameViewBehaviour, IPointerClickHandler
 	public void SetButton (DialogButton button)
 	{
 		this.button = button;
-		this.label.text = button.label;
+		label.text = button.label;
 	}
 	
 	#region IPointerClickHandler implementation

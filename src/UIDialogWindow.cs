@@ -34,7 +34,7 @@ public class UIDialogWindow : GameViewBehaviour, IDialogWindowHandler
 	{
 		this.windowID = windowID;
 		animator.SetBool("showing", true);
-		this.label.text = text;
+		label.text = text;
 		
 		// Buttons beyond the number supplied are hidden, and buttons beyond the number of slots
 		// are ignored.
@@ -82,7 +82,7 @@ public class UIDialogWindow : GameViewBehaviour, IDialogWindowHandler
 	
 	public void OnInputChanged(string content)
 	{
-		if(this.inputCallback != null)
+		if(inputCallback != null)
 		{
 			inputCallback(content);
 		}

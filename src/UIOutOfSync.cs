@@ -20,11 +20,11 @@ public class UIOutOfSync : GameViewBehaviour, IServerBlocksHandler, IGameViewCha
 				tapTimer -= Time.deltaTime;
 				// The countdown shows whole seconds; once it reaches zero the label asks the
 				// player to tap.
-				timeRemaining.text = GameViewBehaviour.FormatTime(Mathf.RoundToInt(tapTimer), false);
+				timeRemaining.text = FormatTime(Mathf.RoundToInt(tapTimer), false);
 			}
 			else
 			{
-				timeRemaining.text = GameViewBehaviour.GetLocalizedText("errors.tap_to_reconnect");
+				timeRemaining.text = GetLocalizedText("errors.tap_to_reconnect");
 			}
 		}
 	}

@@ -29,7 +29,7 @@ public class UIPlayerInfoLabel : GameViewBehaviour, IPlayerInfoChangedHandler
 
 	public void OnPlayerInfoChanged (GameViewData.PlayerInfo infoType, string oldValue, string newValue)
 	{
-		this.label.text = newValue;
+		label.text = newValue;
 	}
 
 	#endregion

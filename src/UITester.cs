@@ -138,7 +138,7 @@ public class UITester : GameViewBehaviour, IGameViewChangedHandler {
                     newView = GameViewController.GameView.Validate;
                     break;
             }
-            if (newView != GameViewBehaviour.currentGameView) {
+            if (newView != currentGameView) {
             }
         }
 

@@ -8,7 +8,7 @@ public class WorldSoundPlayer : GameViewBehaviour
         // argument.
         BroadcastToAllGameObjectsWithInterface<IPlaySoundHandler>(delegate (IPlaySoundHandler x, bool y)
         {
-            x.OnPlayWorldSoundEvent(eventKey, this.transform.position, 1f);
+            x.OnPlayWorldSoundEvent(eventKey, transform.position, 1f);
         });
     }
 }
