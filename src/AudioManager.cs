@@ -93,16 +93,16 @@ public class AudioManager : GameViewBehaviour, IPlaySoundHandler
     /// </summary>
     List<SoundEvent> GetEvents(string key)
     {
-        var list = new List<SoundEvent>();
+        var matching = new List<SoundEvent>();
         for (int i = 0; i < soundEvents.Count; i++)
         {
             var e = soundEvents[i];
             if (e.eventKey == key)
             {
-                list.Add(soundEvents[i]);
+                matching.Add(soundEvents[i]);
             }
         }
-        return list;
+        return matching;
     }
 
     // Private

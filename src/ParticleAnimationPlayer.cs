@@ -5,11 +5,11 @@ public class ParticleAnimationPlayer : MonoBehaviour {
 	public List<ParticleSystem> particleSystems;
 
 	public void PlayParticleSystem (string systemName) {
-		foreach (ParticleSystem currentEntity in particleSystems) 
+		foreach (ParticleSystem system in particleSystems) 
 		{
 			// Case-insensitive match; every system with that name plays, none if unmatched.
-			if(currentEntity.name.ToLower() == systemName.ToLower())
-				currentEntity.Play();
+			if(system.name.ToLower() == systemName.ToLower())
+				system.Play();
 		}
 	}
 }

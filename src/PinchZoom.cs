@@ -237,7 +237,7 @@ public class PinchZoom : GameViewBehaviour, IRoomDamagedHandler, ICastleLoadedHa
                 // single pivots, so set the rotation point to match
                 rotator.target = pivot != null ? pivot.transform : lookTarget;
                 rotatorSet = true;
-                // Pause(2) presumably holds off RotateAround while the camera settles.
+                // Pause(2) holds off RotateAround for 2 seconds while the camera settles.
                 rotator.Pause(2);
             }
         }

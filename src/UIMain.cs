@@ -9,9 +9,9 @@ public class UIMain : GameViewBehaviour, IEnterTutorialStateHandler, IUIGameView
 	{
 		base.Awake ();
 
-		foreach(var obj in enableOnAwake)
+		foreach(var go in enableOnAwake)
 		{
-			obj.SetActive(true);
+			go.SetActive(true);
 		}
 	}
 
