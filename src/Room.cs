@@ -67,42 +67,40 @@ public class Room : GameViewBehaviour
         {
             return;
         }
-        int mask = 1 << LayerMask.NameToLayer("Rooms");
-        int mask2 = 1 << LayerMask.NameToLayer("Pieces");
-        float num = float.NegativeInfinity;
-        float num2 = float.PositiveInfinity;
-        float num3 = float.NegativeInfinity;
-        float num4 = float.PositiveInfinity;
-        int num5 = 0;
+        int roomsMask = 1 << LayerMask.NameToLayer("Rooms");
+        int piecesMask = 1 << LayerMask.NameToLayer("Pieces");
+        float maxX = float.NegativeInfinity;
+        float minX = float.PositiveInfinity;
+        float maxY = float.NegativeInfinity;
+        float minY = float.PositiveInfinity;
+        int pointCount = 0;
         pointInitPositions = new Vector2[points.Length];
-        Vector3 zero = Vector3.zero;
-        ConnectionPoint[] array = points;
-        foreach (ConnectionPoint connectionPoint in array)
+        Vector3 center = Vector3.zero;
+        foreach (ConnectionPoint connectionPoint in points)
         {
             if (connectionPoint != null)
             {
                 // pointInitPositions is filled only up to the number of non-null points. The slots
                 // after that stay at zero.
-                pointInitPositions[num5] = connectionPoint.transform.position - base.transform.position;
-                num5++;
-                num = Mathf.Max(connectionPoint.transform.position.x, num);
-                num2 = Mathf.Min(connectionPoint.transform.position.x, num2);
-                num3 = Mathf.Max(connectionPoint.transform.position.y, num3);
-                num4 = Mathf.Min(connectionPoint.transform.position.y, num4);
-                zero += connectionPoint.transform.position;
+                pointInitPositions[pointCount] = connectionPoint.transform.position - base.transform.position;
+                pointCount++;
+                maxX = Mathf.Max(connectionPoint.transform.position.x, maxX);
+                minX = Mathf.Min(connectionPoint.transform.position.x, minX);
+                maxY = Mathf.Max(connectionPoint.transform.position.y, maxY);
+                minY = Mathf.Min(connectionPoint.transform.position.y, minY);
+                center += connectionPoint.transform.position;
             }
         }
         // Divides by the full array length, so null points still count in the average.
-        zero /= points.Length;
+        center /= points.Length;
         hasRoom = false;
         PolygonCollider2D polygonCollider2D = base.gameObject.AddComponent<PolygonCollider2D>();
         // The temporary collider shaped like the room is used only to test whether any
         // BuildingPiece lies inside the ring. It is destroyed right after.
         polygonCollider2D.CreatePrimitive(points.Length);
         polygonCollider2D.points = points.Select((ConnectionPoint x) => (Vector2)x.transform.position).ToArray();
-        polygonCollider2D.offset = -(Vector2)zero;
-        BuildingPiece[] array2 = UnityEngine.Object.FindObjectsOfType<BuildingPiece>();
-        foreach (BuildingPiece buildingPiece in array2)
+        polygonCollider2D.offset = -(Vector2)center;
+        foreach (BuildingPiece buildingPiece in FindObjectsOfType<BuildingPiece>())
         {
             if (polygonCollider2D.OverlapPoint(buildingPiece.transform.position))
             {
@@ -127,20 +125,19 @@ public class Room : GameViewBehaviour
                     // Counts wall pieces crossed by a vertical ray going 1000 units up. An odd
                     // count means this piece is under another part of the same ring, which is the
                     // test for converting it to a roof floor.
-                    RaycastHit2D[] array3 = Physics2D.LinecastAll(constructionPiece.transform.position, (Vector2)constructionPiece.transform.position + new Vector2(0f, 1000f), mask2);
-                    int num6 = 0;
-                    RaycastHit2D[] array4 = array3;
-                    foreach (RaycastHit2D raycastHit2D in array4)
+                    RaycastHit2D[] hitsAbove = Physics2D.LinecastAll(constructionPiece.transform.position, (Vector2)constructionPiece.transform.position + new Vector2(0f, 1000f), piecesMask);
+                    int wallsAbove = 0;
+                    foreach (RaycastHit2D raycastHit2D in hitsAbove)
                     {
-                        GameObject gameObject = raycastHit2D.collider.gameObject;
-                        if (gameObject != constructionPiece.gameObject && walls.Contains(gameObject.GetComponent<ConstructionPiece>()))
+                        GameObject hitObject = raycastHit2D.collider.gameObject;
+                        if (hitObject != constructionPiece.gameObject && walls.Contains(hitObject.GetComponent<ConstructionPiece>()))
                         {
-                            num6++;
+                            wallsAbove++;
                         }
                     }
                     // Parity follows the even-odd rule. A piece with one ring wall above it counts
                     // 1 (odd); a piece with two ring walls above it counts 2 (even).
-                    if (num6 % 2 != 0)
+                    if (wallsAbove % 2 != 0)
                     {
                         constructionPiece.CheckAndMaybeConvertToRoofFloor();
                     }
@@ -149,13 +146,13 @@ public class Room : GameViewBehaviour
                 // Only non-ConstructionPiece walls reach here, because the branch above always
                 // continues. Each one gets a ground-level floor piece spanning its start and end
                 // points, centred at their midpoint.
-                GameObject obj = UnityEngine.Object.Instantiate(ConstructionSingleton.GetSingleton().templates.groundLevelFloorPiecePrefab);
-                obj.transform.SetParent(ConstructionSingleton.GetSingleton().transform);
-                GroundLevelFloorPiece component = obj.GetComponent<GroundLevelFloorPiece>();
-                component.startPoint = wall.GetStartPoint();
-                component.endPoint = wall.GetEndPoint();
-                obj.transform.position = (component.startPoint.transform.position + component.endPoint.transform.position) / 2f;
-                component.SetLength(Vector2.Distance(component.startPoint.transform.position, component.endPoint.transform.position));
+                GameObject floorObject = UnityEngine.Object.Instantiate(ConstructionSingleton.GetSingleton().templates.groundLevelFloorPiecePrefab);
+                floorObject.transform.SetParent(ConstructionSingleton.GetSingleton().transform);
+                GroundLevelFloorPiece floorPiece = floorObject.GetComponent<GroundLevelFloorPiece>();
+                floorPiece.startPoint = wall.GetStartPoint();
+                floorPiece.endPoint = wall.GetEndPoint();
+                floorObject.transform.position = (floorPiece.startPoint.transform.position + floorPiece.endPoint.transform.position) / 2f;
+                floorPiece.SetLength(Vector2.Distance(floorPiece.startPoint.transform.position, floorPiece.endPoint.transform.position));
             }
         }
         CreateGeometry();
@@ -168,68 +165,68 @@ public class Room : GameViewBehaviour
     private void CreateGeometry(bool secondAttempt = false)
     {
         roomVectorData = new VectorsData();
-        List<Vector2> list = new List<Vector2>();
-        List<Vector2> list2 = new List<Vector2>();
+        List<Vector2> innerRing = new List<Vector2>();
+        List<Vector2> outerRing = new List<Vector2>();
         for (int i = 0; i < points.Length; i++)
         {
             ConnectionPoint connectionPoint = points[i];
             // Neighbours wrap around, so index 0 uses the last point as its previous point and the
             // last point uses index 0 as its next.
-            ConnectionPoint connectionPoint2 = ((i > 0) ? points[i - 1] : points[points.Length - 1]);
-            ConnectionPoint connectionPoint3 = ((i < points.Length - 1) ? points[i + 1] : points[0]);
-            Vector2 vector = connectionPoint2.transform.position - base.transform.position;
-            Vector2 vector2 = connectionPoint3.transform.position - base.transform.position;
-            Vector2 vector3 = connectionPoint.transform.position - base.transform.position;
-            Vector2 vector4 = (vector3 - vector).normalized;
-            Vector2 vector5 = (vector2 - vector3).normalized;
-            Vector2 vector6 = vector5 * 0.5f + vector4 * 0.5f;
-            vector6 = vector6.normalized;
-            Vector2 vector7 = new Vector2(vector6.y, 0f - vector6.x);
+            ConnectionPoint previousPoint = ((i > 0) ? points[i - 1] : points[points.Length - 1]);
+            ConnectionPoint nextPoint = ((i < points.Length - 1) ? points[i + 1] : points[0]);
+            Vector2 previous = previousPoint.transform.position - base.transform.position;
+            Vector2 next = nextPoint.transform.position - base.transform.position;
+            Vector2 current = connectionPoint.transform.position - base.transform.position;
+            Vector2 incomingDirection = (current - previous).normalized;
+            Vector2 outgoingDirection = (next - current).normalized;
+            Vector2 averageDirection = outgoingDirection * 0.5f + incomingDirection * 0.5f;
+            averageDirection = averageDirection.normalized;
+            Vector2 perpendicular = new Vector2(averageDirection.y, 0f - averageDirection.x);
             // Offsets each vertex inward or outward along the perpendicular of the averaged edge
             // direction. solveDirection (+1 or -1) picks the side, and shadowBevelAmount sets the
             // width of the shaded band.
-            list.Add(vector3 + vector7 * solveDirection * shadowBevelAmount);
-            list2.Add(vector3);
+            innerRing.Add(current + perpendicular * solveDirection * shadowBevelAmount);
+            outerRing.Add(current);
         }
-        roomVectorData.finalVectors.AddRange(list);
+        roomVectorData.finalVectors.AddRange(innerRing);
         for (int j = 0; j < roomVectorData.finalVectors.Count; j++)
         {
             roomVectorData.colors.Add(innerVertexColor);
         }
         Triangulator triangulator = new Triangulator(roomVectorData.finalVectors.ToArray());
-        List<int> list3 = new List<int>();
-        list3.AddRange(triangulator.Triangulate());
+        List<int> triangles = new List<int>();
+        triangles.AddRange(triangulator.Triangulate());
         if (secondAttempt)
         {
-            list3.Reverse();
+            triangles.Reverse();
         }
-        roomVectorData.indices.AddRange(list3);
+        roomVectorData.indices.AddRange(triangles);
         // Reverses both rings so the bevel strip winds the same way as the interior for either
         // solve direction.
         if (solveDirection == -1)
         {
-            list.Reverse();
-            list2.Reverse();
+            innerRing.Reverse();
+            outerRing.Reverse();
         }
         // Repeats the first vertex at the end so the strip loop also builds the closing edge from
         // the last point back to the first.
-        list.Add(list[0]);
-        list2.Add(list2[0]);
-        for (int k = 0; k < list.Count - 1; k++)
+        innerRing.Add(innerRing[0]);
+        outerRing.Add(outerRing[0]);
+        for (int k = 0; k < innerRing.Count - 1; k++)
         {
             int count = roomVectorData.finalVectors.Count;
-            roomVectorData.finalVectors.Add(list[k]);
-            roomVectorData.finalVectors.Add(list[k + 1]);
-            roomVectorData.finalVectors.Add(list2[k]);
-            roomVectorData.finalVectors.Add(list2[k + 1]);
+            roomVectorData.finalVectors.Add(innerRing[k]);
+            roomVectorData.finalVectors.Add(innerRing[k + 1]);
+            roomVectorData.finalVectors.Add(outerRing[k]);
+            roomVectorData.finalVectors.Add(outerRing[k + 1]);
             roomVectorData.colors.Add(innerVertexColor);
             roomVectorData.colors.Add(innerVertexColor);
             roomVectorData.colors.Add(outerVertexColor);
             roomVectorData.colors.Add(outerVertexColor);
             // Splits each bevel quad along its shorter diagonal, which keeps the two triangles
             // from going long and thin.
-            bool flag = Vector2.Distance(list[k], list2[k + 1]) > Vector2.Distance(list2[k], list[k + 1]);
-            if (!flag)
+            bool firstDiagonalLonger = Vector2.Distance(innerRing[k], outerRing[k + 1]) > Vector2.Distance(outerRing[k], innerRing[k + 1]);
+            if (!firstDiagonalLonger)
             {
                 roomVectorData.indices.Add(count);
                 roomVectorData.indices.Add(count + 2);
@@ -253,40 +250,39 @@ public class Room : GameViewBehaviour
 
     public void SetupMesh(List<Vector2> finalVectors, List<int> indices, List<Color> colors, bool secondAttempt = false)
     {
-        Vector3[] array = new Vector3[finalVectors.Count];
-        Vector2[] array2 = new Vector2[finalVectors.Count];
+        Vector3[] vertices = new Vector3[finalVectors.Count];
+        Vector2[] uvs = new Vector2[finalVectors.Count];
         // A random UV offset of up to ±2 on each axis, so rooms do not all sample the same part of
         // the texture.
-        Vector2 vector = new Vector2(UnityEngine.Random.Range(-2f, 2f), UnityEngine.Random.Range(-2f, 2f));
+        Vector2 uvOffset = new Vector2(UnityEngine.Random.Range(-2f, 2f), UnityEngine.Random.Range(-2f, 2f));
         for (int i = 0; i < finalVectors.Count; i++)
         {
-            array[i] = new Vector3(finalVectors[i].x, finalVectors[i].y, 0f);
-            array2[i] = finalVectors[i] + vector;
+            vertices[i] = new Vector3(finalVectors[i].x, finalVectors[i].y, 0f);
+            uvs[i] = finalVectors[i] + uvOffset;
         }
         Mesh mesh = new Mesh();
-        mesh.vertices = array;
+        mesh.vertices = vertices;
         mesh.triangles = indices.ToArray();
         mesh.colors = colors.ToArray();
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
-        mesh.uv = array2;
+        mesh.uv = uvs;
         // On the first pass, any normal other than (0,0,-1) means some triangles face away. The
         // geometry is then rebuilt once with the interior triangle order reversed. The second pass
         // never checks again, so this cannot recurse more than once.
         if (!secondAttempt)
         {
             Vector3[] normals = mesh.normals;
-            bool flag = false;
-            Vector3[] array3 = normals;
-            for (int j = 0; j < array3.Length; j++)
+            bool facesAway = false;
+            for (int j = 0; j < normals.Length; j++)
             {
-                if (array3[j] != new Vector3(0f, 0f, -1f))
+                if (normals[j] != new Vector3(0f, 0f, -1f))
                 {
-                    flag = true;
+                    facesAway = true;
                     break;
                 }
             }
-            if (flag)
+            if (facesAway)
             {
                 CreateGeometry(true);
                 return;
@@ -358,20 +354,19 @@ public class Room : GameViewBehaviour
     /// </summary>
     private bool PositionByCenter()
     {
-        Vector3 zero = Vector3.zero;
-        ConnectionPoint[] array = points;
-        foreach (ConnectionPoint connectionPoint in array)
+        Vector3 center = Vector3.zero;
+        foreach (ConnectionPoint connectionPoint in points)
         {
             if (connectionPoint == null)
             {
                 DestroyRoom();
                 return false;
             }
-            zero += connectionPoint.transform.position;
+            center += connectionPoint.transform.position;
         }
-        zero /= points.Length;
-        zero.z = base.transform.position.z;
-        base.transform.position = zero;
+        center /= points.Length;
+        center.z = base.transform.position.z;
+        base.transform.position = center;
         // A centre that moves more than 3 * deltaTime in one step counts as a jump and destroys
         // the room. With a 0.02 fixed step that limit is 0.06 units.
         if (lastPos.HasValue && Vector2.Distance(lastPos.Value, base.transform.position) > 3f * Time.deltaTime)
