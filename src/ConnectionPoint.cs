@@ -113,7 +113,7 @@ public class ConnectionPoint : InputObject
 	{
 		// The joints go first, then the list entry. The death check then sees the reduced joint
 		// count.
-		RemoveJointsForThis(((Component)piece).GetComponent<Rigidbody2D>());
+		RemoveJointsForThis(piece.GetComponent<Rigidbody2D>());
 		ConstructionPiece constPiece = piece as ConstructionPiece;
 		
 		if (constPiece != null)
@@ -125,11 +125,11 @@ public class ConnectionPoint : InputObject
 
 	protected void RemoveJointsForThis(Rigidbody2D rigid)
 	{
-		foreach (var v in GetComponents<BreakableJointController>())
+		foreach (var jointController in GetComponents<BreakableJointController>())
 		{
-			if (v.GetJoint().connectedBody == rigid)
+			if (jointController.GetJoint().connectedBody == rigid)
 			{
-				v.DestroyThis();
+				jointController.DestroyThis();
 			}
 		}
 	}
@@ -317,15 +317,15 @@ public class ConnectionPoint : InputObject
 			list.Add(point.primaryPoint.GetComponent<BreakableBuildingJointController>());
 		}
 
-		foreach (var rr in point.secondaryPoints)
+		foreach (var secondary in point.secondaryPoints)
 		{
-			if (rr == null)
+			if (secondary == null)
 				continue;
-				BreakableBuildingJointController jj = rr.GetComponent<BreakableBuildingJointController>();
+				BreakableBuildingJointController buildingJoint = secondary.GetComponent<BreakableBuildingJointController>();
 
-				if (jj != null)
+				if (buildingJoint != null)
 				{
-					list.Add(jj);
+					list.Add(buildingJoint);
 				}
 		}
 		list.Remove(null);
@@ -482,25 +482,25 @@ public class ConnectionPoint : InputObject
 			return;
 		}
 
-		foreach (ConnectionPoint aa in GameObject.FindObjectsOfType<ConnectionPoint>())
+		foreach (ConnectionPoint otherPoint in GameObject.FindObjectsOfType<ConnectionPoint>())
 		{
 			var point1 = this;
 			var point2 = newConnectPoint.GetComponent<ConnectionPoint>();
 
 			// Ignore lines that are already connected.
-			if (aa.primaryPoint == point2 || point2.primaryPoint == aa || point1.primaryPoint == aa || aa.primaryPoint == point1)
+			if (otherPoint.primaryPoint == point2 || point2.primaryPoint == otherPoint || point1.primaryPoint == otherPoint || otherPoint.primaryPoint == point1)
 			{
 				continue;
 			}
 			
-			if (aa != point1 &&
-			    aa != point2)
+			if (otherPoint != point1 &&
+			    otherPoint != point2)
 			{                    
 				// A point lies on the new segment when the sum of its distances to both ends
 				// equals the segment length within 0.1. For ends (0,0) and (4,0), the point (2,0)
 				// gives 2+2-4 = 0.
-				bool isIntersecting = Mathf.Abs(Vector3.Distance(point1.transform.position, aa.transform.position) +
-				                                Vector3.Distance(point2.transform.position, aa.transform.position) -
+				bool isIntersecting = Mathf.Abs(Vector3.Distance(point1.transform.position, otherPoint.transform.position) +
+				                                Vector3.Distance(point2.transform.position, otherPoint.transform.position) -
 				                                Vector3.Distance(point1.transform.position, point2.transform.position)) < 0.1f;
 				if (isIntersecting)
 				{
@@ -512,29 +512,29 @@ public class ConnectionPoint : InputObject
 
 		// The same on-segment test in the other direction: the new end point may not lie inside an
 		// existing wall.
-		foreach (ConstructionPiece w in GameObject.FindObjectsOfType<ConstructionPiece>())
+		foreach (ConstructionPiece wall in GameObject.FindObjectsOfType<ConstructionPiece>())
 		{
-			if (w == createdPiece.GetComponent<ConstructionPiece>()) 
+			if (wall == createdPiece.GetComponent<ConstructionPiece>()) 
 			{
 				continue;
 			}		
 
-			ConnectionPoint cc1 = w.startPoint;
-			ConnectionPoint cc2 = w.endPoint;
+			ConnectionPoint wallStart = wall.startPoint;
+			ConnectionPoint wallEnd = wall.endPoint;
 
-			if ((cc1 == null) || (cc2 == null))
+			if ((wallStart == null) || (wallEnd == null))
 			{
 				continue;
 			}	
 
 			ConnectionPoint newPoint = newConnectPoint.GetComponent<ConnectionPoint>();
 
-			if (newPoint != cc1 &&
-				newPoint != cc2)
+			if (newPoint != wallStart &&
+				newPoint != wallEnd)
 			{                    
-				bool isIntersecting = Mathf.Abs(Vector3.Distance(cc1.transform.position, newPoint.transform.position) +
-					Vector3.Distance(cc2.transform.position, newPoint.transform.position) - 
-					Vector3.Distance(cc1.transform.position, cc2.transform.position)) < 0.1f;
+				bool isIntersecting = Mathf.Abs(Vector3.Distance(wallStart.transform.position, newPoint.transform.position) +
+					Vector3.Distance(wallEnd.transform.position, newPoint.transform.position) - 
+					Vector3.Distance(wallStart.transform.position, wallEnd.transform.position)) < 0.1f;
 				if (isIntersecting)
 				{
 					CancelTouch(newConnectPoint);
@@ -543,15 +543,15 @@ public class ConnectionPoint : InputObject
 			}
 		}
 
-		foreach (BuildingPiece pp in GameObject.FindObjectsOfType<BuildingPiece>())
+		foreach (BuildingPiece buildingPiece in GameObject.FindObjectsOfType<BuildingPiece>())
 		{
-			Vector3 minimum = pp.sizeCollider.bounds.min;
-			Vector3 maximum = pp.sizeCollider.bounds.max;
+			Vector3 minimum = buildingPiece.sizeCollider.bounds.min;
+			Vector3 maximum = buildingPiece.sizeCollider.bounds.max;
 			
-			Vector3 aa1 = transform.position;
-			Vector3 aa2 = newConnectPoint.transform.position;
+			Vector3 lineStart = transform.position;
+			Vector3 lineEnd = newConnectPoint.transform.position;
 
-			if (aa2.x > minimum.x && aa2.x < maximum.x && aa2.y > minimum.y && aa2.y < maximum.y)
+			if (lineEnd.x > minimum.x && lineEnd.x < maximum.x && lineEnd.y > minimum.y && lineEnd.y < maximum.y)
 			{
 				CancelTouch(newConnectPoint);
 				return;
@@ -560,7 +560,7 @@ public class ConnectionPoint : InputObject
 			Vector3 bottomRight = new Vector3(maximum.x, minimum.y);
 			Vector3 bottomLeft = new Vector3(minimum.x, minimum.y);
 
-			bool didIntersect = Helper.DoLinesIntersect(bottomRight, bottomLeft, aa1, aa2);
+			bool didIntersect = Helper.DoLinesIntersect(bottomRight, bottomLeft, lineStart, lineEnd);
 
 			if (didIntersect) {
 				CancelTouch(newConnectPoint);
@@ -689,8 +689,8 @@ public class ConnectionPoint : InputObject
 		{
 			// delete the piece under the cursor
 			int layerMask = 1 << LayerMask.NameToLayer("Pieces");
-			var og = Physics2D.OverlapPointAll(mousePos, layerMask);
-			foreach (Collider2D collider in og)
+			var overlaps = Physics2D.OverlapPointAll(mousePos, layerMask);
+			foreach (Collider2D collider in overlaps)
 			{
 				foreach (ConstructionPiece piece in pieces)
 				{
