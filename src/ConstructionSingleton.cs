@@ -851,18 +851,18 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 	/// </summary>
 	public KeyValuePair<int, int> GetBuildingCountAndLimit(BuildingPiece.BuildingType type) {
 		var buildingPieceCounter = 0;
-		foreach(var g in FindObjectsOfType<BuildingPiece>())
+		foreach(var building in FindObjectsOfType<BuildingPiece>())
 		{
-			if(g.type == type)
+			if(building.type == type)
 			{
 				buildingPieceCounter++;
 			}
 		}
 
 		var building_limit_counter = 0;
-		foreach(var g in FindObjectsOfType<ConstructionEnabler>())
+		foreach(var enabler in FindObjectsOfType<ConstructionEnabler>())
 		{
-			building_limit_counter += g.GetAllowedAmount(type);
+			building_limit_counter += enabler.GetAllowedAmount(type);
 		}
 		return new KeyValuePair<int, int>(buildingPieceCounter,building_limit_counter);
 	}
@@ -873,9 +873,9 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
     public int GetBuildingLevelLimit(BuildingPiece.BuildingType type)
     {
         var max_level = 0;
-        foreach (var g in FindObjectsOfType<ConstructionEnabler>())
+        foreach (var enabler in FindObjectsOfType<ConstructionEnabler>())
         {
-            max_level = Mathf.Max(max_level, g.GetAllowedLevel(type));
+            max_level = Mathf.Max(max_level, enabler.GetAllowedLevel(type));
         }
         return max_level;
     }
