@@ -136,9 +136,9 @@ public class BuildingPiece : DestroyablePiece, ITargetHandler, IEnterTutorialSta
 
 	public double CompletedAt() {
 		if (isUpgrading) {
-			return upgradeStartedTimestamp + (double)upgradeTime;
+			return upgradeStartedTimestamp + upgradeTime;
 		} else {
-			return buildingStartedTimestamp + (double)buildingTime;
+			return buildingStartedTimestamp + buildingTime;
 		}
 	}
     
@@ -403,7 +403,7 @@ public class BuildingPiece : DestroyablePiece, ITargetHandler, IEnterTutorialSta
         if (Builder.HasBuilderFree() || type == BuildingType.BUILDER) { 
             // Resources are taken asynchronously, and the upgrade only starts in the callback if
             // payment succeeded.
-            ResourceManager.GetSingleton().AsyncTryConsumeResource(costResource, (int)upgradeCost, DoUpgrade);
+            ResourceManager.GetSingleton().AsyncTryConsumeResource(costResource, upgradeCost, DoUpgrade);
         }
     }
 
@@ -459,7 +459,7 @@ public class BuildingPiece : DestroyablePiece, ITargetHandler, IEnterTutorialSta
             DestroyPiece();
             // In the editor, deleting the throne room immediately places a new one, so a throne
             // room is always present.
-            if (type == BuildingPiece.BuildingType.THRONE_ROOM) {
+            if (type == BuildingType.THRONE_ROOM) {
                 BuildingPiece building = null;
                 ConstructionSingleton.GetSingleton().BuildBuilding(BuildingType.THRONE_ROOM, new Vector3(0, 20), out building);
             }
