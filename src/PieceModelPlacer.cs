@@ -121,12 +121,12 @@ public class PieceModelPlacer : MonoBehaviour {
             go.SetActive(true);
             // Adds a random z offset of up to 0.04 to this piece.
             go.transform.position += new Vector3(0.0f, 0.0f, UnityEngine.Random.Range(0.0f, 0.04f));
-            foreach (MeshFilter mesh in go.GetComponentsInChildren<MeshFilter>())
+            foreach (MeshFilter meshFilter in go.GetComponentsInChildren<MeshFilter>())
             {
-                if (mesh == null)
+                if (meshFilter == null)
                     return;
 
-                Mesh unscaledMesh = mesh.sharedMesh;
+                Mesh unscaledMesh = meshFilter.sharedMesh;
                 float scaledBefore = 1.0f;
                 if (unscaledMesh != null && scaledMeshSources.ContainsKey(unscaledMesh))
                 {
@@ -156,8 +156,8 @@ public class PieceModelPlacer : MonoBehaviour {
                 {
                     // Reading MeshFilter.mesh gives this filter its own instance of the unscaled
                     // mesh, so scaling does not alter the imported asset.
-                    mesh.sharedMesh = unscaledMesh;
-                    Mesh t_Mesh = mesh.mesh;
+                    meshFilter.sharedMesh = unscaledMesh;
+                    Mesh t_Mesh = meshFilter.mesh;
                     List<Vector3> t_Vertices = new List<Vector3>();
                     foreach (Vector3 v_Vertices in t_Mesh.vertices)
                     {
@@ -173,11 +173,11 @@ public class PieceModelPlacer : MonoBehaviour {
                 }
                 // Assigned as sharedMesh so every piece with the same key points to the one cached
                 // mesh.
-                mesh.sharedMesh = pieceScaledMeshes[partType][type][level][meshVariation];
+                meshFilter.sharedMesh = pieceScaledMeshes[partType][type][level][meshVariation];
 
-                Vector3 t_NewPosition = mesh.gameObject.transform.localPosition;
+                Vector3 t_NewPosition = meshFilter.gameObject.transform.localPosition;
                 t_NewPosition.y = t_NewPosition.y / scaledBefore * length / pieceLength;
-                mesh.gameObject.transform.localPosition = t_NewPosition;
+                meshFilter.gameObject.transform.localPosition = t_NewPosition;
             }
 
             go.SetActive(activeState);
@@ -325,10 +325,7 @@ public class PieceModelPlacer : MonoBehaviour {
         GameObject lastActive = null;
         if (activePiece != null)
         {
-            // The struct is copied before calling, as the value of a nullable cannot be used as a
-            // variable.
-            PieceDamageConfig tmp8 = activePiece.Value;
-            lastActive = tmp8.GetActive(isRoof);
+            lastActive = activePiece.Value.GetActive(isRoof);
         }
 
         // Each length is matched to the nearest piece within 1 unit, e.g. 3.5 picks the 4 piece.
@@ -358,17 +355,14 @@ public class PieceModelPlacer : MonoBehaviour {
 
         if (lastActive != null && activePiece != null)
         {
-            PieceDamageConfig tmp9 = activePiece.Value;
-          
-            if (tmp9.GetActive(isRoof) != lastActive)
+            if (activePiece.Value.GetActive(isRoof) != lastActive)
             {
                 lastActive = null;
             }
         }
         if (activePiece != null)
         {
-            PieceDamageConfig tmp10 = activePiece.Value;
-            tmp10.SetActive(true);
+            activePiece.Value.SetActive(true);
             if (pieceLength > 0)
             {
                 // Scaling is skipped when the length equals the piece length to the hundredth,
@@ -384,21 +378,16 @@ public class PieceModelPlacer : MonoBehaviour {
         // side for a length of 6; repeated Init calls add to this offset.
         if (activeLevel.Value.battlement_end_left != null)
         {
-            PieceLevelConfig tmp11 = activeLevel.Value;
-            Vector3 battlementLeftRot = tmp11.battlement_end_left.transform.eulerAngles;
+            Vector3 battlementLeftRot = activeLevel.Value.battlement_end_left.transform.eulerAngles;
             battlementLeftRot.z = 90.0f;
-            PieceLevelConfig tmp12 = activeLevel.Value;
-            tmp12.battlement_end_left.transform.eulerAngles = battlementLeftRot;
-            PieceLevelConfig tmp13 = activeLevel.Value;
-            tmp13.battlement_end_left.transform.position += new Vector3(length / -2, 0);
+            activeLevel.Value.battlement_end_left.transform.eulerAngles = battlementLeftRot;
+            activeLevel.Value.battlement_end_left.transform.position += new Vector3(length / -2, 0);
         }
         if (activeLevel.Value.battlement_end_right != null)
         {
-            PieceLevelConfig tmp14 = activeLevel.Value;
-            Vector3 battlementRightRot = tmp14.battlement_end_right.transform.eulerAngles;
+            Vector3 battlementRightRot = activeLevel.Value.battlement_end_right.transform.eulerAngles;
             battlementRightRot.z = 90.0f;
-            PieceLevelConfig tmp15 = activeLevel.Value;
-            tmp15.battlement_end_right.transform.eulerAngles = battlementRightRot;
+            activeLevel.Value.battlement_end_right.transform.eulerAngles = battlementRightRot;
             activeLevel.Value.battlement_end_right.transform.position += new Vector3(length / 2, 0);
         }
     }
@@ -436,14 +425,11 @@ public class PieceModelPlacer : MonoBehaviour {
     /// </summary>
     public void SetRoofEndings(bool left, bool right)
     {
-        PieceLevelConfig tmp16 = activeLevel.Value;
-        if (tmp16.battlement_end_left != null)
+        if (activeLevel.Value.battlement_end_left != null)
         {
-            PieceLevelConfig tmp17 = activeLevel.Value;
-            tmp17.battlement_end_left.SetActive(left);
+            activeLevel.Value.battlement_end_left.SetActive(left);
         }
-        PieceLevelConfig tmp18 = activeLevel.Value;
-        if (tmp18.battlement_end_right != null)
+        if (activeLevel.Value.battlement_end_right != null)
         {
             activeLevel.Value.battlement_end_right.SetActive(right);
         }
