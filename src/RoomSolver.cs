@@ -148,7 +148,7 @@ public class RoomSolver : MonoBehaviour {
 			// Sorts the neighbours by angle around the current point, so stepping one slot from
 			// previousPoint picks the adjacent edge in the walk direction; the comparer's float is
 			// cast to int, so differences below 1 in magnitude count as equal.
-			orderedList.Sort(delegate (ConnectionPoint p1, ConnectionPoint p2) { return (int)IsCloser(center, p1.transform.position, p2.transform.position); });
+			orderedList.Sort(delegate (ConnectionPoint p1, ConnectionPoint p2) { return (int)CompareByAngle(center, p1.transform.position, p2.transform.position); });
 
 			int index = orderedList.IndexOf(previousPoint);
 			if (orderedList.Count > 1 && index > -1) {
@@ -231,29 +231,29 @@ public class RoomSolver : MonoBehaviour {
 			}
 		}
 
-		float shortestDistance = 0f;
+		float signedArea = 0f;
 
 		// calculate area ;)
-		ConnectionPoint last = null;
-		ConnectionPoint lastFirst = null;
+		ConnectionPoint firstPoint = null;
+		ConnectionPoint priorPoint = null;
 		foreach (ConnectionPoint point in room.points) {
-			if (lastFirst != null) {
-				Vector3 pointA = lastFirst.transform.position;
+			if (priorPoint != null) {
+				Vector3 pointA = priorPoint.transform.position;
 				Vector3 pointB = point.transform.position;
-				shortestDistance += (pointB.x - pointA.x) * (pointB.y + pointA.y);
+				signedArea += (pointB.x - pointA.x) * (pointB.y + pointA.y);
 			} else {
-				last = point;
+				firstPoint = point;
 			}
-			lastFirst = point;
+			priorPoint = point;
 		}
-		Vector3 pointAa = lastFirst.transform.position;
-		Vector3 pointBa = last.transform.position;
-		shortestDistance += (pointBa.x - pointAa.x) * (pointBa.y + pointAa.y);
+		Vector3 closingStart = priorPoint.transform.position;
+		Vector3 closingEnd = firstPoint.transform.position;
+		signedArea += (closingEnd.x - closingStart.x) * (closingEnd.y + closingStart.y);
 		// The loop sums (xB - xA) * (yB + yA) over each edge including the closing one, a signed
 		// area whose sign gives the winding; e.g. square (0,0),(1,0),(1,1),(0,1) sums to -2, so
 		// only a walk whose winding matches solveDirection is kept, and walks that never returned
 		// to start are dropped.
-		if (foundExit && solveDirection == Mathf.Sign(shortestDistance)) {
+		if (foundExit && solveDirection == Mathf.Sign(signedArea)) {
 			return room;
 		} else {
 			return null;
@@ -264,7 +264,7 @@ public class RoomSolver : MonoBehaviour {
 	/// Angular comparer around center: right half-plane before left, then by cross product, then
 	/// nearer first on the same ray.
 	/// </summary>
-	private static float IsCloser(Vector3 center, Vector3 a, Vector3 b) {
+	private static float CompareByAngle(Vector3 center, Vector3 a, Vector3 b) {
 
 		if (a.x - center.x >= 0 && b.x - center.x < 0)
 			return 1;
@@ -319,7 +319,7 @@ public class RoomSolver : MonoBehaviour {
 			pivot += new Vector2 (p.x, p.y);
 		}
 		// The pivot is the average of the remaining corners; it is only used for debug rays here.
-		pivot /= (float)room.points.Count;
+		pivot /= room.points.Count;
 
 		int debugCount = 0;
 
