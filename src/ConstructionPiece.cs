@@ -169,8 +169,7 @@ public class ConstructionPiece : DestroyablePiece, ConstructionPieceBase {
     /// </summary>
     public float GetStressLevel() {
         float ret = 0f;
-        BreakableHingeJointController[] bhjc = GetComponents<BreakableHingeJointController>();
-        foreach (var joint in bhjc) {
+        foreach (var joint in GetComponents<BreakableHingeJointController>()) {
             ret = Mathf.Max(ret, joint.maxStressLevel);
         }
         if (ret > 0.5f)
@@ -193,8 +192,8 @@ public class ConstructionPiece : DestroyablePiece, ConstructionPieceBase {
     /// piece is refused.
     /// </summary>
     public void DoDeletePiece(bool addToMaterial) {
-        if (Vector3.Distance(ConstructionPiece.allowRemoveStart, GetStartPoint().transform.position) < 0.1f
-            && Vector3.Distance(ConstructionPiece.allowRemoveEnd, GetEndPoint().transform.position) < 0.1f
+        if (Vector3.Distance(allowRemoveStart, GetStartPoint().transform.position) < 0.1f
+            && Vector3.Distance(allowRemoveEnd, GetEndPoint().transform.position) < 0.1f
         ) {
             // The handler delegate is cached in a static field, so each broadcast reuses it.
             if (tutorialWallDrawnAction == null) tutorialWallDrawnAction = delegate(ITutorialWallDrawnHandler x, bool y) { x.OnTutorialWallDrawn(); };
