@@ -111,19 +111,19 @@ public class UIRoomButton : GameViewBehaviour, IPointerClickHandler, IDragHandle
         if (draggingButton) {
             // Measured before the button moves to the pointer, so this is the distance as of the
             // previous drag event.
-            var magnitude = Vector3.Distance(this.myRealPosition, this.transform.position);
+            var dragDistance = Vector3.Distance(this.myRealPosition, this.transform.position);
 
             var mousePos = uiCamera.cam.ScreenToWorldPoint(eventData.position);
             mousePos.z = 0;
             transform.position = mousePos;
 
             // Fully opaque up to 50 units, transparent from 110, and 0.5 at 80.
-            GetComponent<CanvasGroup>().alpha = Mathf.InverseLerp(110, 50, magnitude);
+            GetComponent<CanvasGroup>().alpha = Mathf.InverseLerp(110, 50, dragDistance);
 
             // Past 100 units, the button turns into a room. The point is mapped through the
             // viewport from the UI camera to the main camera, so the room appears under the
             // finger.
-            if (magnitude > 100)
+            if (dragDistance > 100)
             {
                 var buildingWorldPosition = Camera.main.ViewportToWorldPoint(uiCamera.cam.WorldToViewportPoint(transform.position));
                 buildingWorldPosition.z = 0;
@@ -161,9 +161,8 @@ public class UIRoomButton : GameViewBehaviour, IPointerClickHandler, IDragHandle
             var touchPos = Camera.main.ScreenToWorldPoint(eventData.position);
             touchPos.z = 0;
 
-            var movers = GetComponents<MoveObserver>();
-            foreach (var mover in movers) {
-                mover.OnMoved();
+            foreach (var observer in GetComponents<MoveObserver>()) {
+                observer.OnMoved();
             }
         }
     }
