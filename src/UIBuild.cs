@@ -64,8 +64,8 @@ public class UIBuild : GameViewBehaviour, IBuildRoomHandler, IBuildShowRoomsHand
         // The dialog id is kept so the confirm and cancel callbacks can close this same window.
         dialogWindowID = ShowDialogWindow(GetLocalizedText("build.quit.areyousure"), new List<DialogButton>()
         {
-          new GameViewBehaviour.DialogButton(GetLocalizedText("build.quit.yes"), new GameViewBehaviour.DialogButton.OnButtonPressed(this.ConfirmExitGameView), false),
-          new GameViewBehaviour.DialogButton(GetLocalizedText("build.quit.no"), new GameViewBehaviour.DialogButton.OnButtonPressed(this.CancelExitGameView), true)
+          new DialogButton(GetLocalizedText("build.quit.yes"), ConfirmExitGameView, false),
+          new DialogButton(GetLocalizedText("build.quit.no"), CancelExitGameView, true)
         });
     }
 
