@@ -31,13 +31,13 @@ public class WallRangeIndicator : GameViewBehaviour, ITutorialWallDrawnHandler, 
         {
             // Both connection points must be set in this state, or Value throws
             // InvalidOperationException.
-            Vector2 starPos = ConnectionPoint.tutorialAllowedConnectionFrom.Value;
+            Vector2 startPos = ConnectionPoint.tutorialAllowedConnectionFrom.Value;
             Vector2 endPos = ConnectionPoint.tutorialAllowedConnectionTo.Value;
 
             Vector3 eulerangles = smallWoodRoot.transform.eulerAngles;
             // Vector2.Angle is unsigned, 0 to 180: a connection pointing right turns clockwise,
             // so its angle is negated.
-            eulerangles.z = Vector2.Angle(Vector2.up, endPos - starPos) * (endPos.x > starPos.x ? -1 : 1);
+            eulerangles.z = Vector2.Angle(Vector2.up, endPos - startPos) * (endPos.x > startPos.x ? -1 : 1);
             smallWoodRoot.transform.eulerAngles = eulerangles;
 
             smallWoodRoot.SetActive(true);
