@@ -138,8 +138,8 @@ public class PieceConnectedMovableBuilding : MovableObject, IPiecePlacedHandler,
             jointController.controlledJoint.limits = limits;
             jointController.controlledJoint.useLimits = true;
 
-            Vector3 v = connectedPiece.transform.position - this.transform.position;
-            jointController.controlledJoint.anchor = new Vector2(v.x, v.y);
+            Vector3 pieceOffset = connectedPiece.transform.position - this.transform.position;
+            jointController.controlledJoint.anchor = new Vector2(pieceOffset.x, pieceOffset.y);
             // Unlike the drag check, this sets true without IsValidPosition.
             room.placedToAFloor = true;
         }
