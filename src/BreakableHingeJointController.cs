@@ -26,7 +26,7 @@ public class BreakableHingeJointController : BreakableJointController
         // Bending past breakAngle destroys the joint, whatever the force check found.
         if (Mathf.Abs(this.controlledJoint.jointAngle) > this.breakAngle)
         {
-            base.DestroyThis();
+            DestroyThis();
             return;
         }
         // Outside a 0.1 dead zone the motor drives back toward zero angle at a fixed speed of 0.4
