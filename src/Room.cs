@@ -82,7 +82,7 @@ public class Room : GameViewBehaviour
             {
                 // pointInitPositions is filled only up to the number of non-null points. The slots
                 // after that stay at zero.
-                pointInitPositions[pointCount] = connectionPoint.transform.position - base.transform.position;
+                pointInitPositions[pointCount] = connectionPoint.transform.position - transform.position;
                 pointCount++;
                 maxX = Mathf.Max(connectionPoint.transform.position.x, maxX);
                 minX = Mathf.Min(connectionPoint.transform.position.x, minX);
@@ -94,7 +94,7 @@ public class Room : GameViewBehaviour
         // Divides by the full array length, so null points still count in the average.
         center /= points.Length;
         hasRoom = false;
-        PolygonCollider2D polygonCollider2D = base.gameObject.AddComponent<PolygonCollider2D>();
+        PolygonCollider2D polygonCollider2D = gameObject.AddComponent<PolygonCollider2D>();
         // The temporary collider shaped like the room is used only to test whether any
         // BuildingPiece lies inside the ring. It is destroyed right after.
         polygonCollider2D.CreatePrimitive(points.Length);
@@ -108,14 +108,14 @@ public class Room : GameViewBehaviour
                 break;
             }
         }
-        UnityEngine.Object.Destroy(polygonCollider2D);
+        Destroy(polygonCollider2D);
         if (hasRoom)
         {
-            Vector3 position = base.transform.position;
+            Vector3 position = transform.position;
             // Rooms that contain a building piece are pushed back to the backdrop depth and given
             // the building material.
             position.z = backdropDepth;
-            base.transform.position = position;
+            transform.position = position;
             GetComponent<MeshRenderer>().material = buildingMat;
             foreach (ConstructionPieceBase wall in walls)
             {
@@ -146,7 +146,7 @@ public class Room : GameViewBehaviour
                 // Only non-ConstructionPiece walls reach here, because the branch above always
                 // continues. Each one gets a ground-level floor piece spanning its start and end
                 // points, centred at their midpoint.
-                GameObject floorObject = UnityEngine.Object.Instantiate(ConstructionSingleton.GetSingleton().templates.groundLevelFloorPiecePrefab);
+                GameObject floorObject = Instantiate(ConstructionSingleton.GetSingleton().templates.groundLevelFloorPiecePrefab);
                 floorObject.transform.SetParent(ConstructionSingleton.GetSingleton().transform);
                 GroundLevelFloorPiece floorPiece = floorObject.GetComponent<GroundLevelFloorPiece>();
                 floorPiece.startPoint = wall.GetStartPoint();
@@ -174,9 +174,9 @@ public class Room : GameViewBehaviour
             // last point uses index 0 as its next.
             ConnectionPoint previousPoint = ((i > 0) ? points[i - 1] : points[points.Length - 1]);
             ConnectionPoint nextPoint = ((i < points.Length - 1) ? points[i + 1] : points[0]);
-            Vector2 previous = previousPoint.transform.position - base.transform.position;
-            Vector2 next = nextPoint.transform.position - base.transform.position;
-            Vector2 current = connectionPoint.transform.position - base.transform.position;
+            Vector2 previous = previousPoint.transform.position - transform.position;
+            Vector2 next = nextPoint.transform.position - transform.position;
+            Vector2 current = connectionPoint.transform.position - transform.position;
             Vector2 incomingDirection = (current - previous).normalized;
             Vector2 outgoingDirection = (next - current).normalized;
             Vector2 averageDirection = outgoingDirection * 0.5f + incomingDirection * 0.5f;
@@ -290,7 +290,7 @@ public class Room : GameViewBehaviour
         }
         // Adds a new MeshFilter every time this runs. It is reached only once per CreateGeometry
         // chain, because the retry path returns first.
-        filter = base.gameObject.AddComponent(typeof(MeshFilter)) as MeshFilter;
+        filter = gameObject.AddComponent(typeof(MeshFilter)) as MeshFilter;
         filter.mesh = mesh;
     }
 
@@ -321,11 +321,11 @@ public class Room : GameViewBehaviour
             else if (TogglePhysics.GetSingleton().defaultPhysicsEnabled && PositionByCenter())
             {
                 float z = (walls[0] as ConstructionPiece).transform.eulerAngles.z;
-                Vector3 eulerAngles = base.transform.eulerAngles;
+                Vector3 eulerAngles = transform.eulerAngles;
                 // Rotates the backdrop by how far the first wall has turned since Init. This
                 // assumes walls[0] is a ConstructionPiece.
                 eulerAngles.z = z - initialRotation;
-                base.transform.eulerAngles = eulerAngles;
+                transform.eulerAngles = eulerAngles;
             }
         }
     }
@@ -343,9 +343,9 @@ public class Room : GameViewBehaviour
     {
         BroadcastToAllGameObjectsWithInterface<ISpawnEffectHandler>(delegate (ISpawnEffectHandler x, bool y)
         {
-            x.SpawnEffect(EffectManager.EffectType.BackdropDestroy, base.transform.position, 1f, 0f);
+            x.SpawnEffect(EffectManager.EffectType.BackdropDestroy, transform.position, 1f, 0f);
         });
-        UnityEngine.Object.Destroy(base.gameObject);
+        Destroy(gameObject);
     }
 
     /// <summary>
@@ -365,16 +365,16 @@ public class Room : GameViewBehaviour
             center += connectionPoint.transform.position;
         }
         center /= points.Length;
-        center.z = base.transform.position.z;
-        base.transform.position = center;
+        center.z = transform.position.z;
+        transform.position = center;
         // A centre that moves more than 3 * deltaTime in one step counts as a jump and destroys
         // the room. With a 0.02 fixed step that limit is 0.06 units.
-        if (lastPos.HasValue && Vector2.Distance(lastPos.Value, base.transform.position) > 3f * Time.deltaTime)
+        if (lastPos.HasValue && Vector2.Distance(lastPos.Value, transform.position) > 3f * Time.deltaTime)
         {
             DestroyRoom();
             return false;
         }
-        lastPos = (Vector2)base.transform.position;
+        lastPos = (Vector2)transform.position;
         return true;
     }
 }
