@@ -248,7 +248,7 @@ public class ConnectionPoint : InputObject
 		select = true;
 
 		usedTemplate = ConstructionSingleton.GetSingleton().GetPiecePrefab(ConstructionSingleton.GetSingleton().selectedPieceType);
-		createdPiece = (GameObject)Instantiate(usedTemplate);
+		createdPiece = Instantiate(usedTemplate);
 		createdPiece.transform.parent = GameObject.Find("Construction").transform;
 		createdPiece.transform.position = touchStartPos;
 
@@ -410,7 +410,7 @@ public class ConnectionPoint : InputObject
 
 		if (newConnectPoint == null)
 		{
-			newConnectPoint = (GameObject)Instantiate(ConstructionSingleton.GetSingleton().GetConnectionPointPrefab());
+			newConnectPoint = Instantiate(ConstructionSingleton.GetSingleton().GetConnectionPointPrefab());
 			newConnectPoint.transform.parent = GameObject.Find("Construction").transform;
 			newConnectPoint.transform.position = clickPoint;
 			// New end points are dynamic, so CheckFoundationAndShouldDie can remove them again
