@@ -797,7 +797,7 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 			}
 		}
 
-		var newBuilding = (GameObject) Instantiate(buildingPrefab);				
+		var newBuilding = Instantiate(buildingPrefab);				
 		newBuilding.transform.parent = singleton.transform;
 		pos.z = 0;
 		newBuilding.transform.position = pos;
