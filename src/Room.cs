@@ -98,7 +98,7 @@ public class Room : GameViewBehaviour
         // The temporary collider shaped like the room is used only to test whether any
         // BuildingPiece lies inside the ring. It is destroyed right after.
         polygonCollider2D.CreatePrimitive(points.Length);
-        polygonCollider2D.points = points.Select((ConnectionPoint x) => (Vector2)x.transform.position).ToArray();
+        polygonCollider2D.points = points.Select(x => (Vector2)x.transform.position).ToArray();
         polygonCollider2D.offset = -(Vector2)center;
         foreach (BuildingPiece buildingPiece in FindObjectsOfType<BuildingPiece>())
         {
