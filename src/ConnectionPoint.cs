@@ -668,11 +668,11 @@ public class ConnectionPoint : InputObject
 		Vector3 mousePos = Helper.MousePosOnGrid();
 		mousePos.z = 0;
 
-		Vector3 diff = transform.position;
-		diff.z = 0;
+		Vector3 pointPos = transform.position;
+		pointPos.z = 0;
 
 		// DELETE point
-		if (Vector3.Distance(mousePos, diff) < 0.3f)
+		if (Vector3.Distance(mousePos, pointPos) < 0.3f)
 		{
 			if (!isFoundation)
 			{
