@@ -444,10 +444,10 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 						newJoint.connectedAnchor = new Vector3 (joint.jointConnectedAnchorX, joint.jointConnectedAnchorY);
 						// Min and max of 0 with limits on lock the room's angle to the piece, so
 						// the hinge acts as a rigid weld.
-						JointAngleLimits2D rot = new JointAngleLimits2D ();
-						rot.min = 0f;
-						rot.max = 0f;
-						newJoint.limits = rot;
+						JointAngleLimits2D angleLimits = new JointAngleLimits2D ();
+						angleLimits.min = 0f;
+						angleLimits.max = 0f;
+						newJoint.limits = angleLimits;
 						newJoint.useLimits = true;
 
 						controller.controlledJoint = newJoint;
