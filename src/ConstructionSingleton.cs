@@ -444,10 +444,10 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 						newJoint.connectedAnchor = new Vector3 (joint.jointConnectedAnchorX, joint.jointConnectedAnchorY);
 						// Min and max of 0 with limits on lock the room's angle to the piece, so
 						// the hinge acts as a rigid weld.
-						JointAngleLimits2D rot = new JointAngleLimits2D ();
-						rot.min = 0f;
-						rot.max = 0f;
-						newJoint.limits = rot;
+						JointAngleLimits2D angleLimits = new JointAngleLimits2D ();
+						angleLimits.min = 0f;
+						angleLimits.max = 0f;
+						newJoint.limits = angleLimits;
 						newJoint.useLimits = true;
 
 						controller.controlledJoint = newJoint;
@@ -797,7 +797,7 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 			}
 		}
 
-		var newBuilding = (GameObject) Instantiate(buildingPrefab);				
+		var newBuilding = Instantiate(buildingPrefab);				
 		newBuilding.transform.parent = singleton.transform;
 		pos.z = 0;
 		newBuilding.transform.position = pos;
@@ -851,18 +851,18 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
 	/// </summary>
 	public KeyValuePair<int, int> GetBuildingCountAndLimit(BuildingPiece.BuildingType type) {
 		var buildingPieceCounter = 0;
-		foreach(var g in FindObjectsOfType<BuildingPiece>())
+		foreach(var building in FindObjectsOfType<BuildingPiece>())
 		{
-			if(g.type == type)
+			if(building.type == type)
 			{
 				buildingPieceCounter++;
 			}
 		}
 
 		var building_limit_counter = 0;
-		foreach(var g in FindObjectsOfType<ConstructionEnabler>())
+		foreach(var enabler in FindObjectsOfType<ConstructionEnabler>())
 		{
-			building_limit_counter += g.GetAllowedAmount(type);
+			building_limit_counter += enabler.GetAllowedAmount(type);
 		}
 		return new KeyValuePair<int, int>(buildingPieceCounter,building_limit_counter);
 	}
@@ -873,9 +873,9 @@ public class ConstructionSingleton : GameViewBehaviour, IDisplayTutorialDialogHa
     public int GetBuildingLevelLimit(BuildingPiece.BuildingType type)
     {
         var max_level = 0;
-        foreach (var g in FindObjectsOfType<ConstructionEnabler>())
+        foreach (var enabler in FindObjectsOfType<ConstructionEnabler>())
         {
-            max_level = Mathf.Max(max_level, g.GetAllowedLevel(type));
+            max_level = Mathf.Max(max_level, enabler.GetAllowedLevel(type));
         }
         return max_level;
     }
