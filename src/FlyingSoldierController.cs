@@ -90,30 +90,30 @@ public class FlyingSoldierController : SoldierBaseController, IAttackHandler {
         // where Move finds its target gone; fliers come down to rooms at any height.
         moveTarget.y = Mathf.Max(moveTarget.y, 10.0f);
 
-        if (im == null || !im.IsTargetable())
+        if (trackedTarget == null || !trackedTarget.IsTargetable())
         {
             // Underground rooms are always excluded. Failing the preferred tags, an ignoreWalls
             // flier looks for rooms and any other flier takes any defender.
-            im = Target.GetClosestTarget(transform.position, visionRange, Target.Team.Defender,
+            trackedTarget = Target.GetClosestTarget(transform.position, visionRange, Target.Team.Defender,
                 preferredTarget, new List<Target.TargetTag>(){ Target.TargetTag.UndergroundRoom });
 
             // Look for targets through walls
-            if (im == null)
+            if (trackedTarget == null)
             {
                 if (ignoreWalls)
                 {
-                    im = Target.GetClosestTarget(transform.position, visionRange, Target.Team.Defender,
+                    trackedTarget = Target.GetClosestTarget(transform.position, visionRange, Target.Team.Defender,
                         new List<Target.TargetTag>() { Target.TargetTag.Room }, new List<Target.TargetTag>() { Target.TargetTag.UndergroundRoom });
                 }
                 else
                 {
-                    im = Target.GetClosestTarget(transform.position, visionRange, Target.Team.Defender,
+                    trackedTarget = Target.GetClosestTarget(transform.position, visionRange, Target.Team.Defender,
                     new List<Target.TargetTag>(), new List<Target.TargetTag>() { Target.TargetTag.UndergroundRoom });                    
                 }                
             }     
         }       
 
-        if (im == null)
+        if (trackedTarget == null)
         {
             Stop();
             modelAnimator.SetBool("moving", false);
@@ -137,7 +137,7 @@ public class FlyingSoldierController : SoldierBaseController, IAttackHandler {
             {
                 Stop();
                 Attack(attackTarget);
-                lookDirectionTarget = new Vector2(im.GetGameObject().transform.position.x, transform.position.y);
+                lookDirectionTarget = new Vector2(trackedTarget.GetGameObject().transform.position.x, transform.position.y);
             }
         }
 
@@ -309,15 +309,15 @@ public class FlyingSoldierController : SoldierBaseController, IAttackHandler {
     {
         this.canMove = true;
 
-        if (im == null || im.GetGameObject() == null)
+        if (trackedTarget == null || trackedTarget.GetGameObject() == null)
         {
-            im = null;
+            trackedTarget = null;
             return;
         }
 
         // Aims one unit short of attack range, taken on the far side of the target from the flier,
         // then pushed clear of other fliers.
-        moveTarget = FindFreeSpot((Vector2)im.GetGameObject().transform.position + ((Vector2)im.GetGameObject().transform.position - rb.position).normalized * (attackRange - 1.0f));
+        moveTarget = FindFreeSpot((Vector2)trackedTarget.GetGameObject().transform.position + ((Vector2)trackedTarget.GetGameObject().transform.position - rb.position).normalized * (attackRange - 1.0f));
 
         RaycastHit2D ray1 = Physics2D.Raycast(transform.position, (moveTarget - (Vector2)transform.position).normalized, minDistanceToOtherFliers, 
             1 << LayerMask.NameToLayer("Pieces") | 1 << LayerMask.NameToLayer("Rooms"));
@@ -330,7 +330,7 @@ public class FlyingSoldierController : SoldierBaseController, IAttackHandler {
             moveTarget = transform.position;
         }
 
-        lookDirectionTarget = (Vector2)im.GetGameObject().transform.position;
+        lookDirectionTarget = (Vector2)trackedTarget.GetGameObject().transform.position;
     }
 
     void Stop()

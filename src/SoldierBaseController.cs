@@ -30,7 +30,7 @@ public abstract class SoldierBaseController : GameViewBehaviour, ITargetHandler
     protected float attackCooldown = 0;
     const float hitRange = 2f;
 
-    protected ITargetHandler im = null;
+    protected ITargetHandler trackedTarget = null;
     protected bool ignoreWalls = false;
     protected bool canMove;
 
@@ -123,12 +123,12 @@ public abstract class SoldierBaseController : GameViewBehaviour, ITargetHandler
         {
             Destroy(gameObject);
         }
-        if (im != null && im.GetGameObject() != null)
+        if (trackedTarget != null && trackedTarget.GetGameObject() != null)
         {
             // A target below y 0 is dropped so the next attack search starts fresh.
-            if (im.GetGameObject().transform.position.y < 0)
+            if (trackedTarget.GetGameObject().transform.position.y < 0)
             {
-                im = null;
+                trackedTarget = null;
             }
         }
         // Counts down by real time and stops at 0; Attack only strikes once it reaches 0.
@@ -163,13 +163,13 @@ public abstract class SoldierBaseController : GameViewBehaviour, ITargetHandler
     /// </summary>
     protected ITargetHandler GetAttackTarget(bool forceWallCheck = false)
     {
-        if (im == null)
+        if (trackedTarget == null)
         {
             return null;
         }
-        if (im.GetGameObject() == null)
+        if (trackedTarget.GetGameObject() == null)
         {
-            im = null;
+            trackedTarget = null;
             return null;
         }
 
@@ -189,7 +189,7 @@ public abstract class SoldierBaseController : GameViewBehaviour, ITargetHandler
         }
 
         var hits = Physics2D.RaycastAll(transform.position,
-            (im.GetGameObject().transform.position - transform.position).normalized,
+            (trackedTarget.GetGameObject().transform.position - transform.position).normalized,
             attackRange,
             layerMask);
         var hitList = new List<RaycastHit2D>();

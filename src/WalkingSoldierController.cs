@@ -79,8 +79,8 @@ public abstract class WalkingSoldierController : SoldierBaseController
         else
         {
             bool withinHitDistance = false;
-            // GetAttackTarget looks along the line to im, the target being walked to.
-            im = currentTarget;
+            // GetAttackTarget looks along the line to trackedTarget, the target being walked to.
+            trackedTarget = currentTarget;
             closestObject = GetAttackTarget();
 
             if (currentTarget != null)
