@@ -50,7 +50,7 @@ public class UIRoomInspectWindow : GameViewBehaviour, IEventSystemHandler, IEnte
 
     private bool tutorialGoToTrain;
 
-    private TroopHousing th;
+    private TroopHousing troopHousing;
 
     public List<UIRoomStatisticsRow> currentLevelRows;
     public List<UIRoomStatisticsRow> nextLevelRows;
@@ -97,7 +97,7 @@ public class UIRoomInspectWindow : GameViewBehaviour, IEventSystemHandler, IEnte
 
 
     /// <summary>
-    /// Fills housed-troop and training-queue slots for the current building. Needs th set, and
+    /// Fills housed-troop and training-queue slots for the current building. Needs troopHousing set, and
     /// assumes housingUnits has at least one slot per distinct housed troop type; more types would
     /// index past the list.
     /// </summary>
@@ -105,15 +105,15 @@ public class UIRoomInspectWindow : GameViewBehaviour, IEventSystemHandler, IEnte
     {
         // Counts housed troops per ammo type, e.g. [A, B, A] gives A=2, B=1. Dictionary order
         // decides slot order.
-        Dictionary<AerialLauncher.AmmoType, int> asd = new Dictionary<AerialLauncher.AmmoType, int>();
-        for (var i = 0; i < th.housedTroops.Count; i++)
+        Dictionary<AerialLauncher.AmmoType, int> housedCounts = new Dictionary<AerialLauncher.AmmoType, int>();
+        for (var i = 0; i < troopHousing.housedTroops.Count; i++)
         {
-            if (!asd.ContainsKey(th.housedTroops[i])) asd.Add(th.housedTroops[i], 0);
-            asd[th.housedTroops[i]]++;
+            if (!housedCounts.ContainsKey(troopHousing.housedTroops[i])) housedCounts.Add(troopHousing.housedTroops[i], 0);
+            housedCounts[troopHousing.housedTroops[i]]++;
         }
 
         var counter = 0;
-        foreach (var pair in asd)
+        foreach (var pair in housedCounts)
         {
             housingUnits[counter].gameObject.SetActive(true);
             housingUnits[counter++].SetUnit(pair.Key, pair.Value, null);
@@ -124,7 +124,7 @@ public class UIRoomInspectWindow : GameViewBehaviour, IEventSystemHandler, IEnte
 
 
         // A housing without a trainer counts only its housed troops.
-        housingCapacity.text = "" + (troopTrainer != null ? troopTrainer.GetUsedCapacity() : th.GetHousedCount()) + "/" + th.capacity;
+        housingCapacity.text = "" + (troopTrainer != null ? troopTrainer.GetUsedCapacity() : troopHousing.GetHousedCount()) + "/" + troopHousing.capacity;
 
         if (troopTrainer != null)
         {
@@ -242,13 +242,13 @@ public class UIRoomInspectWindow : GameViewBehaviour, IEventSystemHandler, IEnte
             GetLocalizedText("building." + buildingPiece.type.ToString().ToLower() + ".description");
         roomLevel.text = string.Empty + buildingPiece.buildingLevel;
 
-        th = buildingPiece.GetComponent<TroopHousing>();
+        troopHousing = buildingPiece.GetComponent<TroopHousing>();
         troopTrainer = buildingPiece.GetComponent<TroopTrainer>();
         // Housing buildings show the troop layout. All others show the stat rows.
-        housingRoot.SetActive(th != null);
-        normalDescriptionRoot.SetActive(th == null);
+        housingRoot.SetActive(troopHousing != null);
+        normalDescriptionRoot.SetActive(troopHousing == null);
 
-        if (th != null)
+        if (troopHousing != null)
         {
             UpdateHousing();
         }
@@ -324,7 +324,7 @@ public class UIRoomInspectWindow : GameViewBehaviour, IEventSystemHandler, IEnte
             currentLevelRows[index].SetRow(hitpointsIcon, "main.inspect.hitpoints",
                 string.Empty + Mathf.RoundToInt(buildingPiece.forceToEndure));
             nextLevelRows[index].SetRow(hitpointsIcon, "main.inspect.hitpoints",
-                string.Empty + Mathf.RoundToInt((float) conf.hitPoints));
+                string.Empty + Mathf.RoundToInt(conf.hitPoints));
             index++;
 
             // Rows past the last one used are hidden. Rows in use are never switched back on here,
@@ -568,7 +568,7 @@ public class UIRoomInspectWindow : GameViewBehaviour, IEventSystemHandler, IEnte
     {
         if (showing)
         {
-            if (th != null)
+            if (troopHousing != null)
             {
                 UpdateHousing();
             }
