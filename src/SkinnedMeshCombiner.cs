@@ -9,7 +9,7 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 	/// </summary>
 	void Start () {
 
-		SkinnedMeshRenderer[] meshFilters = GetComponentsInChildren<SkinnedMeshRenderer>();
+		SkinnedMeshRenderer[] skinnedRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
 
 		List<Transform> bones = new List<Transform> ();
 		List<BoneWeight> boneWeights = new List<BoneWeight> ();
@@ -18,14 +18,14 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 		List<Texture2D> textures = new List<Texture2D>();
 
 		int combinedLength = 0;
-		foreach (SkinnedMeshRenderer smr in meshFilters) {
+		foreach (SkinnedMeshRenderer smr in skinnedRenderers) {
 			combinedLength += smr.sharedMesh.subMeshCount;
 		}
 
-		int[] boneOffsets = new int[combinedLength];
+		int[] vertexCounts = new int[combinedLength];
 		int boneOffset = 0;
-		for (int i = 0; i < meshFilters.Length; i++) {
-			SkinnedMeshRenderer smr = meshFilters[i];
+		for (int i = 0; i < skinnedRenderers.Length; i++) {
+			SkinnedMeshRenderer smr = skinnedRenderers[i];
 			BoneWeight[] meshBoneweight = smr.sharedMesh.boneWeights;
 			
 			foreach (BoneWeight bw in meshBoneweight) {
@@ -57,7 +57,7 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 			ci.mesh = smr.sharedMesh;
 			// Holds each mesh's vertex count, used below to tell which packed texture rectangle a
 			// vertex falls in.
-			boneOffsets[i] = ci.mesh.vertexCount;
+			vertexCounts[i] = ci.mesh.vertexCount;
 			ci.transform = transform.worldToLocalMatrix * smr.transform.localToWorldMatrix;
 			combine.Add(ci);
 			Destroy (smr.gameObject);
@@ -81,20 +81,20 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 		Vector2[] uvs = r.sharedMesh.uv;
 		Vector2[] newUV = new Vector2[uvs.Length];
 
-		int j = 0;
+		int meshIndex = 0;
 
 		int verticesSum = 0;
 
 		// A child's UVs are remapped into its packed rectangle; e.g. rect x 0.5 to 1.0 turns u
 		// 0.2 into 0.6.
 		for (int i = 0; i < newUV.Length; i++) {
-			if (i >= boneOffsets[j] + verticesSum) {
-				verticesSum += boneOffsets[j];
-				j++;
+			if (i >= vertexCounts[meshIndex] + verticesSum) {
+				verticesSum += vertexCounts[meshIndex];
+				meshIndex++;
 			}
 
-			newUV[i].x = Mathf.Lerp (rects[j].xMin, rects[j].xMax, uvs[i].x);
-			newUV[i].y = Mathf.Lerp (rects[j].yMin, rects[j].yMax, uvs[i].y);
+			newUV[i].x = Mathf.Lerp (rects[meshIndex].xMin, rects[meshIndex].xMax, uvs[i].x);
+			newUV[i].y = Mathf.Lerp (rects[meshIndex].yMin, rects[meshIndex].yMax, uvs[i].y);
 		}
 		
 		Material newMaterial = new Material(Shader.Find("Diffuse"));
