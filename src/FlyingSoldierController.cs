@@ -319,27 +319,27 @@ public class FlyingSoldierController : SoldierBaseController, IAttackHandler {
         // then pushed clear of other fliers.
         moveTarget = FindFreeSpot((Vector2)trackedTarget.GetGameObject().transform.position + ((Vector2)trackedTarget.GetGameObject().transform.position - rb.position).normalized * (attackRange - 1.0f));
 
-        RaycastHit2D ray1 = Physics2D.Raycast(transform.position, (moveTarget - (Vector2)transform.position).normalized, minDistanceToOtherFliers, 
+        RaycastHit2D obstacleHit = Physics2D.Raycast(transform.position, (moveTarget - (Vector2)transform.position).normalized, minDistanceToOtherFliers, 
             1 << LayerMask.NameToLayer("Pieces") | 1 << LayerMask.NameToLayer("Rooms"));
 
         // A room or piece within minDistanceToOtherFliers toward the target blocks movement for
         // this step.
-        if (ray1.collider != null)
+        if (obstacleHit.collider != null)
         {
             canMove = false;
             moveTarget = transform.position;
         }
 
-        lookDirectionTarget = (Vector2)trackedTarget.GetGameObject().transform.position;
+        lookDirectionTarget = trackedTarget.GetGameObject().transform.position;
     }
 
     void Stop()
     {
         moveTarget = FindFreeSpot(rb.position);
-        RaycastHit2D ray1 = Physics2D.Raycast(transform.position, (moveTarget - (Vector2)transform.position).normalized, minDistanceToOtherFliers, 
+        RaycastHit2D obstacleHit = Physics2D.Raycast(transform.position, (moveTarget - (Vector2)transform.position).normalized, minDistanceToOtherFliers, 
             1 << LayerMask.NameToLayer("Pieces") | 1 << LayerMask.NameToLayer("Rooms"));
 
-        if (ray1.collider != null)
+        if (obstacleHit.collider != null)
             moveTarget = transform.position;
     }
 
