@@ -158,8 +158,7 @@ public abstract class WalkingSoldierController : SoldierBaseController
         float distance = float.PositiveInfinity;
         Vector3 position = transform.position;
         float visionRange = float.PositiveInfinity; // vision range is inifinity because when spawned because soldier is on the walls
-        int targetLayer = (int)Target.Team.Defender;
-        foreach (var t in Target.GetTargetsWithAllTags(position, visionRange, (Target.Team)targetLayer, new List<Target.TargetTag>{Target.TargetTag.Room}))
+        foreach (var t in Target.GetTargetsWithAllTags(position, visionRange, Target.Team.Defender, new List<Target.TargetTag>{Target.TargetTag.Room}))
         {
             if (t == null)
             {
@@ -247,12 +246,12 @@ public abstract class WalkingSoldierController : SoldierBaseController
 
 	protected virtual void RotateTowardsTarget(float diffX)
     {
-        float crossz = UnityEngine.Mathf.Sign(diffX);
+        float direction = Mathf.Sign(diffX);
 
 
         // Flips the sprite by negating scale x whenever its sign differs from the direction to the
         // target.
-        if (Mathf.Sign(transform.localScale.x) != crossz)
+        if (Mathf.Sign(transform.localScale.x) != direction)
         {
             var scale = transform.localScale;
             scale.x *= -1;
