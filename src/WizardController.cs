@@ -34,12 +34,12 @@ public class WizardController : WalkingSoldierController
         {
             return false;
         }
-        var p = Instantiate(projectile);
-        var script = p.GetComponent<WizardProjectile>();
-        script.damage = damage;
-        script.splashRadius = splashRadius;
-        script.target = target.GetGameObject().transform.position;
-        p.transform.position = transform.position;
+        var projectileObj = Instantiate(projectile);
+        var wizardProjectile = projectileObj.GetComponent<WizardProjectile>();
+        wizardProjectile.damage = damage;
+        wizardProjectile.splashRadius = splashRadius;
+        wizardProjectile.target = target.GetGameObject().transform.position;
+        projectileObj.transform.position = transform.position;
         attackCooldown = attackTime;
         return true;
     }
