@@ -64,9 +64,9 @@ public class UIRoomOutlineHud : GameViewBehaviour
         if (room.type == BuildingPiece.BuildingType.NEST)
         {
             miscBlocker.enabled = true;
-            Vector2 z = miscBlocker.rectTransform.offsetMax;
-            z.y = 2000;
-            miscBlocker.rectTransform.offsetMax = z;
+            Vector2 blockerOffsetMax = miscBlocker.rectTransform.offsetMax;
+            blockerOffsetMax.y = 2000;
+            miscBlocker.rectTransform.offsetMax = blockerOffsetMax;
         }
         else
         {
