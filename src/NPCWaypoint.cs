@@ -4,12 +4,12 @@ using UnityEngine;
 public class NPCWaypoint : MonoBehaviour {
 
 	static List<NPCWaypoint> waypoints = new List<NPCWaypoint>();
-	ConnectionPoint cp;
+	ConnectionPoint connectionPoint;
 
 	private void Awake()
 	{
 		waypoints.Add(this);
-		cp = GetComponentInParent<ConnectionPoint>();
+		connectionPoint = GetComponentInParent<ConnectionPoint>();
 	}
 
 	private void OnDestroy()
@@ -35,14 +35,12 @@ public class NPCWaypoint : MonoBehaviour {
 			}
 		}
 
-		ConnectionPoint currentCP = closest != null ? closest.cp : null;
+		ConnectionPoint currentCP = closest != null ? closest.connectionPoint : null;
 
 		List<NPCWaypoint> valids = new List<NPCWaypoint>();
 		if (currentCP != null)
 		{
-			var connectedCPs = currentCP.GetAllConnectedPoints();
-
-			foreach (var conCP in connectedCPs)
+			foreach (var conCP in currentCP.GetAllConnectedPoints())
 			{
 				var waypoint = conCP.GetComponentInChildren<NPCWaypoint>();
 				valids.Add(waypoint);
@@ -54,7 +52,7 @@ public class NPCWaypoint : MonoBehaviour {
 			valids.AddRange(waypoints);
 		}
 
-		List<NPCWaypoint> validDesitnations = new List<NPCWaypoint>();
+		List<NPCWaypoint> validDestinations = new List<NPCWaypoint>();
 		// First pass finds the shortest detour (hop length plus remaining distance) among
 		// candidates 1 to 8 units away, at most 2 units higher or lower, at least 1 unit apart in
 		// x, and within 90 degrees of the target direction.
@@ -68,7 +66,7 @@ public class NPCWaypoint : MonoBehaviour {
 			}
 			else if (dist > 8)
 				continue;
-			float dist2 = Vector3.Distance(valids[i].transform.position, target);
+			float distToTarget = Vector3.Distance(valids[i].transform.position, target);
 			if (Mathf.Abs(currentSpot.y - valids[i].transform.position.y) > 2f)
 			{
 				continue;
@@ -80,7 +78,7 @@ public class NPCWaypoint : MonoBehaviour {
 			else if (Vector3.Angle(valids[i].transform.position - currentSpot, target - currentSpot) > 90)
 				continue;
 			else
-				minD = Mathf.Min(minD, dist + dist2);
+				minD = Mathf.Min(minD, dist + distToTarget);
 		}
 
 		for (int i = 0; i < valids.Count; i++)
@@ -92,7 +90,7 @@ public class NPCWaypoint : MonoBehaviour {
 			}
 			else if (dist > 8)
 				continue;
-			float dist2 = Vector3.Distance(valids[i].transform.position, target);
+			float distToTarget = Vector3.Distance(valids[i].transform.position, target);
 			if (Mathf.Abs(currentSpot.y - valids[i].transform.position.y) > 2f)
 			{
 				continue;
@@ -105,21 +103,21 @@ public class NPCWaypoint : MonoBehaviour {
 			{
 				continue;
 			}
-			else if (dist + dist2 - minD <= 5f)
+			else if (dist + distToTarget - minD <= 5f)
 			{
-				validDesitnations.Add(valids[i]);
+				validDestinations.Add(valids[i]);
 			}
 		}
 
 
 		float currentD = 9999f;
 		NPCWaypoint closestDestination = null;
-		for (int i = 0; i < validDesitnations.Count; i++)
+		for (int i = 0; i < validDestinations.Count; i++)
 		{
-			var dist = Vector3.Distance(validDesitnations[i].transform.position, currentSpot);
+			var dist = Vector3.Distance(validDestinations[i].transform.position, currentSpot);
 			if (dist < currentD)
 			{
-				closestDestination = validDesitnations[i];
+				closestDestination = validDestinations[i];
 				currentD = dist;
 			}
 		}
