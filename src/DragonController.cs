@@ -36,10 +36,10 @@ public class DragonController : SoldierBaseController {
 			// Both layers go in one mask, so the cast stops at whichever room or piece lies
 			// highest.
 			int mask = 1 << LayerMask.NameToLayer ("Rooms") | 1 << LayerMask.NameToLayer ("Pieces");
-			// A 1000-wide box swept 200 down from y=200 covers the whole base. On a miss ray.point
+			// A 1000-wide box swept 200 down from y=200 covers the whole base. On a miss hit.point
 			// is the zero vector, so the dragon heads for the origin.
-			var ray = Physics2D.BoxCast (new Vector2 (0, 200), new Vector2 (1000, 1), 0, -Vector2.up, 200, mask);
-			currentTarget = ray.point;
+			var hit = Physics2D.BoxCast (new Vector2 (0, 200), new Vector2 (1000, 1), 0, -Vector2.up, 200, mask);
+			currentTarget = hit.point;
 		} 
 
 		//movement
