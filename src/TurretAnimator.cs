@@ -42,10 +42,10 @@ public class TurretAnimator : GameViewBehaviour
             var dir = diff.normalized;
             // Works in the parent's space, so pitch is measured relative to the yaw pivot's
             // current heading.
-            var nDir = xPivot.parent.InverseTransformDirection(dir);
+            var localDir = xPivot.parent.InverseTransformDirection(dir);
 
-            var nRot = Quaternion.LookRotation(nDir);
-            var euler = nRot.eulerAngles;
+            var localRot = Quaternion.LookRotation(localDir);
+            var euler = localRot.eulerAngles;
             
             xRot = Mathf.MoveTowardsAngle(xRot, euler.x, Time.deltaTime * 360.0f * (0.4f + Mathf.InverseLerp(0.0f, 180.0f, Mathf.Abs(euler.x - xRot)) *
                 0.6f));
