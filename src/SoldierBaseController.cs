@@ -210,10 +210,10 @@ public abstract class SoldierBaseController : GameViewBehaviour, ITargetHandler
 
         foreach (var hit in hitList)
         {
-            var h = hit.rigidbody.GetComponent<ITargetHandler>();
-            if (h != null)
+            var handler = hit.rigidbody.GetComponent<ITargetHandler>();
+            if (handler != null)
             {
-                return h;
+                return handler;
             }
         }
 
