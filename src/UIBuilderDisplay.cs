@@ -142,7 +142,7 @@ public class UIBuilderDisplay : GameViewBehaviour, IBuildHandler, ICastleLoadedH
                         // images, the target x is left edge + 2.5 cells + 2 spacings, vertically
                         // centred.
                         int length = builderIconLayout.transform.GetComponentsInChildren<Image>().Length;
-                        icon.MoveTo(room.transform.position, new Vector2(corners[0].x + ((float)length + 0.5f) * builderIconLayout.cellSize.x + ((float)length * builderIconLayout.spacing.x), Vector3.Lerp(corners[0], corners[1], 0.5f).y), OnMovedToUi, false);
+                        icon.MoveTo(room.transform.position, new Vector2(corners[0].x + (length + 0.5f) * builderIconLayout.cellSize.x + (length * builderIconLayout.spacing.x), Vector3.Lerp(corners[0], corners[1], 0.5f).y), OnMovedToUi, false);
                     }
                 });
             }
