@@ -70,15 +70,15 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 			bindPoses.Add(bones[i].worldToLocalMatrix * transform.localToWorldMatrix );
 		}
 		
-		SkinnedMeshRenderer r = gameObject.AddComponent<SkinnedMeshRenderer>();
-		r.updateWhenOffscreen = true;
-		r.sharedMesh = new Mesh();
-		r.sharedMesh.CombineMeshes(combine.ToArray(), true, true);
+		SkinnedMeshRenderer combinedRenderer = gameObject.AddComponent<SkinnedMeshRenderer>();
+		combinedRenderer.updateWhenOffscreen = true;
+		combinedRenderer.sharedMesh = new Mesh();
+		combinedRenderer.sharedMesh.CombineMeshes(combine.ToArray(), true, true);
 		
 		Texture2D newTexture = new Texture2D(128, 128);
 		Rect[] rects = newTexture.PackTextures(textures.ToArray(), 0);
 		
-		Vector2[] uvs = r.sharedMesh.uv;
+		Vector2[] uvs = combinedRenderer.sharedMesh.uv;
 		Vector2[] newUV = new Vector2[uvs.Length];
 
 		int meshIndex = 0;
@@ -100,12 +100,12 @@ public class SkinnedMeshCombiner : MonoBehaviour {
 		Material newMaterial = new Material(Shader.Find("Diffuse"));
 		newMaterial.mainTexture = newTexture;
 		
-		r.sharedMesh.uv = newUV;
+		combinedRenderer.sharedMesh.uv = newUV;
 		
-		r.sharedMaterial = newMaterial;
-		r.bones = bones.ToArray();
-		r.sharedMesh.boneWeights = boneWeights.ToArray();
-		r.sharedMesh.bindposes = bindPoses.ToArray();
-		r.sharedMesh.RecalculateBounds();
+		combinedRenderer.sharedMaterial = newMaterial;
+		combinedRenderer.bones = bones.ToArray();
+		combinedRenderer.sharedMesh.boneWeights = boneWeights.ToArray();
+		combinedRenderer.sharedMesh.bindposes = bindPoses.ToArray();
+		combinedRenderer.sharedMesh.RecalculateBounds();
 	}
 }
