@@ -175,9 +175,9 @@ public class FlyingSoldierController : SoldierBaseController, IAttackHandler {
 
 		this.canMove = true;
 
-		Rect r = target.GetAttackableRect();
+		Rect targetRect = target.GetAttackableRect();
 		// A random spot inside the target's rect spreads shots instead of hitting one point.
-		Vector2 hitSpot = new Vector2(Random.Range(r.xMin, r.xMax), Random.Range(r.yMin, r.yMax));
+		Vector2 hitSpot = new Vector2(Random.Range(targetRect.xMin, targetRect.xMax), Random.Range(targetRect.yMin, targetRect.yMax));
 
 		DoAttackAnimations();
         GameViewBehaviour.BroadcastToHierarchy<IRecordEventHandler>(
