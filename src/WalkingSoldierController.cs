@@ -216,9 +216,9 @@ public abstract class WalkingSoldierController : SoldierBaseController
         }
         else
         {
-            var mov = GetComponent<Rigidbody2D>().velocity;
-            mov.x = 0;
-            GetComponent<Rigidbody2D>().velocity = mov;
+            var velocity = GetComponent<Rigidbody2D>().velocity;
+            velocity.x = 0;
+            GetComponent<Rigidbody2D>().velocity = velocity;
 
             // Standing under a target more than 2 above, stalled for over 0.3 s and out of reach,
             // drops the target so a new one is chosen.
