@@ -82,7 +82,7 @@ public class Builder : BuildingFeature, IBuildHandler, UnityEngine.EventSystems.
         {
             return true;
         }
-        return Builder.GetCurrentBuilderCount() > 0;
+        return GetCurrentBuilderCount() > 0;
     }
 
     public static int GetTotalBuilderCount()
