@@ -87,6 +87,6 @@ public class NPCSpawn : MonoBehaviour
 		{
 			return null;
 		}
-		return spawns[UnityEngine.Random.Range(0, spawns.Count)];
+		return spawns[Random.Range(0, spawns.Count)];
 	}
 }
