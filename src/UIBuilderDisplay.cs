@@ -163,8 +163,7 @@ public class UIBuilderDisplay : GameViewBehaviour, IBuildHandler, ICastleLoadedH
                 icon.transform.SetParent(this.transform);
 
                 // The flight starts from the icon's current position and ends at the room.
-                Vector3 pos = icon.transform.position;
-                icon.MoveTo(pos, room.transform, OnMovedToRoom, true);
+                icon.MoveTo(icon.transform.position, room.transform, OnMovedToRoom, true);
             }
         });
     }
