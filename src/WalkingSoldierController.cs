@@ -79,8 +79,8 @@ public abstract class WalkingSoldierController : SoldierBaseController
         else
         {
             bool withinHitDistance = false;
-            // GetAttackTarget looks along the line to im, the target being walked to.
-            im = currentTarget;
+            // GetAttackTarget looks along the line to trackedTarget, the target being walked to.
+            trackedTarget = currentTarget;
             closestObject = GetAttackTarget();
 
             if (currentTarget != null)
@@ -158,8 +158,7 @@ public abstract class WalkingSoldierController : SoldierBaseController
         float distance = float.PositiveInfinity;
         Vector3 position = transform.position;
         float visionRange = float.PositiveInfinity; // vision range is inifinity because when spawned because soldier is on the walls
-        int targetLayer = (int)Target.Team.Defender;
-        foreach (var t in Target.GetTargetsWithAllTags(position, visionRange, (Target.Team)targetLayer, new List<Target.TargetTag>{Target.TargetTag.Room}))
+        foreach (var t in Target.GetTargetsWithAllTags(position, visionRange, Target.Team.Defender, new List<Target.TargetTag>{Target.TargetTag.Room}))
         {
             if (t == null)
             {
@@ -217,9 +216,9 @@ public abstract class WalkingSoldierController : SoldierBaseController
         }
         else
         {
-            var mov = GetComponent<Rigidbody2D>().velocity;
-            mov.x = 0;
-            GetComponent<Rigidbody2D>().velocity = mov;
+            var velocity = GetComponent<Rigidbody2D>().velocity;
+            velocity.x = 0;
+            GetComponent<Rigidbody2D>().velocity = velocity;
 
             // Standing under a target more than 2 above, stalled for over 0.3 s and out of reach,
             // drops the target so a new one is chosen.
@@ -247,12 +246,12 @@ public abstract class WalkingSoldierController : SoldierBaseController
 
 	protected virtual void RotateTowardsTarget(float diffX)
     {
-        float crossz = UnityEngine.Mathf.Sign(diffX);
+        float direction = Mathf.Sign(diffX);
 
 
         // Flips the sprite by negating scale x whenever its sign differs from the direction to the
         // target.
-        if (Mathf.Sign(transform.localScale.x) != crossz)
+        if (Mathf.Sign(transform.localScale.x) != direction)
         {
             var scale = transform.localScale;
             scale.x *= -1;
